@@ -15,7 +15,6 @@ using UnityEngine.EventSystems;
 
 using TMPro;
 
-using UnityEngine.Networking;
 
 public partial class IndexScene : MonoBehaviour
 {

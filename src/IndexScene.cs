@@ -9,7 +9,6 @@ using UnityEngine.Analytics;
 using I2.Loc;
 using SVGImporter;
 using TMPro;
-using Tacticsoft;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>

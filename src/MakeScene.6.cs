@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Singleton;
+using static Singleton;
 
 public partial class MakeScene : MonoBehaviour
 {

@@ -8,9 +8,6 @@ using I2.Loc;
 using System;
 using UnityEngine.SceneManagement;
 using SVGImporter;
-using BraredexPlayer;
-using Rhodochrosite.Services;
-using GUIAnimator;
 
 public partial class MakeScene : MonoBehaviour
 {

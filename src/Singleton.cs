@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.SimpleAndroidNotifications;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
 using System;
 using System.Collections.Generic;
 using I2.Loc;
@@ -1320,6 +1319,51 @@ public class Singleton : MonoBehaviour{
 		CloudClass cloudClass = new CloudClass();
 
 		return cloudClass;
+	}
+
+	//サーバーから返ってきた1階層のJSON {"key":"value",...} を辞書にする(nullはnullのまま)
+	public static Dictionary<string,ObscuredString> readJsonDataToDictionaryStringFunction(string json){
+		Dictionary<string,ObscuredString> dict = new Dictionary<string,ObscuredString>();
+		int i = json.IndexOf('{') + 1;
+		while (i > 0 && i < json.Length) {
+			int keyStart = json.IndexOf('"', i);
+			if (keyStart < 0) break;
+			string key = readJsonStringFunction(json, ref keyStart);
+			i = json.IndexOf(':', keyStart) + 1;
+			while (char.IsWhiteSpace(json[i])) i++;
+			string value;
+			if (json[i] == '"') {
+				value = readJsonStringFunction(json, ref i);
+			} else {
+				int end = json.IndexOfAny(new char[]{',', '}'}, i);
+				value = json.Substring(i, end - i).Trim();
+				if (value == "null") value = null;
+				i = end;
+			}
+			dict[key] = value;
+			i = json.IndexOf(',', i) + 1;
+		}
+		return dict;
+	}
+
+	//posの「"」から文字列を読み、posを閉じる「"」の次に進める
+	static string readJsonStringFunction(string json, ref int pos){
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		for (pos++; json[pos] != '"'; pos++) {
+			if (json[pos] == '\\') {
+				pos++;
+				if (json[pos] == 'u') {
+					sb.Append((char)Convert.ToInt32(json.Substring(pos + 1, 4), 16));
+					pos += 4;
+				} else {
+					sb.Append(json[pos] == 'n' ? '\n' : json[pos] == 't' ? '\t' : json[pos]);
+				}
+			} else {
+				sb.Append(json[pos]);
+			}
+		}
+		pos++;
+		return sb.ToString();
 	}
 	#endregion
 }

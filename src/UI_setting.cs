@@ -7,15 +7,10 @@ using UnityEngine.SceneManagement;
 using TMPro;
 using I2.Loc;
 using SocialConnector;
-using AdventCalendar;
 
 using CodeStage.AntiCheat.ObscuredTypes;
 
-using UnityEngine.Advertisements;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Security;
 
-using Stores;
 
 /// <summary>
 /// Settings scene controller. Each button callback plays the shared click sound first, and every

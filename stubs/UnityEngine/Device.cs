@@ -1,0 +1,39 @@
+// Stand-ins for device services the game calls: Unity Analytics (keeps each event and logs it) and the
+// ARKit plugin's session (UnityEngine.XR.iOS), which keeps whether it runs.
+using System.Collections.Generic;
+
+namespace UnityEngine.Analytics
+{
+	public enum AnalyticsResult { Ok }
+	public static class Analytics
+	{
+		/// <summary>The events sent, in order.</summary>
+		public static List<KeyValuePair<string, IDictionary<string, object>>> events = new List<KeyValuePair<string, IDictionary<string, object>>>();
+		public static AnalyticsResult CustomEvent(string name, IDictionary<string, object> data)
+		{
+			events.Add(new KeyValuePair<string, IDictionary<string, object>>(name, data));
+			Debug.Log("[analytics] " + name + " " + string.Join(", ", data ?? new Dictionary<string, object>()));
+			return AnalyticsResult.Ok;
+		}
+		public static AnalyticsResult CustomEvent(string name) => CustomEvent(name, null);
+	}
+}
+
+namespace UnityEngine.XR.iOS
+{
+	[System.Flags]
+	public enum UnityARSessionRunOption { ARSessionRunOptionResetTracking = 1, ARSessionRunOptionRemoveExistingAnchors = 2 }
+	public enum UnityARAlignment { UnityARAlignmentGravity, UnityARAlignmentGravityAndHeading, UnityARAlignmentCamera }
+	[System.Flags]
+	public enum UnityARPlaneDetection { None = 0, Horizontal = 1, Vertical = 2, HorizontalAndVertical = 3 }
+	public class UnityARCameraManager : MonoBehaviour { }
+	public class UnityARSessionNativeInterface
+	{
+		static UnityARSessionNativeInterface session = new UnityARSessionNativeInterface();
+		/// <summary>Whether the AR session runs.</summary>
+		public bool running;
+		public static UnityARSessionNativeInterface GetARSessionNativeInterface() => session;
+		public void Run() { running = true; Debug.Log("[device] AR session runs"); }
+		public void Pause() { running = false; Debug.Log("[device] AR session paused"); }
+	}
+}

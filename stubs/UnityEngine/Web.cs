@@ -1,0 +1,64 @@
+// Stand-in for the Unity engine's WWW and WWWForm: real HTTP. GAME_SERVER_URL, when set, replaces the scheme and
+// host of every URL, so the game's servers resolve to the servers' stand-in (stubs/Server) on this machine.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWWForm
+	{
+		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+		public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value ?? ""));
+		public void AddField(string name, int value) => AddField(name, value.ToString());
+		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
+	}
+
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		readonly Task task;
+		byte[] body;
+		public string url { get; }
+		public string error { get; private set; }
+		public bool isDone => task.IsCompleted;
+		public float progress => isDone ? 1 : 0;
+		public string text => body == null ? "" : Encoding.UTF8.GetString(body);
+		public byte[] bytes => body ?? new byte[0];
+		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
+		public override bool keepWaiting => !isDone;
+
+		public WWW(string url) : this(url, (WWWForm)null) { }
+		public WWW(string url, WWWForm form)
+		{
+			this.url = url;
+			var target = Redirect(url);
+			task = Task.Run(async () =>
+			{
+				try
+				{
+					HttpResponseMessage r = form == null
+						? await client.GetAsync(target)
+						: await client.PostAsync(target, new FormUrlEncodedContent(form.fields));
+					body = await r.Content.ReadAsByteArrayAsync();
+					if (!r.IsSuccessStatusCode) error = (int)r.StatusCode + " " + r.ReasonPhrase;
+				}
+				catch (Exception e) { error = e.InnerException?.Message ?? e.Message; }
+			});
+		}
+
+		internal static string Redirect(string url)
+		{
+			var server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+			if (string.IsNullOrEmpty(server) || !Uri.TryCreate(url, UriKind.Absolute, out var u)) return url;
+			return server.TrimEnd('/') + u.PathAndQuery;
+		}
+
+		public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "").Replace("%20", "+");
+		public static string UnEscapeURL(string s) => Uri.UnescapeDataString((s ?? "").Replace("+", " "));
+		public void Dispose() { }
+	}
+}

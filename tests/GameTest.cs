@@ -1,0 +1,40 @@
+// Each test is a fresh launch: a new data folder, a new engine and the game's static state anew.
+// Tests run one at a time, since the engine and Singleton keep static state.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	protected readonly StringWriter output = new StringWriter();
+	protected readonly Player player;
+
+	protected GameTest()
+	{
+		Directory.CreateDirectory(dataDir);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		EngineHost.Echo = false;
+		EngineHost.Reset();
+		player = new Player(output);
+	}
+
+	/// <summary>Runs typed commands as the example takes them.</summary>
+	protected void Run(params string[] lines) { foreach (var l in lines) player.Run(l); }
+
+	/// <summary>A new start of the app on the same data: the engine and static state begin anew.</summary>
+	protected void Relaunch() { EngineHost.Reset(); player.Start(); }
+
+	protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+	protected void NoExceptions() => Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions.Select(e => e.ToString())));
+
+	public void Dispose()
+	{
+		try { Directory.Delete(dataDir, true); } catch (IOException) { }
+	}
+}
