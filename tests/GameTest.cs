@@ -26,8 +26,9 @@ public abstract class GameTest : IDisposable
 	/// <summary>Runs typed commands as the example takes them.</summary>
 	protected void Run(params string[] lines) { foreach (var l in lines) player.Run(l); }
 
-	/// <summary>A new start of the app on the same data: the engine and static state begin anew.</summary>
-	protected void Relaunch() { EngineHost.Reset(); player.Start(); }
+	/// <summary>A new start of the app on the same data: the engine and static state begin anew;
+	/// beforeStart is what the device hands the app as it opens.</summary>
+	protected void Relaunch(Action beforeStart = null) { EngineHost.Reset(); beforeStart?.Invoke(); player.Start(); }
 
 	protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 

@@ -129,23 +129,26 @@ namespace UnityEngine
 			ResetStatics();
 		}
 
-		// A new process: the static state of the game's own classes and of the plugins starts over.
+		// A new process: the static state of the game's own classes and of the plugins starts over, from the
+		// values their type initializers gave (taken the first time).
+		static Dictionary<FieldInfo, object> initialStatics;
 		static void ResetStatics()
 		{
+			if (initialStatics != null)
+			{
+				foreach (var f in initialStatics) f.Key.SetValue(null, f.Value);
+				return;
+			}
 			var stubs = typeof(EngineHost).Assembly;
-			var types = AppDomain.CurrentDomain.GetAssemblies()
-				.Where(a => a != stubs && !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name))
-				.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+			var types = GameTypes()
 				.Concat(stubs.GetTypes().Where(t => t.Namespace != "UnityEngine" && t.Namespace != "UnityEngine.SceneManagement"))
-				.Where(t => !t.ContainsGenericParameters)
+				.Where(t => !t.ContainsGenericParameters && !t.Name.StartsWith("<"))
 				.ToList();
 			types.AddRange(types.Select(t => t.BaseType).Where(b => b != null && b.IsConstructedGenericType && !b.ContainsGenericParameters).ToList());
+			initialStatics = new Dictionary<FieldInfo, object>();
 			foreach (var t in types.Distinct())
-			{
 				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
-				try { t.TypeInitializer?.Invoke(null, null); } catch (Exception) { }
-			}
+					if (!f.IsLiteral && !f.IsInitOnly) initialStatics[f] = f.GetValue(null);
 		}
 
 		/// <summary>Runs game code as the player does: an exception is logged, as Unity's console shows it.</summary>
@@ -490,23 +493,22 @@ namespace UnityEngine
 		#region scenes
 		internal static bool IsGameType(Type t) => t.Assembly != typeof(EngineHost).Assembly;
 
-		static readonly Dictionary<string, Type> gameTypes = new Dictionary<string, Type>();
-		internal static Type FindGameType(string name)
+		// the types of the game's assemblies, which lie beside the host's
+		static Type[] allGameTypes;
+		static Type[] GameTypes()
 		{
-			if (gameTypes.TryGetValue(name, out var found)) return found;
-			// the game's assemblies lie beside the host's
+			if (allGameTypes != null) return allGameTypes;
 			foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
 				try { Assembly.Load(AssemblyName.GetAssemblyName(dll)); } catch { }
-			foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				if (a == typeof(EngineHost).Assembly || a.IsDynamic) continue;
-				Type[] types;
-				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-				found = types.FirstOrDefault(x => x.Name == name && typeof(MonoBehaviour).IsAssignableFrom(x));
-				if (found != null) break;
-			}
-			return gameTypes[name] = found;
+			var stubs = typeof(EngineHost).Assembly;
+			return allGameTypes = AppDomain.CurrentDomain.GetAssemblies()
+				.Where(a => a != stubs && !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name))
+				.Select(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+				.Where(ts => ts.Any(t => typeof(MonoBehaviour).IsAssignableFrom(t)))
+				.SelectMany(ts => ts).ToArray();
 		}
+
+		internal static Type FindGameType(string name) => GameTypes().FirstOrDefault(x => x.Name == name && typeof(MonoBehaviour).IsAssignableFrom(x));
 
 		internal static IEnumerable<FieldInfo> SerializedFields(Type type)
 		{
