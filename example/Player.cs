@@ -102,6 +102,7 @@ public class Player
 
 	static object Argument(string s, Type type)
 	{
+		if (s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"') s = s.Substring(1, s.Length - 2);
 		if (type == typeof(GameObject)) return Object(s);
 		if (typeof(Component).IsAssignableFrom(type)) return Object(s)?.GetComponent(type);
 		if (type == typeof(bool)) return bool.Parse(s);

@@ -254,9 +254,9 @@ public partial class IndexScene : MonoBehaviour {
 		}
 
 
-		// Any two-finger touch takes over as pinch zoom. The one-finger rotate and move code is
-		// then skipped until fewer than two touches remain.
-		if (Input.touchCount >= 2){ //タッチの数
+		// A two-finger touch in the free camera modes takes over as pinch zoom. The one-finger
+		// rotate and move code is then skipped until fewer than two touches remain.
+		if (Input.touchCount >= 2 && (Singleton.modeString == "default" || Singleton.modeString == "zoomCamera")){ //タッチの数
 			Singleton.modeString = "zoomCamera";
 			
 			Touch t1 = Input.GetTouch(0);
@@ -363,6 +363,7 @@ public partial class IndexScene : MonoBehaviour {
 							}else if (cameraMoveRotateButtonGameObjectLocalPositionVector3Y < -144){
 								cameraMoveRotateButtonGameObjectLocalPositionVector3Y = -144;
 							}
+							cameraMoveRotateButtonGameObject.transform.localPosition = new Vector3(cameraMoveRotateButtonGameObjectLocalPositionVector3X, cameraMoveRotateButtonGameObjectLocalPositionVector3Y, 0);
 							
 							cameraMoveRotateButtonGameObject.SetActive(true);
 							

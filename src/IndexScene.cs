@@ -411,6 +411,10 @@ public partial class IndexScene : MonoBehaviour
 
 	void OnDestroy()
 	{
+		SceneManager.activeSceneChanged -= OnActiveSceneChanged;
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+		SceneManager.sceneUnloaded -= OnSceneUnloaded;
+
 		//バナーを非表示
 		SingletonMonoBehaviour<AdmobManager>.Instance.BannerHide();
 		SingletonMonoBehaviour<AdmobManager>.Instance.indexScene = null;

@@ -567,20 +567,26 @@ namespace UnityEngine
 				FillReferences(script, root.transform);
 				var start = Resources.LoadSceneStart(name);
 				bool cameraTagged = false;
+				// a field of the scene's script, or else a path from the scene's root
+				GameObject Lookup(string name) => type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(script) switch
+				{
+					GameObject g => g,
+					Component c => c.gameObject,
+					_ => root.transform.Find(name).gameObject,
+				};
+				Vector3 Vector(JsonElement v) => new Vector3(v[0].GetSingle(), v[1].GetSingle(), v[2].GetSingle());
 				if (start != null)
 					foreach (var entry in start.RootElement.EnumerateObject())
 					{
-						var target = type.GetField(entry.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(script) switch
-						{
-							GameObject g => g,
-							Component c => c.gameObject,
-							_ => root.transform.Find(entry.Name).gameObject,
-						};
+						var target = Lookup(entry.Name);
 						foreach (var p in entry.Value.EnumerateObject())
 						{
 							if (p.Name == "active") target.active = p.Value.GetBoolean();
 							else if (p.Name == "tag") { target.tag = p.Value.GetString(); cameraTagged |= target.tag == "MainCamera"; }
 							else if (p.Name == "layer") target.layer = p.Value.ValueKind == JsonValueKind.Number ? p.Value.GetInt32() : LayerMask.NameToLayer(p.Value.GetString());
+							else if (p.Name == "parent") target.transform.SetParent(Lookup(p.Value.GetString()).transform, false);
+							else if (p.Name == "position") target.transform.localPosition = Vector(p.Value);
+							else if (p.Name == "eulerAngles") target.transform.localEulerAngles = Vector(p.Value);
 						}
 					}
 				if (!cameraTagged)
