@@ -546,6 +546,7 @@ public partial class IndexScene : MonoBehaviour
 			countUpFishFunction();
 
 			// 時間ボタンの計測
+			if(timerStateString == "start") timerNowTime += 1;
 			countUpTimeFunction();
 
 			// 天気を一時間ごとに取得

@@ -482,30 +482,26 @@ public partial class IndexScene : MonoBehaviour
 
 			clockButtonGameObject.transform.Find("dateImage").Find("dateTextMesh").GetComponent<TextMeshProUGUI>().text = nowDateStr;
 		}
-		else
-		{
 
 
+			// The timer runs whichever display the clock shows; countUpCoroutine advances it.
 			if (timerStateString == "start")
 			{
 				int nowTime = 0;
 
 				if (timerModeString == "break")
 				{
-					// One second is added per call, so this is expected to run once a second.
-					timerNowTime += 1;
 					nowTime = timerBreakTotalTimeInt - timerNowTime;
 				}
 				else
 				{
-					timerNowTime += 1;
 					nowTime = timerWorkTotalTimeInt - timerNowTime;
 				}
 
 				// At zero or below the timer ends, which resets it and stops further counting.
 				if (nowTime > 0)
 				{
-					setTimerTimeFunction(nowTime);
+					if (clockModeString != "date") setTimerTimeFunction(nowTime);
 				}
 				else
 				{
@@ -513,7 +509,6 @@ public partial class IndexScene : MonoBehaviour
 				}
 			}
 
-		}
 
 
 

@@ -280,8 +280,8 @@ public partial class IndexScene : MonoBehaviour
 			//バナー広告
 			SingletonMonoBehaviour<AdmobManager>.Instance.BannerShow(false);
 
-			//レビュー用ポップアップを表示
-			if (Singleton.reviewBool)
+			//レビュー用ポップアップを表示(通知のお知らせが先)
+			if (Singleton.reviewBool && ObscuredPrefs.GetInt("notificationsWindow") == 1)
 			{
 				windowPanelGameObject.SetActive(true);
 				windowPanelGameObject.transform

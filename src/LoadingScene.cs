@@ -459,6 +459,9 @@ public class LoadingScene : MonoBehaviour {
 		
 		Invoke("startLoadingFunction", 0.1f);
 
+		//アイテムの時間とバックグラウンドを見るマネージャーを開始
+		CountManager countManager = SingletonMonoBehaviour<CountManager>.Instance;
+
 
 		SingletonMonoBehaviour<AdmobManager>.Instance.BannerHide();
 

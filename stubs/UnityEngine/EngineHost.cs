@@ -29,7 +29,7 @@ namespace UnityEngine
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
-		static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
+		static readonly List<(Object obj, double at)> destroyQueue = new List<(Object, double)>();
 		static readonly List<Action> endOfFrameActions = new List<Action>();
 		static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
 		static int suspendLifecycle;
@@ -42,7 +42,7 @@ namespace UnityEngine
 		/// <summary>Whether log lines are written to the console.</summary>
 		public static bool Echo = true;
 
-		class InvokeEntry { public MonoBehaviour owner; public string method; public float at; public float repeat; }
+		class InvokeEntry { public MonoBehaviour owner; public string method; public double at; public float repeat; }
 
 		/// <summary>Loads the first scene, as the player does at start.</summary>
 		public static void Start(string sceneName) => SceneManager.LoadScene(sceneName);
@@ -50,8 +50,8 @@ namespace UnityEngine
 		/// <summary>Runs frames until that much simulated time has passed.</summary>
 		public static void RunSeconds(float seconds)
 		{
-			var end = Time.unscaledTime + seconds - 1e-4f;
-			do RunFrame(); while (Time.unscaledTime < end);
+			var end = Time.unscaledTimeAsDouble + seconds - 1e-6;
+			do RunFrame(); while (Time.unscaledTimeAsDouble < end);
 		}
 
 		/// <summary>What the OS sends when the app goes to the background (true) and comes back (false).</summary>
@@ -70,10 +70,9 @@ namespace UnityEngine
 				var dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 				Time.frameCount++;
 				Time.unscaledDeltaTime = dt;
-				Time.unscaledTime += dt;
+				Time.unscaledTimeAsDouble += dt;
 				Time.deltaTime = dt * Time.timeScale;
-				Time.time += Time.deltaTime;
-				Time.realtimeSinceStartup += dt;
+				Time.timeAsDouble += dt * Time.timeScale;
 
 				var behaviours = LiveBehaviours();
 				foreach (var mb in behaviours)
@@ -82,7 +81,7 @@ namespace UnityEngine
 					if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Call(mb, "Update");
 				foreach (var inv in invokes.ToArray())
 				{
-					if (Time.time < inv.at) continue;
+					if (Time.timeAsDouble < inv.at - 1e-6) continue;
 					if (inv.repeat > 0) inv.at += inv.repeat; else invokes.Remove(inv);
 					if (!inv.owner.destroyed) CallByName(inv.owner, inv.method, null, false);
 				}
@@ -98,7 +97,7 @@ namespace UnityEngine
 		static void EndOfFrame()
 		{
 			foreach (var d in destroyQueue.ToArray())
-				if (d.at <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.obj); }
+				if (d.at <= Time.timeAsDouble) { destroyQueue.Remove(d); DestroyNow(d.obj); }
 			while (endOfFrameActions.Count > 0)
 			{
 				var a = endOfFrameActions[0];
@@ -239,7 +238,7 @@ namespace UnityEngine
 		internal static void Destroy(Object o, float t)
 		{
 			if (ReferenceEquals(o, null)) return;
-			destroyQueue.Add((o, Time.time + t));
+			destroyQueue.Add((o, Time.timeAsDouble + t));
 		}
 
 		internal static void DestroyNow(Object o)
@@ -350,7 +349,7 @@ namespace UnityEngine
 					if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
 					co.wait = y;
 					co.waitFrame = Time.frameCount;
-					if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
+					if (y is WaitForSeconds w) co.resumeAt = Time.timeAsDouble + w.seconds;
 					return;
 				}
 			}
@@ -371,7 +370,7 @@ namespace UnityEngine
 				{
 					case null: ready = Time.frameCount > co.waitFrame; break;
 					case WaitForEndOfFrame _: ready = true; break;
-					case WaitForSeconds _: ready = Time.time >= co.resumeAt - 1e-5f; break;
+					case WaitForSeconds _: ready = Time.timeAsDouble >= co.resumeAt - 1e-6; break;
 					case Coroutine other: ready = other.done; break;
 					case AsyncOperation op: ready = op.isDone; break;
 					case CustomYieldInstruction c: ready = !c.keepWaiting; break;
@@ -382,7 +381,7 @@ namespace UnityEngine
 		}
 
 		internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat) =>
-			invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+			invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.timeAsDouble + time, repeat = repeat });
 		internal static void CancelInvoke(MonoBehaviour owner, string method) =>
 			invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
 		internal static bool IsInvoking(MonoBehaviour owner, string method) =>
@@ -622,7 +621,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal int waitFrame;
-		internal float resumeAt;
+		internal double resumeAt;
 		internal bool done;
 	}
 	public sealed class WaitForSeconds : YieldInstruction
@@ -651,18 +650,21 @@ namespace UnityEngine
 		public override bool keepWaiting => predicate();
 	}
 
+	// simulated time, kept in double precision as Unity keeps it
 	public static class Time
 	{
-		public static float time { get; internal set; }
+		public static double timeAsDouble { get; internal set; }
+		public static double unscaledTimeAsDouble { get; internal set; }
+		public static float time => (float)timeAsDouble;
 		public static float deltaTime { get; internal set; } = 1f / 30;
-		public static float unscaledTime { get; internal set; }
+		public static float unscaledTime => (float)unscaledTimeAsDouble;
 		public static float unscaledDeltaTime { get; internal set; } = 1f / 30;
-		public static float realtimeSinceStartup { get; internal set; }
+		public static float realtimeSinceStartup => (float)unscaledTimeAsDouble;
 		public static float timeSinceLevelLoad => time - levelLoadTime;
 		internal static float levelLoadTime;
 		public static int frameCount { get; internal set; }
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
-		internal static void Reset() { time = unscaledTime = realtimeSinceStartup = levelLoadTime = 0; frameCount = 0; timeScale = 1; }
+		internal static void Reset() { timeAsDouble = unscaledTimeAsDouble = 0; levelLoadTime = 0; frameCount = 0; timeScale = 1; }
 	}
 }
