@@ -586,6 +586,7 @@ namespace UnityEngine
 							else if (p.Name == "parent") target.transform.SetParent(Lookup(p.Value.GetString()).transform, false);
 							else if (p.Name == "position") target.transform.localPosition = Vector(p.Value);
 							else if (p.Name == "eulerAngles") target.transform.localEulerAngles = Vector(p.Value);
+							else if (p.Name == "components") foreach (var c in p.Value.EnumerateArray()) Prefab.AddComponent(target, c);
 						}
 					}
 				if (!cameraTagged)

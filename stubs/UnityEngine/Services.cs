@@ -355,6 +355,16 @@ namespace UnityEngine
 	// A prefab description: {name, layer, tag, active, components: ["Type" or {"type": "Type", field: value}], children: [...]}
 	internal static class Prefab
 	{
+		internal static void AddComponent(GameObject go, JsonElement c)
+		{
+			var typeName = c.ValueKind == JsonValueKind.String ? c.GetString() : c.GetProperty("type").GetString();
+			var type = typeof(Prefab).Assembly.GetTypes().FirstOrDefault(x => x.Name == typeName && typeof(Component).IsAssignableFrom(x)) ?? EngineHost.FindGameType(typeName);
+			var component = go.AddComponent(type);
+			if (c.ValueKind == JsonValueKind.Object)
+				foreach (var p in c.EnumerateObject())
+					if (p.Name != "type") JsonUtility.FromJsonOverwrite("{" + JsonSerializer.Serialize(p.Name) + ":" + p.Value.GetRawText() + "}", component);
+		}
+
 		internal static GameObject Build(string json)
 		{
 			using var doc = JsonDocument.Parse(json);
@@ -369,15 +379,7 @@ namespace UnityEngine
 			if (e.TryGetProperty("tag", out var t)) go.tag = t.GetString();
 			if (e.TryGetProperty("active", out var a)) go.active = a.GetBoolean();
 			if (e.TryGetProperty("components", out var comps))
-				foreach (var c in comps.EnumerateArray())
-				{
-					var typeName = c.ValueKind == JsonValueKind.String ? c.GetString() : c.GetProperty("type").GetString();
-					var type = typeof(Prefab).Assembly.GetTypes().FirstOrDefault(x => x.Name == typeName && typeof(Component).IsAssignableFrom(x)) ?? EngineHost.FindGameType(typeName);
-					var component = go.AddComponent(type);
-					if (c.ValueKind == JsonValueKind.Object)
-						foreach (var p in c.EnumerateObject())
-							if (p.Name != "type") JsonUtility.FromJsonOverwrite("{" + JsonSerializer.Serialize(p.Name) + ":" + p.Value.GetRawText() + "}", component);
-				}
+				foreach (var c in comps.EnumerateArray()) AddComponent(go, c);
 			if (e.TryGetProperty("children", out var children))
 				foreach (var c in children.EnumerateArray()) Node(c, go.transform);
 			return go;
