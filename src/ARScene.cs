@@ -239,7 +239,7 @@ public class ARScene : MonoBehaviour {
                 ObscuredPrefs.SetInt("useArInt", (ObscuredPrefs.GetInt("useArInt") + 1));
                 ObscuredPrefs.Save();
 
-                Singleton.checkAchieveFunction("use_video");
+                Singleton.checkAchieveFunction("use_ar");
             }
         }
         else {
@@ -351,12 +351,12 @@ public class ARScene : MonoBehaviour {
             // The player's main character is left out of the visiting cats.
             charaRandomList.Remove(ObscuredPrefs.GetString("mainCharacterKey"));
             charaRandomList.Shuffle();
+            if (parkCatCount >= charaRandomList.Count)
+                parkCatCount = charaRandomList.Count;
 
             //表示グッズコピー
             var parkCharacterKeyString = "";
             // The stored lineup is "cat&goods+position=pN" entries joined by "@".
-            // charaRandomList[i] is read without a length check against the number of visiting
-            // cats.
             for (int i = 0 ; i < parkCatCount ; i++) {
                 if (goodsRandomList.Count - 1 >= i) {
                     parkCharacterKeyString += charaRandomList[i] + "&" + goodsRandomList[i];
@@ -471,7 +471,7 @@ public class ARScene : MonoBehaviour {
 
                         // A seat is filled only when its goods key, position string and slot "pN"
                         // all match a lineup entry.
-                        for (int t = 0 ; t < parkCachtacterKeyList.Count ; t++) {
+                        for (int t = 0 ; t < parkCachtacterKeyList.Count && "" != parkCachtacterKeyList[0] ; t++) {
                             var parkCachtacterKeyArray = parkCachtacterKeyList[t].Split('&');
                             var parkCachtecterPositionArray = parkCachtacterKeyArray[1].Split('+');
                             var positionPrefabArray = parkCachtecterPositionArray[1].Split('=');

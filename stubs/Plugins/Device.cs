@@ -89,8 +89,12 @@ public static class UnityiOS
 public static class RemoteLogger
 {
 	public static bool enabled;
+	/// <summary>The log lines the service received.</summary>
+	public static readonly List<string> received = new List<string>();
 	public static void Enable() { enabled = true; Debug.Log("[remote log] on"); }
 	public static void Disable() { enabled = false; Debug.Log("[remote log] off"); }
+	// Debug hands it every line; while enabled it sends them on.
+	internal static void Forward(string line) { if (enabled) received.Add(line); }
 }
 
 namespace SA.Common.Pattern

@@ -81,8 +81,8 @@ public class iTween : MonoBehaviour
 		elapsed += Time.deltaTime;
 		if (elapsed < delay) return;
 		if (!running) Begin();
-		var span = time <= 0 ? 1 : time;
-		var p = Mathf.Clamp01((elapsed - delay) / span);
+		// a tween of no time reaches its end at once
+		var p = time <= 0 ? 1 : Mathf.Clamp01((elapsed - delay) / time);
 		Apply(reverse ? 1 - p : p);
 		if (p < 1 && time > 0) return;
 		if (loop == LoopType.none) { Dispose(); Send("oncomplete", null); return; }

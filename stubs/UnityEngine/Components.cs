@@ -185,9 +185,20 @@ namespace UnityEngine
 		public float GetFloat(string name) => values.TryGetValue(name, out var v) && v is float f ? f : 0;
 		public void SetTrigger(string name) => values[name] = true;
 		public void ResetTrigger(string name) => values.Remove(name);
+		/// <summary>The StateMachineBehaviours on the states of its controller, as the designer attached them.</summary>
+		public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		/// <summary>The last state played.</summary>
 		public string currentState;
-		public void Play(string state) { currentState = state; }
+		// As Unity's state machine does when the state changes: the behaviours hear OnStateExit of the state left,
+		// then OnStateEnter of the state entered.
+		public void Play(string state)
+		{
+			var left = currentState;
+			currentState = state;
+			if (left == state) return;
+			if (left != null) foreach (var b in behaviours.ToArray()) EngineHost.Guard(() => b.OnStateExit(this, new AnimatorStateInfo { stateName = left }, 0));
+			foreach (var b in behaviours.ToArray()) EngineHost.Guard(() => b.OnStateEnter(this, new AnimatorStateInfo { stateName = state }, 0));
+		}
 		public void Play(string state, int layer) => Play(state);
 		public void Play(string state, int layer, float normalizedTime) => Play(state);
 		public void CrossFade(string state, float duration) => Play(state);

@@ -29,10 +29,10 @@ namespace UnityEngine.XR.iOS
 	public class UnityARCameraManager : MonoBehaviour { }
 	public class UnityARSessionNativeInterface
 	{
-		static UnityARSessionNativeInterface session = new UnityARSessionNativeInterface();
+		static UnityARSessionNativeInterface session;
 		/// <summary>Whether the AR session runs.</summary>
 		public bool running;
-		public static UnityARSessionNativeInterface GetARSessionNativeInterface() => session;
+		public static UnityARSessionNativeInterface GetARSessionNativeInterface() => session ??= new UnityARSessionNativeInterface();
 		public void Run() { running = true; Debug.Log("[device] AR session runs"); }
 		public void Pause() { running = false; Debug.Log("[device] AR session paused"); }
 	}

@@ -87,6 +87,7 @@ namespace UnityEngine
 		static void Write(string line)
 		{
 			EngineHost.Log.Add(line);
+			RemoteLogger.Forward(line);
 			if (EngineHost.Echo) Console.WriteLine(line);
 		}
 	}
