@@ -57,6 +57,11 @@ public class AdmobManager : SingletonMonoBehaviour <AdmobManager>
 				         string adUnitId = "unexpected_platform";
 				    #endif
 
+					if(bannerView != null){
+						bannerView.Destroy();
+					}
+					bannerView = new BannerView(adUnitId, AdSize.SmartBanner, up ? AdPosition.Top : AdPosition.Bottom);
+					bannerView.LoadAd(new AdRequest.Builder().Build());
 					nowUpBool = up;
 				}
 		}
@@ -78,6 +83,8 @@ public class AdmobManager : SingletonMonoBehaviour <AdmobManager>
 						return;
 				}
 			#endif
+			RequestBanner(up);
+			bannerView.Show();
 		}
 
 		// インタースティシャル広告をロードする

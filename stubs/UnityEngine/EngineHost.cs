@@ -135,7 +135,9 @@ namespace UnityEngine
 		{
 			if (initialStatics != null)
 			{
-				foreach (var f in initialStatics) f.Key.SetValue(null, f.Value);
+				// a collection starts over as a fresh copy of what it first held
+				foreach (var f in initialStatics)
+					f.Key.SetValue(null, (f.Value is IList && !(f.Value is Array)) || f.Value is IDictionary ? CopyCollection((ICollection)f.Value) : f.Value);
 				return;
 			}
 			var stubs = typeof(EngineHost).Assembly;
@@ -147,7 +149,15 @@ namespace UnityEngine
 			initialStatics = new Dictionary<FieldInfo, object>();
 			foreach (var t in types.Distinct())
 				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsLiteral && !f.IsInitOnly) initialStatics[f] = f.GetValue(null);
+					if (!f.IsLiteral && !f.IsInitOnly) initialStatics[f] = (f.GetValue(null) is IList && !(f.GetValue(null) is Array)) || f.GetValue(null) is IDictionary ? CopyCollection((ICollection)f.GetValue(null)) : f.GetValue(null);
+		}
+
+		static object CopyCollection(ICollection c)
+		{
+			var copy = Activator.CreateInstance(c.GetType());
+			if (copy is IDictionary d) foreach (DictionaryEntry e in (IDictionary)c) d[e.Key] = e.Value;
+			else if (copy is IList l) foreach (var e in c) l.Add(e);
+			return copy;
 		}
 
 		/// <summary>Runs game code as the player does: an exception is logged, as Unity's console shows it.</summary>
