@@ -1,14 +1,18 @@
-// The start: loads LoadingScene and takes typed commands, one a line (see the README).
+// The start: starts the game servers' stand-in, loads LoadingScene and takes typed commands, one a line (see the README).
 using System;
+using GameServer;
 
 public static class Program
 {
 	public static void Main()
 	{
+		var server = Server.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
 		var player = new Player(Console.Out);
 		player.Start();
 		string line;
 		while ((line = Console.ReadLine()) != null)
 			if (!player.Run(line)) break;
+		server.Stop();
 	}
 }

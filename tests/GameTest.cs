@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -13,11 +14,14 @@ public abstract class GameTest : IDisposable
 	protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 	protected readonly StringWriter output = new StringWriter();
 	protected readonly Player player;
+	/// <summary>A fresh game servers' stand-in for each test.</summary>
+	protected readonly Server server = Server.Start();
 
 	protected GameTest()
 	{
 		Directory.CreateDirectory(dataDir);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
 		EngineHost.Echo = false;
 		EngineHost.Reset();
 		player = new Player(output);
@@ -36,6 +40,7 @@ public abstract class GameTest : IDisposable
 
 	public void Dispose()
 	{
+		server.Stop();
 		try { Directory.Delete(dataDir, true); } catch (IOException) { }
 	}
 }
