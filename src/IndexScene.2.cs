@@ -634,7 +634,7 @@ public partial class IndexScene : MonoBehaviour
 
 		// "not found" has its own message term; every other error string is looked up under
 		// "ui/error/". The raw error is always appended in brackets below the message.
-		if(error == "not found"){
+		if(error == "not found" || error.IndexOf("404 Not Found") > -1){
 			windowPanelGameObject.transform.Find("window").Find("Text").GetComponent<Text>().text = ScriptLocalization.Get("ui/error/open_bottle") + "\n[" + error + "]";
 		}else{
 			windowPanelGameObject.transform.Find("window").Find("Text").GetComponent<Text>().text = ScriptLocalization.Get("ui/error/" + error) + "\n[" + error + "]";

@@ -24,7 +24,8 @@ namespace UnityEngine
 		byte[] body;
 		public string url { get; }
 		public string error { get; private set; }
-		public bool isDone => task.IsCompleted;
+		// frames run in simulated time without sleeping, so a reply counts as arrived by the first frame that looks for it
+		public bool isDone { get { task.Wait(); return true; } }
 		public float progress => isDone ? 1 : 0;
 		public string text => body == null ? "" : Encoding.UTF8.GetString(body);
 		public byte[] bytes => body ?? new byte[0];
