@@ -666,7 +666,7 @@ public class UI_bottle : MonoBehaviour {
 		string buildMessage = string.Empty;
 
 		//空のページを消す
-		draftStringList.RemoveAll(s => s == string.Empty);
+		List<string> draftStringList = this.draftStringList.FindAll(s => s != string.Empty);
 
 		for(int i=0;i < draftStringList.Count;i++){
 			buildMessage += draftStringList[i].Replace("[page]",string.Empty).Replace("[id]",string.Empty);
