@@ -60,7 +60,9 @@ namespace GoogleMobileAds.Api
 
 	public class RewardBasedVideoAd
 	{
-		public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
+		// made on first use, so that a new start of the app (EngineHost.Reset) gets a new one with no old handlers
+		static RewardBasedVideoAd instance;
+		public static RewardBasedVideoAd Instance => instance ??= new RewardBasedVideoAd();
 		bool loaded;
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<EventArgs> OnAdOpening;
@@ -83,7 +85,6 @@ namespace GoogleMobileAds.Api
 			OnAdClosed?.Invoke(this, EventArgs.Empty);
 			EngineHost.Pause(false);
 		}
-		internal static void Reset() { }
 	}
 }
 

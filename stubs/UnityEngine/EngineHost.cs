@@ -54,10 +54,14 @@ namespace UnityEngine
 			do RunFrame(); while (Time.unscaledTime < end);
 		}
 
-		/// <summary>What the OS sends when the app goes to the background (true) and comes back (false).</summary>
+		/// <summary>What the OS sends when the app goes to the background (true) and comes back (false). It comes
+		/// between frames, so a scene load asked for in OnApplicationPause happens at the end of the next frame.</summary>
 		public static void Pause(bool paused)
 		{
-			foreach (var mb in LiveBehaviours()) if (!mb.destroyed) CallByName(mb, "OnApplicationPause", paused, true);
+			var was = inFrame;
+			inFrame = true;
+			try { foreach (var mb in LiveBehaviours()) if (!mb.destroyed) CallByName(mb, "OnApplicationPause", paused, true); }
+			finally { inFrame = was; }
 		}
 
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
