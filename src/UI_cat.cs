@@ -349,7 +349,7 @@ public class UI_cat : MonoBehaviour
 			scrollViewGameObject.SetActive (true);
 			infoPanelGameObject.SetActive (false);
 			footerSetGameObject.SetActive (true);
-			headerSetGameObject.transform.Find("Text").GetComponent<Text>().text = I2.Loc.ScriptLocalization.Get ("ui/cat/title_friend");
+			headerSetGameObject.transform.Find("Text").GetComponent<Text>().text = string.Format(I2.Loc.ScriptLocalization.Get ("ui/cat/title_cat_friend"), Singleton.characterHeartDictionary.Count);
 			headerSetGameObject.transform.Find("subText").GetComponent<Text>().text = headerPercentInt + "%";
 		} else {
 			contentsLoadPanelGameObject.SetActive (true);
@@ -655,6 +655,7 @@ public class UI_cat : MonoBehaviour
 				Singleton.catHistoryList.Remove (selectThumbnailGameObject.name);
 			}
 			Singleton.catHistoryList.Insert (0, selectThumbnailGameObject.name);
+			Singleton.saveCatHistoryFunction ();
 			messageScrollViewGameObject.transform.Find ("headerSet").Find("Text").GetComponent<Text> ().text = I2.Loc.ScriptLocalization.Get ("cat_" + selectThumbnailGameObject.name + "/name");
 			messageScrollViewGameObject.SetActive (true);
 			infoPanelGameObject.SetActive (false);
@@ -694,11 +695,11 @@ public class UI_cat : MonoBehaviour
 				Singleton.setTimeFunction ("callCharacterTime");
 				// Terms under each prefix are expected to be numbered from 0, so a random index
 				// below the count names an existing term.
-				int _talkInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/talk/").Count);
-				int _catOkInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("cat_" + selectThumbnailGameObject.name + "/message/ok/").Count);
-				int _catTimeInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("cat_" + selectThumbnailGameObject.name + "/message/time/").Count);
-				int _okInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/ok/").Count);
-				int _movieInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/movie/").Count);
+				int _talkInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/talk").Count);
+				int _catOkInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("cat_" + selectThumbnailGameObject.name + "/message/ok").Count);
+				int _catTimeInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("cat_" + selectThumbnailGameObject.name + "/message/time").Count);
+				int _okInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/ok").Count);
+				int _movieInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("cat_" + selectThumbnailGameObject.name + "/message/movie").Count);
 
 				string _talkString = I2.Loc.ScriptLocalization.Get ("ui/message/talk/" + _talkInt);
 				string _catOkString = I2.Loc.ScriptLocalization.Get ("cat_" + selectThumbnailGameObject.name + "/message/ok/" + _catOkInt);
@@ -728,9 +729,9 @@ public class UI_cat : MonoBehaviour
 
 
 			} else {
-				int _talkInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/talk/").Count);
-				int _catNgInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("cat_" + selectThumbnailGameObject.name + "/message/ng/").Count);
-				int _ngInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/ng/").Count);
+				int _talkInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/talk").Count);
+				int _catNgInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("cat_" + selectThumbnailGameObject.name + "/message/ng").Count);
+				int _ngInt = Random.Range (0, I2.Loc.LocalizationManager.GetTermsList ("ui/message/ng").Count);
 
 				string _talkString = I2.Loc.ScriptLocalization.Get ("ui/message/talk/" + _talkInt);
 				string _catNgString = I2.Loc.ScriptLocalization.Get ("cat_" + selectThumbnailGameObject.name + "/message/ng/" + _catNgInt);
