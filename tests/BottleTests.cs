@@ -70,12 +70,12 @@ public class BottleTests : GameTest
 		Assert.True(bottle.presentWindowPanel.activeSelf);
 		Assert.Equal("Sardine", Text(bottle.presentWindowPanel, "window/subText"));
 
-		Run("call UI_bottle.getPresentOkButtonCallback", "wait 1");
+		// the interstitial that follows takes the app to the background, so the game starts again from LoadingScene
+		Run("call UI_bottle.getPresentOkButtonCallback", "wait 6");
 		Assert.Null(Find<UI_bottle>());
 		Assert.False(Singleton.openBottleBool);
 		Assert.Equal("default", Singleton.modeString);
-		Assert.False(scene.mainCameraGameObject.GetComponent<UnityStandardAssets.ImageEffects.Blur>().enabled);
-		Assert.DoesNotContain(scene.fishPanel.transform.Cast<Transform>(), t => t.name == "bottle");
+		Assert.DoesNotContain(Find<IndexScene>().fishPanel.transform.Cast<Transform>(), t => t.name == "bottle");
 		NoExceptions();
 	}
 

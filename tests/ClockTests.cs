@@ -163,14 +163,20 @@ public class ClockTests : GameTest
 	[Fact]
 	public void TheParkSeatsItsVisitorsAndACalledCat()
 	{
-		Home(prefs: () => ObscuredPrefs.SetInt("playerLevelInt", 3));
+		Home(prefs: () => { ObscuredPrefs.SetInt("playerLevelInt", 3); ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddHours(-1).ToString()); });
 		var visitors = ObscuredPrefs.GetString("parkCharacterKey").Split('@');
 		Assert.Equal(2, visitors.Length);
 		var seated = Index.goodsPanelGameObject.transform.Find("maruta=0");
 		Assert.Equal(visitors.Select(v => v.Split('&')[0]).OrderBy(n => n), seated.GetComponentsInChildren<Animator>().Select(a => a.name).OrderBy(n => n));
 
 		var caller = ObscuredPrefs.GetString("comeCatList").Split(',').First(c => c != "kurota" && !visitors.Any(v => v.StartsWith(c + "&")));
-		Home(prefs: () => { ObscuredPrefs.SetString("callCharacter", caller + "=10"); ObscuredPrefs.SetString("callCharacterTime", DateTime.Now.AddSeconds(-60).ToString()); });
+		Home(prefs: () =>
+		{
+			ObscuredPrefs.SetString("parkCharacterKey", visitors[0]);
+			ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddMinutes(-1).ToString());
+			ObscuredPrefs.SetString("callCharacter", caller + "=10");
+			ObscuredPrefs.SetString("callCharacterTime", DateTime.Now.AddSeconds(-60).ToString());
+		});
 		Assert.StartsWith(caller + "&", ObscuredPrefs.GetString("parkCharacterKey"));
 		Assert.Equal("", ObscuredPrefs.GetString("callCharacter"));
 		Assert.NotNull(Index.goodsPanelGameObject.transform.Find("maruta=0").GetComponentsInChildren<Animator>().FirstOrDefault(a => a.name == caller));
