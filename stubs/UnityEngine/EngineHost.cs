@@ -548,7 +548,7 @@ namespace UnityEngine
 		static GameObject BlankChild(string name, Transform parent)
 		{
 			var go = new GameObject(name, (SceneData)null);
-			go.transform.SetParent(parent, false);
+			go.transform.Attach(parent, false);
 			return go;
 		}
 

@@ -352,19 +352,41 @@ namespace UnityEngine
 		}
 	}
 
-	// A prefab description: {name, layer, tag, active, components: ["Type" or {"type": "Type", field: value}], children: [...]}
+	// A prefab description: {name, layer, tag, active, components: ["Type" or {"type": "Type", field: value}], children: [...]};
+	// a field that refers to objects of the prefab takes their paths from its root
 	internal static class Prefab
 	{
 		internal static GameObject Build(string json)
 		{
 			using var doc = JsonDocument.Parse(json);
-			return Node(doc.RootElement, null);
+			var links = new List<Action<GameObject>>();
+			var root = Node(doc.RootElement, null, links);
+			foreach (var link in links) link(root);
+			return root;
 		}
 
-		static GameObject Node(JsonElement e, Transform parent)
+		// a field that holds objects of the prefab is given as their paths from the prefab's root ("" is the root)
+		static Action<GameObject> Link(Component component, JsonProperty p)
+		{
+			var f = component.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			var isList = f != null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>));
+			var et = f == null ? null : f.FieldType.IsArray ? f.FieldType.GetElementType() : isList ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			if (et == null || !typeof(Object).IsAssignableFrom(et)) return null;
+			var paths = isList ? p.Value.EnumerateArray().Select(x => x.GetString()).ToList() : new List<string> { p.Value.GetString() };
+			return root =>
+			{
+				var found = paths.Select(path => { var t = path.Length == 0 ? root.transform : root.transform.FindExisting(path); return t == null ? null : et == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(et); }).ToList();
+				if (!isList) { f.SetValue(component, found[0]); return; }
+				var list = f.FieldType.IsArray ? (IList)Array.CreateInstance(et, found.Count) : (IList)Activator.CreateInstance(f.FieldType);
+				for (int i = 0; i < found.Count; i++) if (list.IsFixedSize) list[i] = found[i]; else list.Add(found[i]);
+				f.SetValue(component, list);
+			};
+		}
+
+		static GameObject Node(JsonElement e, Transform parent, List<Action<GameObject>> links)
 		{
 			var go = new GameObject(e.TryGetProperty("name", out var n) ? n.GetString() : "prefab", (SceneData)null);
-			if (parent != null) go.transform.SetParent(parent, false);
+			if (parent != null) go.transform.Attach(parent, false);
 			if (e.TryGetProperty("layer", out var l)) go.layer = l.ValueKind == JsonValueKind.Number ? l.GetInt32() : LayerMask.NameToLayer(l.GetString());
 			if (e.TryGetProperty("tag", out var t)) go.tag = t.GetString();
 			if (e.TryGetProperty("active", out var a)) go.active = a.GetBoolean();
@@ -376,10 +398,12 @@ namespace UnityEngine
 					var component = go.AddComponent(type);
 					if (c.ValueKind == JsonValueKind.Object)
 						foreach (var p in c.EnumerateObject())
-							if (p.Name != "type") JsonUtility.FromJsonOverwrite("{" + JsonSerializer.Serialize(p.Name) + ":" + p.Value.GetRawText() + "}", component);
+							if (p.Name == "type") continue;
+							else if (Link(component, p) is Action<GameObject> link) links.Add(link);
+							else JsonUtility.FromJsonOverwrite("{" + JsonSerializer.Serialize(p.Name) + ":" + p.Value.GetRawText() + "}", component);
 				}
 			if (e.TryGetProperty("children", out var children))
-				foreach (var c in children.EnumerateArray()) Node(c, go.transform);
+				foreach (var c in children.EnumerateArray()) Node(c, go.transform, links);
 			return go;
 		}
 	}

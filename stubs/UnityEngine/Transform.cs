@@ -76,7 +76,10 @@ namespace UnityEngine
 
 		public Transform parent { get => parentTransform; set => SetParent(value, true); }
 		public void SetParent(Transform p) => SetParent(p, true);
-		public void SetParent(Transform p, bool worldPositionStays)
+		public void SetParent(Transform p, bool worldPositionStays) { Attach(p, worldPositionStays); placed = p != null; }
+		/// <summary>Put under its parent by the game's code at run time, not scene or prefab content.</summary>
+		internal bool placed;
+		internal void Attach(Transform p, bool worldPositionStays)
 		{
 			if (p == parentTransform) return;
 			var wp = position; var wr = rotation; var ws = lossyScale;
@@ -120,8 +123,10 @@ namespace UnityEngine
 				var next = t.children.FirstOrDefault(c => !c.destroyed && c.name == part);
 				if (next == null)
 				{
+					// among children that the game's code placed there itself, a name it lacks is missing, as in Unity
+					if (t.children.Count > 0 && t.children.All(c => c.placed)) return null;
 					var go = new GameObject(part, (SceneData)null);
-					go.transform.SetParent(t, false);
+					go.transform.Attach(t, false);
 					next = go.transform;
 				}
 				t = next;
