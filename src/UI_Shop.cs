@@ -821,13 +821,17 @@ public class UI_shop : MonoBehaviour {
                     Singleton.selectBaitKeyString = selectThumbnailGameObject.name;
                     Singleton.selectBaitTimeLong = selectFishTimeLong * selectFishBuyNumberInt;
                 }
+                Singleton.setTimeFunction("itemStartTime");
                 Singleton.saveHaveShopBaitFunction();
+                Singleton.saveHaveShopItemFunction();
             } else if(tabModeString == "item") {
                 if(Singleton.haveShopItemDictionary.ContainsKey(selectThumbnailGameObject.name)) {
                     Singleton.haveShopItemDictionary[selectThumbnailGameObject.name] = (long)Singleton.haveShopItemDictionary[selectThumbnailGameObject.name] + (selectFishTimeLong * selectFishBuyNumberInt);
                 } else {
                     Singleton.haveShopItemDictionary.Add(selectThumbnailGameObject.name, selectFishTimeLong * selectFishBuyNumberInt);
                 }
+                Singleton.setTimeFunction("itemStartTime");
+                Singleton.saveHaveShopBaitFunction();
                 Singleton.saveHaveShopItemFunction();
             } else if(tabModeString == "goods" || tabModeString == "object") {
                 if(!Singleton.haveShopGoodsDictionary.ContainsKey(selectThumbnailGameObject.name)) {
@@ -869,7 +873,7 @@ public class UI_shop : MonoBehaviour {
                 }
             }
             // If nothing remains, the key is removed so that it no longer counts as owned.
-            if(_haveString != string.Empty) {
+            if(_positionArray.Length > selectFishBuyNumberInt) {
                 Singleton.goodsPositionDictionary[selectThumbnailGameObject.name] = _haveString;
             } else {
                 Singleton.goodsPositionDictionary.Remove(selectThumbnailGameObject.name);
