@@ -1158,7 +1158,7 @@ public class GoodsScene : MonoBehaviour
 					float y = cameraAxisGameObject.transform.localPosition.y;
 					float z = cameraAxisGameObject.transform.localPosition.z;
 
-					float ratio_y = cameraAxisGameObject.transform.localEulerAngles.y;
+					float ratio_y = Mathf.RoundToInt(cameraAxisGameObject.transform.localEulerAngles.y) % 360;
 
 					//y軸の回転に対応して移動先を変更したい
 					//y 0時
@@ -1339,7 +1339,7 @@ public class GoodsScene : MonoBehaviour
 					float y = (startMouseVector3.y-Input.mousePosition.y)*(0.15f * (mainCameraGameObject.transform.localPosition.z/-64));
 
 
-					float ratio_y = cameraAxisGameObject.transform.localEulerAngles.y;
+					float ratio_y = Mathf.RoundToInt(cameraAxisGameObject.transform.localEulerAngles.y) % 360;
 					if(ratio_y == 0)
 					{
 						cameraAxisGameObject.transform.localPosition = new Vector3(startCameraPositionVector3.x+x, startCameraPositionVector3.y, startCameraPositionVector3.z+y);
