@@ -57,7 +57,7 @@ public class ShopTests : ShopGameTest
 		Assert.Equal("1000", Mesh(Shop.moneySet.gameObject, "numberTextMesh"));
 
 		Run("call UI_shop.tabButtonCallback goods");
-		Assert.Equal(new[] { "add_ground", "maruta" }, Names(Shop.contentsGameObject));
+		Assert.Equal(new[] { "add_ground", "maruta", "isu", "hanmokku" }, Names(Shop.contentsGameObject));
 		Run("call UI_shop.tabButtonCallback object");
 		Assert.Equal(new[] { "takibi", "koinobori" }, Names(Shop.contentsGameObject));
 
@@ -81,6 +81,14 @@ public class ShopTests : ShopGameTest
 		Run("call UI_shop.buyButtonCallback", "wait 0.5");
 		Assert.Equal(825L, (long)Singleton.haveFishDictionary["fish"]);
 		Assert.Equal("maruta=+&takibi=0,0:7,4:90", ObscuredPrefs.GetString("goodsPositionDictionary"));
+
+		// a third kind of goods earns the first get_goods achievement
+		Run("click UI_shop/contentsGameObject/isu", "call UI_shop.buyButtonCallback", "wait 0.5");
+		Assert.Equal(0, ObscuredPrefs.GetInt("get_goods=0"));
+		Run("click UI_shop/contentsGameObject/hanmokku", "call UI_shop.buyButtonCallback", "wait 0.5");
+		Assert.Equal(1, ObscuredPrefs.GetInt("get_goods=0"));
+		Assert.Equal("maruta=1,takibi=1,isu=1,hanmokku=1", ObscuredPrefs.GetString("haveShopGoodsDictionary"));
+		Assert.Equal(375L, (long)Singleton.haveFishDictionary["fish"]);
 
 		// the balance's purchase button opens the purchase scene over the shop
 		Run("call Money.purchaseButtonCallback", "wait 0.5");
