@@ -82,22 +82,27 @@ public class Player
 		go.GetComponent<Button>().onClick.Invoke();
 	}
 
-	// what a button wired in the Inspector does: a public method of the game's component in a loaded scene
+	// what a button wired in the Inspector does: a public method of the game's component in a loaded scene, or of
+	// a GameObject by its path or name (SetActive); several arguments are separated by spaces
 	void Call(string text)
 	{
 		var parts = text.Split(new[] { ' ' }, 2);
 		var dot = parts[0].LastIndexOf('.');
 		var typeName = parts[0].Substring(0, dot);
 		var methodName = parts[0].Substring(dot + 1);
-		var component = Roots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).FirstOrDefault(c => c.GetType().Name == typeName);
-		if (component == null) { output.WriteLine("no " + typeName + " in the loaded scenes"); return; }
-		var methods = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == methodName).ToArray();
-		var method = methods.FirstOrDefault(m => m.GetParameters().Length == (parts.Length > 1 ? 1 : 0)) ?? methods.FirstOrDefault(m => m.GetParameters().All(p => p.IsOptional));
+		object target = Roots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).FirstOrDefault(c => c.GetType().Name == typeName);
+		target ??= Object(typeName);
+		if (target == null) { output.WriteLine("no " + typeName + " in the loaded scenes"); return; }
+		var words = parts.Length > 1 ? parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+		var methods = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == methodName).ToArray();
+		var method = methods.FirstOrDefault(m => m.GetParameters().Length == (parts.Length > 1 ? 1 : 0)) ?? methods.FirstOrDefault(m => m.GetParameters().All(p => p.IsOptional))
+			?? methods.FirstOrDefault(m => m.GetParameters().Length == words.Length);
 		if (method == null) { output.WriteLine("no method " + parts[0]); return; }
 		var ps = method.GetParameters();
 		var args = ps.Select(p => p.HasDefaultValue ? p.DefaultValue : null).ToArray();
-		if (parts.Length > 1 && ps.Length > 0) args[0] = Argument(parts[1], ps[0].ParameterType);
-		EngineHost.Guard(() => method.Invoke(component, args));
+		if (ps.Length > 1 && words.Length == ps.Length) for (int i = 0; i < ps.Length; i++) args[i] = Argument(words[i], ps[i].ParameterType);
+		else if (parts.Length > 1 && ps.Length > 0) args[0] = Argument(parts[1], ps[0].ParameterType);
+		EngineHost.Guard(() => method.Invoke(target, args));
 	}
 
 	static object Argument(string s, Type type)

@@ -117,16 +117,18 @@ public class GooglePlayConnectionResult { public bool IsSuccess = true; }
 public class GP_LeaderboardResult { public bool IsSucceeded = true; public string leaderboardId; public long score; }
 public class GP_AchievementResult { public bool IsSucceeded = true; public string achievementId; }
 
-// sign-in stand-in: Connect succeeds
+// sign-in stand-in: Connect succeeds unless the player declines the sign-in dialog
 public class GooglePlayConnection : SA.Common.Pattern.Singleton<GooglePlayConnection>
 {
 	public static event Action<GooglePlayConnectionResult> ActionConnectionResultReceived;
+	/// <summary>The player's answer to the sign-in dialog (the host sets it); they sign in by default.</summary>
+	public static bool declined;
 	public bool connected;
 	public void Connect()
 	{
-		connected = true;
-		Debug.Log("[google play] signed in");
-		ActionConnectionResultReceived?.Invoke(new GooglePlayConnectionResult());
+		connected = !declined;
+		Debug.Log(connected ? "[google play] signed in" : "[google play] sign-in declined");
+		ActionConnectionResultReceived?.Invoke(new GooglePlayConnectionResult { IsSuccess = connected });
 	}
 }
 
