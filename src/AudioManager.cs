@@ -25,9 +25,11 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 		bgmSource = gameObject.AddComponent<AudioSource>();
 		bgmSource.loop = true;
 
-		//設定画面で保存した音量
+		//設定画面で保存した音量（まだ無ければ最大で保存する。設定画面はこの値を読む）
 		if (ObscuredPrefs.HasKey("volume_bgm")) bgmVolume = ObscuredPrefs.GetFloat("volume_bgm");
 		if (ObscuredPrefs.HasKey("volume_se")) seVolume = ObscuredPrefs.GetFloat("volume_se");
+		ObscuredPrefs.SetFloat("volume_bgm", bgmVolume);
+		ObscuredPrefs.SetFloat("volume_se", seVolume);
 	}
 
 	public void PlayBGM(string bgmName)

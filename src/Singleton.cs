@@ -1317,6 +1317,8 @@ public class Singleton : MonoBehaviour{
 	//クラウドの送信関数
 	public static CloudClass getCloudClassFunction(){
 		CloudClass cloudClass = new CloudClass();
+		cloudClass.money = (int)(long)haveFishDictionary["fish"];
+		cloudClass.level = playerLevelInt;
 
 		return cloudClass;
 	}

@@ -660,10 +660,10 @@ public class UI_setting : MonoBehaviour {
 						// id "name=cat" and always show progress "0/1".
 						id = keyList [i].Split ("/"[0]) [3].Split ("="[0]) [0] + "=" + catList [j];
 					} else {
-						// Counted per-cat achievements read "count,icon" from checkAchieveFunction
-						// and use the id "name=cat=threshold".
+						// Counted per-cat achievements read the count from checkAchieveFunction, show
+						// the icon of the row's own tier and use the id "name=cat=threshold".
 						string[] data = Singleton.checkAchieveFunction (keyList [i].Split ("/" [0]) [3].Split ("=" [0]) [0] + "=" + catList [j]).GetDecrypted ().Split (","[0]);
-						iconType = data[1];
+						iconType = (int.Parse (keyList [i].Split ("=" [0]) [1]) / 2).ToString ();
 						prefab.transform.Find ("nameSubText").GetComponent<Text> ().text = string.Format (ScriptLocalization.Get ("ui/achievement/list/" + keyList [i].Split ("/" [0]) [3].Split ("=" [0]) [0]), ScriptLocalization.Get ("cat_" + catList [j] + "/name"), Singleton.ACHIEVE_CONDITION_DICT [keyList [i].Split ("/" [0]) [3]]);
 						prefab.transform.Find ("moreText").GetComponent<Text> ().text = data [0] + "/" + Singleton.ACHIEVE_CONDITION_DICT [keyList [i].Split ("/" [0]) [3]];
 					
@@ -700,13 +700,10 @@ public class UI_setting : MonoBehaviour {
 
 					lineCount++;
 				}
-			} else if (keyList [i].IndexOf ("count_bowl_by_user") > -1
-				|| keyList [i].IndexOf ("count_duplicate_bowl_by_user") > -1
-				|| keyList [i].IndexOf ("count_exchange_by_user") > -1
-				|| keyList [i].IndexOf ("count_duplicate_exchange_by_user") > -1) {
-				// Per-user counters use the first cat only as a lookup key. The row is stored
+			} else if (Singleton.ACHIEVE_CONDITION_DICT.ContainsKey (keyList [i].Split ("/" [0]) [3])) {
+				// Per-user counters are counted under their plain name. The row is stored
 				// under the plain "name=threshold" id.
-				string[] data = Singleton.checkAchieveFunction (keyList [i].Split ("/" [0]) [3].Split ("=" [0]) [0] + "=" + catList [0]).GetDecrypted().Split(","[0]);
+				string[] data = Singleton.checkAchieveFunction (keyList [i].Split ("/" [0]) [3].Split ("=" [0]) [0]).GetDecrypted().Split(","[0]);
 				// The icon tier comes from the threshold after "=": 1 or less gives tier 0, 2
 				// gives tier 1, and anything higher gives tier 2.
 				int iconType = int.Parse(keyList [i].Split("="[0])[1]);
