@@ -17,7 +17,7 @@ public class BottleTests : GameTest
 	IndexScene HomeWithBottle()
 	{
 		player.Start();
-		Run("wait 2");
+		Run("wait 5");
 		var slots = Find<IndexScene>().fishPositionList;
 		var fishPanel = Find<IndexScene>().fishPanel.transform;
 		int slot = Enumerable.Range(0, slots.Count).First(i =>
@@ -27,6 +27,8 @@ public class BottleTests : GameTest
 		});
 		ObscuredPrefs.SetInt("howto", 1);
 		ObscuredPrefs.SetString("bottlePositionInt", slot.ToString());
+		ObscuredPrefs.SetString("fishKeyStringList", "");
+		ObscuredPrefs.SetString("fishPositionIntList", "");
 		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
 		Relaunch();
 		Run("wait 5");

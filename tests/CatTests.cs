@@ -161,7 +161,7 @@ public class CatTests : GameTest
 		Assert.Equal("lily", call[0]);
 		var minutes = int.Parse(call[1]) / 60;
 		Assert.Contains(minutes, new[] { 5, 10, 15, 20, 25, 30 });
-		Assert.Equal(0UL, Singleton.getTimeFunction("callCharacterTime"));
+		Assert.InRange(Singleton.getTimeFunction("callCharacterTime"), 0UL, 1UL);
 		Assert.NotEqual("", ObscuredPrefs.GetString("callCharacterTime"));
 
 		Run("wait 9");

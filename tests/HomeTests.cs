@@ -20,6 +20,8 @@ public class HomeTests : GameTest
 		ObscuredPrefs.SetInt("howto", 1);
 		ObscuredPrefs.SetString("fishKeyStringList", fish);
 		ObscuredPrefs.SetString("fishPositionIntList", slots);
+		// no bottle, present or airship's present to catch a tap meant for a fish or a cat
+		foreach (var opened in new[] { "bottleOpenBool", "presentOpenBool", "airshipOpenBool" }) ObscuredPrefs.SetBool(opened, true);
 		prefs?.Invoke();
 		Relaunch();
 		Run("wait 5");
@@ -192,7 +194,13 @@ public class HomeTests : GameTest
 	[Fact]
 	public void TheCatMenuOfAVisitingFriendMakesItTheMainCat()
 	{
-		Home("fish", "35", () => ObscuredPrefs.SetString("characterHeartDictionary", "kurota=1," + ObscuredPrefs.GetString("comeCatList").Split(',')[1] + "=2"));
+		Home("fish", "35", () =>
+		{
+			var friendKey = ObscuredPrefs.GetString("comeCatList").Split(',')[1];
+			ObscuredPrefs.SetString("characterHeartDictionary", "kurota=1," + friendKey + "=2");
+			ObscuredPrefs.SetString("parkCharacterKey", friendKey + "&maruta+0,0:3,7:90=p0");
+			ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddMinutes(-1).ToString());
+		});
 		var main = Index.characterPanel.transform.GetChild(0).Find("metarig/hips").gameObject;
 		Run($"press {Point(main)}", "release", "wait 1.5");
 		Assert.Equal("catMenu", Singleton.modeString);
