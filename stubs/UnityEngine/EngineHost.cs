@@ -499,6 +499,13 @@ namespace UnityEngine
 						foreach (var e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out var m3) ? m3 : e);
 						f.SetValue(c, copy);
 					}
+					else if (v is IDictionary dict && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+					{
+						// the clone's own table (an Animator's parameters), not the original's
+						var copy = (IDictionary)Activator.CreateInstance(f.FieldType);
+						foreach (DictionaryEntry e in dict) copy.Add(e.Key, e.Value);
+						f.SetValue(c, copy);
+					}
 				}
 		}
 		#endregion
@@ -565,6 +572,19 @@ namespace UnityEngine
 			return go;
 		}
 
+		// The Inspector's wiring of an event ("Dropdown.onValueChanged") of the object's component to a method of the
+		// scene's script; a parameter of that method takes the object's own component of its type, as the designer set it.
+		static void Wire(GameObject target, string ev, MonoBehaviour script, string methodName)
+		{
+			var dot = ev.LastIndexOf('.');
+			var type = typeof(EngineHost).Assembly.GetTypes().First(x => x.Name == ev.Substring(0, dot) && typeof(Component).IsAssignableFrom(x));
+			var component = target.GetComponent(type);
+			var unityEvent = (Events.UnityEventBase)type.GetField(ev.Substring(dot + 1)).GetValue(component);
+			var method = script.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			var ps = method.GetParameters();
+			unityEvent.persistentCalls.Add(() => method.Invoke(script, ps.Length == 0 ? null : new object[] { target.GetComponent(ps[0].ParameterType) }));
+		}
+
 		internal static SceneData BuildScene(string name, bool makeActive)
 		{
 			var scene = new SceneData(name);
@@ -595,12 +615,14 @@ namespace UnityEngine
 						foreach (var p in entry.Value.EnumerateObject())
 						{
 							if (p.Name == "active") target.active = p.Value.GetBoolean();
+							else if (p.Name == "name") target.name = p.Value.GetString();
 							else if (p.Name == "tag") { target.tag = p.Value.GetString(); cameraTagged |= target.tag == "MainCamera"; }
 							else if (p.Name == "layer") target.layer = p.Value.ValueKind == JsonValueKind.Number ? p.Value.GetInt32() : LayerMask.NameToLayer(p.Value.GetString());
-							else if (p.Name == "parent") target.transform.SetParent(Lookup(p.Value.GetString()).transform, false);
+							else if (p.Name == "parent") target.transform.Attach(Lookup(p.Value.GetString()).transform, false);
 							else if (p.Name == "position") target.transform.localPosition = Vector(p.Value);
 							else if (p.Name == "eulerAngles") target.transform.localEulerAngles = Vector(p.Value);
 							else if (p.Name == "components") foreach (var c in p.Value.EnumerateArray()) Prefab.AddComponent(target, c);
+							else if (p.Name == "events") foreach (var e in p.Value.EnumerateObject()) Wire(target, e.Name, script, e.Value.GetString());
 						}
 					}
 				if (!cameraTagged)

@@ -14,6 +14,9 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		public abstract int GetListenerCount();
+		/// <summary>The calls the designer wired in the Inspector; they run before those the code added.</summary>
+		internal readonly List<Action> persistentCalls = new List<Action>();
+		internal void InvokePersistent() { foreach (var c in persistentCalls.ToArray()) EngineHost.Guard(c); }
 	}
 	[Serializable]
 	public class UnityEvent : UnityEventBase
@@ -22,7 +25,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) => calls.Add(call);
 		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke() { foreach (var c in calls.ToArray()) EngineHost.Guard(() => c()); }
+		public void Invoke() { InvokePersistent(); foreach (var c in calls.ToArray()) EngineHost.Guard(() => c()); }
 		public override int GetListenerCount() => calls.Count;
 	}
 	[Serializable]
@@ -32,7 +35,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
 		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke(T0 arg) { foreach (var c in calls.ToArray()) EngineHost.Guard(() => c(arg)); }
+		public void Invoke(T0 arg) { InvokePersistent(); foreach (var c in calls.ToArray()) EngineHost.Guard(() => c(arg)); }
 		public override int GetListenerCount() => calls.Count;
 	}
 }
