@@ -38,6 +38,12 @@ public class Player
 				Object(t[0])?.GetComponent<InputField>().Type(t.Length > 1 ? t[1] : "");
 				EngineHost.RunFrame();
 				break;
+			case "select":
+				var d = rest.Split(new[] { ' ' }, 2);
+				var dropdown = Object(d[0])?.GetComponent<Dropdown>();
+				if (dropdown != null) dropdown.value = int.Parse(d[1]);
+				EngineHost.RunFrame();
+				break;
 			case "tap": Input.Press(Point(rest)); EngineHost.RunFrame(); Input.Release(); EngineHost.RunFrame(); break;
 			case "press": Input.Press(Point(rest)); EngineHost.RunFrame(); break;
 			case "move": Input.Move(Point(rest)); EngineHost.RunFrame(); break;

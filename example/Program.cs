@@ -8,6 +8,8 @@ public static class Program
 	{
 		var server = Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+		// GAME_DEBUG=1: the developers' build of the game (its debug flag set)
+		if (Environment.GetEnvironmentVariable("GAME_DEBUG") == "1") Singleton.debugBool = true;
 		var player = new Player(Console.Out);
 		player.Start();
 		string line;
