@@ -151,6 +151,18 @@ public partial class MakeScene : MonoBehaviour
 					}
 				}
 
+				//text
+				if (
+					!string.IsNullOrEmpty(pageList[pageList.Count - 1].character_a_text) ||
+					!string.IsNullOrEmpty(pageList[pageList.Count - 1].character_b_text) ||
+					!string.IsNullOrEmpty(pageList[pageList.Count - 1].character_c_text) ||
+					!string.IsNullOrEmpty(pageList[pageList.Count - 1].player_text) ||
+					!string.IsNullOrEmpty(pageList[pageList.Count - 1].full_text)
+				)
+				{
+					returnBool = true;
+				}
+
 			}
 		}
 		else
@@ -629,13 +641,13 @@ public partial class MakeScene : MonoBehaviour
 
 			}
 		}
-		// Inserts a page right after the current one and moves onto it. On page 0 the inserted
-		// page gets no settings copied. It is a blank PageClass.
+		// Inserts a page right after the current one and moves onto it. The inserted page starts
+		// as a copy of the current page's settings.
 		if (mode == "addFrame")
 		{
 			Singleton.PageClass pageClass = new Singleton.PageClass();
 
-			if (nowPageInt > 0)
+			if (pageList.Count > nowPageInt)
 			{
 				if (pageList[nowPageInt].common_setting != null)
 				{
@@ -683,7 +695,7 @@ public partial class MakeScene : MonoBehaviour
 		if (pageClass2.common_setting != null)
 		{
 
-			if (pageClass2.common_setting.still != null || pageClass2.common_setting.still != string.Empty)
+			if (pageClass2.common_setting.still != null && pageClass2.common_setting.still != string.Empty)
 			{
 				// IndexOf returns -1 when the stored key is not in the dropdown's key list.
 				commonInfoPanelGameObject.transform.Find("stillDropdown").GetComponent<Dropdown>().value = stillDropdownKeyList.IndexOf(pageClass2.common_setting.still);
@@ -697,7 +709,7 @@ public partial class MakeScene : MonoBehaviour
 
 			}
 
-			if (pageClass2.common_setting.effect != null || pageClass2.common_setting.effect != string.Empty)
+			if (pageClass2.common_setting.effect != null && pageClass2.common_setting.effect != string.Empty)
 			{
 				commonInfoPanelGameObject.transform.Find("effectDropdown").GetComponent<Dropdown>().value = effectDropdownKeyList.IndexOf(pageClass2.common_setting.effect);
 			}
@@ -710,7 +722,7 @@ public partial class MakeScene : MonoBehaviour
 			}
 
 
-			if (pageClass2.common_setting.bgm != null || pageClass2.common_setting.bgm != string.Empty)
+			if (pageClass2.common_setting.bgm != null && pageClass2.common_setting.bgm != string.Empty)
 			{
 				commonInfoPanelGameObject.transform.Find("bgmDropdown").GetComponent<Dropdown>().value = bgmDropdownKeyList.IndexOf(pageClass2.common_setting.bgm);
 			}
@@ -722,7 +734,7 @@ public partial class MakeScene : MonoBehaviour
 				}
 			}
 
-			if (pageClass2.common_setting.se != null || pageClass2.common_setting.se != string.Empty)
+			if (pageClass2.common_setting.se != null && pageClass2.common_setting.se != string.Empty)
 			{
 				commonInfoPanelGameObject.transform.Find("seDropdown").GetComponent<Dropdown>().value = seDropdownKeyList.IndexOf(pageClass2.common_setting.se);
 			}
@@ -737,7 +749,7 @@ public partial class MakeScene : MonoBehaviour
 
 			//CAMERA 
 			//rotate
-			if (pageClass2.common_setting.rotate != null || pageClass2.common_setting.rotate != string.Empty)
+			if (pageClass2.common_setting.rotate != null && pageClass2.common_setting.rotate != string.Empty)
 			{
 
 				commonInfoPanelGameObject.transform.Find("rotateDropdown").GetComponent<Dropdown>().value = rotateDropdownKeyList.IndexOf(pageClass2.common_setting.rotate);
@@ -753,7 +765,7 @@ public partial class MakeScene : MonoBehaviour
 
 			//BACKGROUND
 			//place
-			if (pageClass2.common_setting.place != null || pageClass2.common_setting.place != string.Empty)
+			if (pageClass2.common_setting.place != null && pageClass2.common_setting.place != string.Empty)
 			{
 
 
@@ -768,7 +780,7 @@ public partial class MakeScene : MonoBehaviour
 			}
 
 			//time
-			if (pageClass2.common_setting.time != null || pageClass2.common_setting.time != string.Empty)
+			if (pageClass2.common_setting.time != null && pageClass2.common_setting.time != string.Empty)
 			{
 
 
@@ -783,7 +795,7 @@ public partial class MakeScene : MonoBehaviour
 			}
 
 			//weather
-			if (pageClass2.common_setting.weather != null || pageClass2.common_setting.weather != string.Empty)
+			if (pageClass2.common_setting.weather != null && pageClass2.common_setting.weather != string.Empty)
 			{
 
 
@@ -798,7 +810,7 @@ public partial class MakeScene : MonoBehaviour
 			}
 
 			//season
-			if (pageClass2.common_setting.season != null || pageClass2.common_setting.season != string.Empty)
+			if (pageClass2.common_setting.season != null && pageClass2.common_setting.season != string.Empty)
 			{
 
 				backgroundInfoPanelGameObject.transform.Find("seasonDropdown").GetComponent<Dropdown>().value = seasonDropdownKeyList.IndexOf(pageClass2.common_setting.season);
@@ -812,7 +824,7 @@ public partial class MakeScene : MonoBehaviour
 			}
 
 			//zoom
-			if (pageClass2.common_setting.zoom != null || pageClass2.common_setting.zoom != string.Empty)
+			if (pageClass2.common_setting.zoom != null && pageClass2.common_setting.zoom != string.Empty)
 			{
 
 				backgroundInfoPanelGameObject.transform.Find("zoomDropdown").GetComponent<Dropdown>().value = zoomDropdownKeyList.IndexOf(pageClass2.common_setting.zoom);

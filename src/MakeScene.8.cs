@@ -387,7 +387,7 @@ public partial class MakeScene : MonoBehaviour {
 		while(true) {
 			yield return new WaitForSeconds(1.0f);
 
-			this.changeSunFunction();
+			if (this.getNowPageClassFunction() != null) this.changeSunFunction();
 		}
 	}
 
