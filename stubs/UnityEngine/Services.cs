@@ -187,6 +187,9 @@ namespace UnityEngine
 			return sb.ToString();
 		}
 
+		// text as Unity writes it: only quotes, backslashes and control characters are escaped
+		static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
 		static IEnumerable<FieldInfo> Fields(Type t) => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 			.Where(f => (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsNotSerialized).OrderBy(f => f.MetadataToken);
 
@@ -255,7 +258,7 @@ namespace UnityEngine
 
 		static void WriteValue(StringBuilder sb, object v, Type t)
 		{
-			if (t == typeof(string)) sb.Append(JsonSerializer.Serialize((string)v ?? ""));
+			if (t == typeof(string)) sb.Append(JsonSerializer.Serialize((string)v ?? "", Plain));
 			else if (t == typeof(bool)) sb.Append((bool)v ? "true" : "false");
 			else if (t.IsEnum) sb.Append(Convert.ToInt64(v));
 			else if (t == typeof(float)) sb.Append(((float)v).ToString("R", CultureInfo.InvariantCulture));
