@@ -13,18 +13,12 @@ public class ClockTests : GameTest
 	IndexScene Index => Find<IndexScene>();
 
 	// a named player back on a later day, with a work phase of the given length
-	void Home(int work = 2700, Action prefs = null)
+	void Home(int work = 2700, Action prefs = null) => LaterLaunch(() =>
 	{
-		player.Start();
-		Run("wait 2");
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
-		ObscuredPrefs.SetInt("howto", 1);
 		ObscuredPrefs.SetInt("notificationsWindow", 1);
 		ObscuredPrefs.SetInt("timerWork", work);
 		prefs?.Invoke();
-		Relaunch();
-		Run("wait 5");
-	}
+	});
 
 	string ClockText(string path) => Index.clockButtonGameObject.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
 	bool BgmPlaying => SingletonMonoBehaviour<AudioManager>.Instance.GetComponents<AudioSource>()[0].isPlaying;

@@ -1,6 +1,7 @@
 // Each test is a fresh launch: a new data folder, a new engine and the game's static state anew.
 // Tests run one at a time, since the engine and Singleton keep static state.
 using System;
+using CodeStage.AntiCheat.ObscuredTypes;
 using System.IO;
 using System.Linq;
 using GameServer;
@@ -29,6 +30,19 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>Runs typed commands as the example takes them.</summary>
 	protected void Run(params string[] lines) { foreach (var l in lines) player.Run(l); }
+
+	/// <summary>A named player back on a later day (no daily bonus, no tutorial): a first launch, then the given
+	/// saved data, then a new launch that reaches the home scene.</summary>
+	protected void LaterLaunch(Action prefs = null)
+	{
+		player.Start();
+		Run("wait 2");
+		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
+		ObscuredPrefs.SetInt("howto", 1);
+		prefs?.Invoke();
+		Relaunch();
+		Run("wait 5");
+	}
 
 	/// <summary>A new start of the app on the same data: the engine and static state begin anew;
 	/// beforeStart is what the device hands the app as it opens.</summary>

@@ -12,20 +12,14 @@ public class HomeTests : GameTest
 	IndexScene Index => Find<IndexScene>();
 
 	// a named player back on a later day (no bonus), with the given pile of fish on the given slots
-	void Home(string fish, string slots, Action prefs = null)
+	void Home(string fish, string slots, Action prefs = null) => LaterLaunch(() =>
 	{
-		player.Start();
-		Run("wait 2");
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
-		ObscuredPrefs.SetInt("howto", 1);
 		ObscuredPrefs.SetString("fishKeyStringList", fish);
 		ObscuredPrefs.SetString("fishPositionIntList", slots);
 		// no bottle, present or airship's present to catch a tap meant for a fish or a cat
 		foreach (var opened in new[] { "bottleOpenBool", "presentOpenBool", "airshipOpenBool" }) ObscuredPrefs.SetBool(opened, true);
 		prefs?.Invoke();
-		Relaunch();
-		Run("wait 5");
-	}
+	});
 
 	static string Point(GameObject go)
 	{

@@ -15,20 +15,14 @@ public class PresentTests : GameTest
 	string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
 	// a named player back on a later day, with one fish and the present on known slots
-	void Home(Action prefs = null)
+	void Home(Action prefs = null) => LaterLaunch(() =>
 	{
-		player.Start();
-		Run("wait 2");
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
-		ObscuredPrefs.SetInt("howto", 1);
 		ObscuredPrefs.SetInt("notificationsWindow", 1);
 		ObscuredPrefs.SetString("fishKeyStringList", "fish");
 		ObscuredPrefs.SetString("fishPositionIntList", "35");
 		ObscuredPrefs.SetString("presentPositionInt", "36");
 		prefs?.Invoke();
-		Relaunch();
-		Run("wait 5");
-	}
+	});
 
 	void Tap(GameObject go)
 	{

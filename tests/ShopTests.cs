@@ -10,18 +10,12 @@ using Xunit;
 // A player back on a later day (no bonus, no tutorial), at the home scene with that many fish.
 public abstract class ShopGameTest : GameTest
 {
-	protected void Home(long fish, int level = 0, Action prefs = null)
+	protected void Home(long fish, int level = 0, Action prefs = null) => LaterLaunch(() =>
 	{
-		player.Start();
-		Run("wait 2");
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
-		ObscuredPrefs.SetInt("howto", 1);
 		ObscuredPrefs.SetString("haveFishDictionary", "fish=" + fish);
 		ObscuredPrefs.SetInt("playerLevelInt", level);
 		prefs?.Invoke();
-		Relaunch();
-		Run("wait 3");
-	}
+	});
 
 	protected static bool InScene(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
 	protected static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
