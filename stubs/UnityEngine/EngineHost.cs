@@ -595,6 +595,7 @@ namespace UnityEngine
 						foreach (var p in entry.Value.EnumerateObject())
 						{
 							if (p.Name == "active") target.active = p.Value.GetBoolean();
+							else if (p.Name == "name") target.name = p.Value.GetString();
 							else if (p.Name == "tag") { target.tag = p.Value.GetString(); cameraTagged |= target.tag == "MainCamera"; }
 							else if (p.Name == "layer") target.layer = p.Value.ValueKind == JsonValueKind.Number ? p.Value.GetInt32() : LayerMask.NameToLayer(p.Value.GetString());
 							else if (p.Name == "parent") target.transform.SetParent(Lookup(p.Value.GetString()).transform, false);
