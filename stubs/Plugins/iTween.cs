@@ -94,9 +94,9 @@ public class iTween : MonoBehaviour
 	void Begin()
 	{
 		running = true;
-		// a newer tween of the same kind on the object takes over
+		// a newer tween of the same kind on the object takes over; value tweens run side by side, as iTween's conflict check skips them
 		foreach (var other in GetComponents<iTween>())
-			if (other != this && other.running && other.type == type) other.Dispose();
+			if (other != this && other.running && other.type == type && type != "value") other.Dispose();
 		var tr = transform;
 		switch (type)
 		{
