@@ -65,7 +65,7 @@ public class Singleton : MonoBehaviour{
 	#region　シーンに関して
 	public static string urlSchemeString = string.Empty;    //Safariから直接ゲームを立ち上げる用
 
-	public static bool indexBool = true;
+	public static bool indexBool = false;
 	public static bool catBool = false;
 
 	public static bool loadingBool = false;
