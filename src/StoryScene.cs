@@ -240,7 +240,7 @@ public class StoryScene : MonoBehaviour
             // the mission at once.
             nowPageInt = storyClass.talk_a.Count - 1;
             talkFunction(true);
-            initMissionFunction();
+            if (storyClass.mission != null && storyClass.mission != string.Empty) initMissionFunction();
 
             //TAPでのスキップ機能を削除
             coverGameObject.SetActive(false);
@@ -723,8 +723,7 @@ public class StoryScene : MonoBehaviour
 
                 stillImageGameObject.gameObject.SetActive(true);
 
-                //一度消す事で再レンダリングする
-                stillImageGameObject.gameObject.SetActive(false);
+                stillColorImageGameObject.gameObject.SetActive(false);
                 stillImageGameObject.GetComponent<SVGImage>().vectorGraphics = (SVGAsset)Resources.Load("SVG/still/" + stillArray[1]);
 
                 string[] adjustSizeStringArray = new string[] {"568", "320"};
@@ -1412,6 +1411,7 @@ public class StoryScene : MonoBehaviour
 
                 GameObject penlightPropsGameObject = Instantiate(propsTransform.Find(adjustPropsName).gameObject);
 
+                penlightPropsGameObject.name = "penlight";
                 penlightPropsGameObject.transform.parent = penlightPropsTransform;
                 penlightPropsGameObject.transform.localPosition = new Vector3 (-0.142f, 0.349f, 0.034f);
                 penlightPropsGameObject.transform.localScale = propsTransform.Find (adjustPropsName).localScale;
@@ -3303,6 +3303,7 @@ public class StoryScene : MonoBehaviour
                     Singleton.haveFishDictionary.Add (presentObjectOptionStringArray [0], long.Parse (presentObjectOptionStringArray [1]));
 
                     Singleton.haveNewFishList.Add (presentObjectOptionStringArray [0]);
+                    Singleton.saveHaveNewFishFunction();
                 }
             }
 
@@ -3848,7 +3849,7 @@ public class StoryScene : MonoBehaviour
             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("good");
 
             //ダジャレの場合のみプレゼントへ続く
-            if (Singleton.storyModeString == "story" && I2.Loc.LocalizationManager.CurrentLanguageCode != "ja") {
+            if (Singleton.storyModeString == "story" && I2.Loc.LocalizationManager.CurrentLanguageCode != "ja" && nowModeString == "talk_b") {
 
                 //もしプレゼントがなければ
                 if (storyClass.present == null || storyClass.present == string.Empty) {
