@@ -4,8 +4,10 @@ using GameServer;
 
 public static class Program
 {
-	public static void Main()
+	public static void Main(string[] args)
 	{
+		// a story link the app is opened by: the device hands over its mode (user or master) and id
+		if (args.Length == 2) { Singleton.storyModeString = args[0]; Singleton.urlSchemeString = args[1]; }
 		var server = Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
 		var player = new Player(Console.Out);
