@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class StoryListTests : GameTest
+{
+	static string Term(string term) => I2.Loc.ScriptLocalization.Get(term);
+	static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
+	static bool Active(GameObject go, string path) => go.transform.Find(path).gameObject.activeSelf;
+	static bool InScene(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
+	string StoryFile(string mode, string id) => Path.Combine(dataDir, "story", mode, id + ".json");
+
+	const string Walk = "{\"version\":1,\"title\":\"A walk\",\"name\":\"Mio\",\"talk_a\":[{\"character_a_setting\":{\"character\":\"kurota\"},\"character_b_setting\":{\"character\":\"mike\"}},{\"character_a_setting\":{\"character\":\"mike\"}}],\"mission\":\"\",\"talk_b\":[],\"present\":\"\"}";
+
+	void FirstLaunch()
+	{
+		player.Start();
+		Run("wait 2");
+		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
+		ObscuredPrefs.SetInt("howto", 1);
+	}
+
+	[Fact]
+	public void TheListShowsTheStoriesAndDeletesOneAfterAsking()
+	{
+		FirstLaunch();
+		foreach (var (mode, id) in new[] { ("user", "5"), ("master", "7") })
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(StoryFile(mode, id)));
+			File.WriteAllText(StoryFile(mode, id), Walk.Replace("A walk", "Story " + id));
+		}
+		ObscuredPrefs.SetString("userStoryList", "m7,5");
+		Relaunch();
+		Run("wait 5", "call IndexScene.userStoryButtonCallback", "wait 1");
+		var list = Find<UI_story>();
+		Assert.Equal(Term("ui/story/title_story"), Text(list.headerSetGameObject, "Text"));
+		Assert.False(Active(list.scrollViewGameObject, "emptyText") || list.windowPanelGameObject.activeSelf || Active(list.headerSetGameObject, "cancelButton"));
+		var thumb = list.contentsGameObject.transform.Find("5").gameObject;
+		Assert.Equal("Story 5", Text(thumb, "titleText"));
+		// mike comes twice, so he is first
+		Assert.Equal("mike", thumb.transform.Find("cat_0/Image").GetComponent<SVGImporter.SVGImage>().vectorGraphics.name);
+		Assert.True(Active(thumb, "cat_1") && !Active(thumb, "cat_2"));
+
+		Run("click UI_story/contentsGameObject/m7/shareButton");
+		Assert.Equal(string.Format(Term("ui/story/info_share"), "Story 7", " by Mio", Term("ui/common/hashtag_story"), "http://share.example/cat/?m7"), SocialConnector.SocialConnector.lastText);
+		Run("call UI_story.searchButtonCallback");
+		Assert.EndsWith(WWW.EscapeURL(Term("ui/common/hashtag_story")), Application.lastOpenedURL);
+		Run("call UI_story.officialButtonCallback");
+		Assert.StartsWith("https://twitter.com/", Application.lastOpenedURL);
+
+		Run("call UI_story.deleteButtonCallback", "click UI_story/contentsGameObject/5");
+		Assert.Equal(Term("ui/bottle/title_delete"), Text(list.headerSetGameObject, "Text"));
+		Assert.Equal(Term("ui/story/info_delete"), Text(list.windowPanelGameObject, "window/Text"));
+		Run("call UI_story.deleteNoButtonCallback", "call UI_story.cancelButtonCallback", "click UI_story/contentsGameObject/5", "wait 1");
+		Assert.True(InScene("StoryScene"));
+		Assert.Equal("user", Singleton.storyModeString);
+		Run("call StoryScene.prevButtonCallback", "wait 2", "call IndexScene.userStoryButtonCallback", "wait 1");
+		list = Find<UI_story>();
+
+		Run("call UI_story.deleteButtonCallback", "click UI_story/contentsGameObject/m7", "call UI_story.deleteYesButtonCallback");
+		Assert.False(File.Exists(StoryFile("master", "7")));
+		Assert.Equal("5", ObscuredPrefs.GetString("userStoryList"));
+		Run("click UI_story/contentsGameObject/5", "call UI_story.deleteYesButtonCallback");
+		Assert.False(File.Exists(StoryFile("user", "5")));
+		Assert.Equal("", ObscuredPrefs.GetString("userStoryList"));
+		Assert.True(Active(list.scrollViewGameObject, "emptyText"));
+		Assert.False(Active(list.headerSetGameObject, "deleteButton"));
+		Assert.Equal(Term("ui/story/title_story"), Text(list.headerSetGameObject, "Text"));
+
+		Run("call UI_story.prevButtonCallback", "wait 1");
+		Assert.True(InScene("IndexScene"));
+		NoExceptions();
+		Run("call IndexScene.userStoryButtonCallback", "wait 1", "call UI_story.sendButtonCallback", "wait 1");
+		Assert.True(InScene("MakeScene"));
+	}
+
+	[Fact]
+	public void AStoryLinkDownloadsTheStorySavesItListsItFirstAndOpensIt()
+	{
+		FirstLaunch();
+		server.stories["user/3"] = Walk;
+		server.stories["master/4"] = Walk.Replace("A walk", "The lighthouse");
+		Relaunch(() => { Singleton.storyModeString = "user"; Singleton.urlSchemeString = "3"; });
+		Run("wait 1");
+		Assert.True(InScene("StoryScene"));
+		Assert.Equal("A walk", Text(Find<StoryScene>().titlePanelGameObject, "titleText"));
+		Assert.Equal(Walk, File.ReadAllText(StoryFile("user", "3")));
+		Assert.Equal("3", ObscuredPrefs.GetString("userStoryList"));
+		// the story plays to its end and goes home
+		Run("wait 4", "call StoryScene.nextPageButtonCallback", "call StoryScene.nextPageButtonCallback", "wait 2");
+		Assert.True(InScene("IndexScene"));
+		NoExceptions();
+
+		Relaunch(() => { Singleton.storyModeString = "master"; Singleton.urlSchemeString = "4"; });
+		Run("wait 1");
+		Assert.True(InScene("StoryScene"));
+		Assert.Equal("m4,3", ObscuredPrefs.GetString("userStoryList"));
+		Assert.Equal("4", Singleton.storyFileNameString);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void AStoryLinkThatFailsToDownloadOrIsNotJsonShowsItsError()
+	{
+		FirstLaunch();
+		server.stories["user/6"] = "not a story";
+		foreach (var (id, error) in new[] { ("2", "ERROR_LoadFile"), ("6", "ERROR_JsonParse") })
+		{
+			Relaunch(() => { Singleton.storyModeString = "user"; Singleton.urlSchemeString = id; });
+			Run("wait 1");
+			var window = Find<LoadingScene>().windowPanelGameObject;
+			Assert.True(window.activeSelf);
+			Assert.Equal(Term("ui/error/" + error) + "\n[" + error + "]", Text(window, "window/Text"));
+			Assert.False(File.Exists(StoryFile("user", id)));
+			Assert.Equal("", ObscuredPrefs.GetString("userStoryList"));
+		}
+		Run("call LoadingScene.errorWindowOkButtonCallback", "wait 0.2");
+		Assert.True(InScene("IndexScene"));
+	}
+}
