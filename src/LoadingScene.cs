@@ -364,6 +364,8 @@ public class LoadingScene : MonoBehaviour {
 					Singleton.haveFishDictionary.Add(fishKeyString, int.Parse(number));
 					Singleton.haveNewFishList.Add(fishKeyString);
 				}
+				Singleton.saveHaveFishFunction();
+				Singleton.saveHaveNewFishFunction();
 				
 			}
 		}

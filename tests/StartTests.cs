@@ -82,17 +82,19 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
-	public void TheSameDayAgainGivesNoBonus()
+	public void TheSameDayAgainGivesNoBonusAndKeepsTheOneTaken()
 	{
 		FirstLaunch();
+		// the bonus is shown, and the player leaves the app
 		Relaunch();
-		Run("wait 2", "call LoadingScene.getBonusButtonCallback", "wait 2");
+		Run("wait 2", "pause");
 		Relaunch();
 		Run("wait 1");
 
 		Assert.True(InScene("IndexScene"));
 		Assert.Equal(2, ObscuredPrefs.GetInt("bonusDateInt"));
 		Assert.Equal(1, ObscuredPrefs.GetInt("totalLoginInt"));
+		Assert.Equal(50L, (long)Singleton.haveFishDictionary["fish"]);
 		NoExceptions();
 	}
 
