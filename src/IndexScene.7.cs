@@ -458,6 +458,31 @@ public partial class IndexScene : MonoBehaviour
 	//通常カウントアップ
 	void countUpTimeFunction()
 	{
+			// The timer runs whichever display the clock shows; countUpCoroutine advances it.
+			if (timerStateString == "start")
+			{
+				int nowTime = 0;
+
+				if (timerModeString == "break")
+				{
+					nowTime = timerBreakTotalTimeInt - timerNowTime;
+				}
+				else
+				{
+					nowTime = timerWorkTotalTimeInt - timerNowTime;
+				}
+
+				// At zero or below the timer ends, which resets it and stops further counting.
+				if (nowTime > 0)
+				{
+					if (clockModeString != "date") setTimerTimeFunction(nowTime);
+				}
+				else
+				{
+					endTimerFunction();
+				}
+			}
+
 		if (clockModeString == "date")
 		{
 			string nowHourStr = DateTime.Now.Hour.ToString();
@@ -484,30 +509,6 @@ public partial class IndexScene : MonoBehaviour
 		}
 
 
-			// The timer runs whichever display the clock shows; countUpCoroutine advances it.
-			if (timerStateString == "start")
-			{
-				int nowTime = 0;
-
-				if (timerModeString == "break")
-				{
-					nowTime = timerBreakTotalTimeInt - timerNowTime;
-				}
-				else
-				{
-					nowTime = timerWorkTotalTimeInt - timerNowTime;
-				}
-
-				// At zero or below the timer ends, which resets it and stops further counting.
-				if (nowTime > 0)
-				{
-					if (clockModeString != "date") setTimerTimeFunction(nowTime);
-				}
-				else
-				{
-					endTimerFunction();
-				}
-			}
 
 
 

@@ -54,9 +54,12 @@ public class ClockTests : GameTest
 		Assert.Equal("00 11", ClockText("timeTextMesh"));
 		Assert.InRange(Index.timerNowTime, 600, 602);
 
-		Run("wait 662");
-		Assert.Equal(1, Handheld.vibrations);
+		// the phase ends while the clock shows the date, which stays
 		var window = Index.timerWindowPanelGameObject;
+		Run("call IndexScene.clockButtonCallback");
+		for (int i = 0; i < 700 && !window.activeSelf; i++) Run("wait 1");
+		Assert.Equal(DateTime.Now.ToString("HH:mm"), ClockText("timeTextMesh"));
+		Assert.Equal(1, Handheld.vibrations);
 		Assert.True(window.activeSelf);
 		Assert.Equal(I2.Loc.ScriptLocalization.Get("ui/timer/end_work"), window.transform.Find("window/Text").GetComponent<Text>().text);
 		Assert.Equal(I2.Loc.ScriptLocalization.Get("ui/timer/start_break"), window.transform.Find("window/buttonPanel/startButton/Text").GetComponent<Text>().text);
