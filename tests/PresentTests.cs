@@ -82,13 +82,14 @@ public class PresentTests : GameTest
 	[Fact]
 	public void TheBannerAndTheInterstitialShowUnlessAdsAreRemoved()
 	{
+		string Banner() => EngineHost.Log.LastOrDefault(l => l.StartsWith("[ads] banner"));
 		Home();
 		var ads = SingletonMonoBehaviour<AdmobManager>.Instance;
-		Assert.True(((BannerView)Private(ads, "bannerView")).shown);
+		Assert.Equal("[ads] banner shown at the bottom", Banner());
 		Assert.True(((InterstitialAd)Private(ads, "interstitial")).IsLoaded());
 
 		Run("call IndexScene.menuButtonCallback");
-		Assert.Null(Private(ads, "bannerView"));
+		Assert.Equal("[ads] banner hidden", Banner());
 
 		var shown = (InterstitialAd)Private(ads, "interstitial");
 		ads.InterstitialShow();
@@ -97,7 +98,7 @@ public class PresentTests : GameTest
 
 		Home(() => ObscuredPrefs.SetInt("ad", 1));
 		ads = SingletonMonoBehaviour<AdmobManager>.Instance;
-		Assert.Null(Private(ads, "bannerView"));
+		Assert.Null(Banner());
 		Assert.Null(Private(ads, "interstitial"));
 	}
 

@@ -50,12 +50,11 @@ namespace GoogleMobileAds.Api
 
 	public class BannerView
 	{
-		public bool shown;
-		public BannerView(string adUnitId, AdSize size, AdPosition position) { }
+		readonly AdPosition position;
+		public BannerView(string adUnitId, AdSize size, AdPosition position) { this.position = position; }
 		public void LoadAd(AdRequest request) { }
-		public void Show() => shown = true;
-		public void Hide() => shown = false;
-		public void Destroy() => shown = false;
+		public void Show() => Debug.Log("[ads] banner shown at the " + position.ToString().ToLower());
+		public void Destroy() => Debug.Log("[ads] banner hidden");
 	}
 
 	public class RewardBasedVideoAd
