@@ -35,7 +35,7 @@ public class Player
 			case "click": Click(rest); EngineHost.RunFrame(); break;
 			case "type":
 				var t = rest.Split(new[] { ' ' }, 2);
-				Object(t[0])?.GetComponent<InputField>().Type(t.Length > 1 ? t[1] : "");
+				Object(t[0])?.GetComponent<InputField>().Type(t.Length > 1 ? (string)Argument(t[1], typeof(string)) : "");
 				EngineHost.RunFrame();
 				break;
 			case "select":

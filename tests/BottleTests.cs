@@ -46,7 +46,7 @@ public class BottleTests : GameTest
 	[Fact]
 	public void ABottleFromTheSeaIsBoughtSavedReadAndGivesItsFish()
 	{
-		server.bottles[7] = Bottle;
+		File.WriteAllText(ServerFile("bottle", "7"), Bottle);
 		var scene = HomeWithBottle();
 		Singleton.haveFishDictionary["fish"] = 120;
 		TapBottle(scene);
@@ -186,7 +186,7 @@ public class BottleTests : GameTest
 		var names = KeepBottles(2);
 		var ui = OpenBottleList();
 		Run("call UI_bottle.deleteButtonCallback");
-		Assert.Equal("Choose a bottle to delete", Text(ui.headerSetGameObject, "Text"));
+		Assert.Equal("Choose one to delete", Text(ui.headerSetGameObject, "Text"));
 
 		Run("click UI_bottle/contentsGameObject/" + names[0]);
 		Assert.True(ui.windowPanelGameObject.activeSelf);
@@ -209,8 +209,8 @@ public class BottleTests : GameTest
 		NoExceptions();
 	}
 
-	// typing in the editor: the field's text, then OnValueChange as the Inspector wires it
-	void Write(string text) => Run("type UI_bottle/keyboardInputField " + text, "call UI_bottle.OnValueChange " + text);
+	// typing in the editor
+	void Write(string text) => Run("type UI_bottle/keyboardInputField " + text);
 
 	static string PageNumber(UI_bottle ui) => ui.sendPanelGameObject.transform.Find("messagePanel/pageNumberTextMesh").GetComponent<TMPro.TextMeshProUGUI>().text;
 
@@ -233,7 +233,7 @@ public class BottleTests : GameTest
 		Assert.True(ui.presentScrollViewGameObject.activeSelf);
 		Run("click UI_bottle/contentsPresentGameObject/sardine", "call UI_bottle.presentPostButtonCallback", "wait 1");
 
-		Assert.Equal("{\"language\":\"en\",\"name\":\"" + Singleton.playerNameString + "\",\"fish\":\"sardine\",\"text\":\"Hello, whoever finds this.[page]Greetings from the cat.\"}", Assert.Single(server.bottles.Values));
+		Assert.Equal("{\"language\":\"en\",\"name\":\"" + Singleton.playerNameString + "\",\"fish\":\"sardine\",\"text\":\"Hello, whoever finds this.[page]Greetings from the cat.\"}", File.ReadAllText(ServerFile("bottle", "1")));
 		Assert.Equal(70L, (long)Singleton.haveFishDictionary["fish"]);
 		Assert.Equal(1L, (long)Singleton.haveFishDictionary["sardine"]);
 		Assert.Equal("", ObscuredPrefs.GetString("draftMessageString"));
@@ -285,7 +285,7 @@ public class BottleTests : GameTest
 		Run("call UI_bottle.sendNextPageButtonCallback", "call UI_bottle.sendNextButtonCallback", "call UI_bottle.presentPostButtonCallback", "wait 0.05");
 		Assert.True(ui.presentPostButtonGameObject.transform.localScale.x > 1);
 		Run("wait 1");
-		Assert.Empty(server.bottles);
+		Assert.False(File.Exists(ServerFile("bottle", "1")));
 		Assert.False(ui.loadingPanelGameObject.activeSelf);
 		Assert.Equal(29L, (long)Singleton.haveFishDictionary["fish"]);
 

@@ -45,6 +45,7 @@ public class CatTests : GameTest
 		var screen = Open(() => { Singleton.haveNewCatList.Add("mike"); Singleton.catHistoryList.AddRange(new[] { "mike", "lily" }); });
 
 		Assert.Equal(new[] { "kurota", "mike", "lily" }, Listed(screen));
+		Assert.Equal("500", screen.moneySetPanel.transform.Find("numberTextMesh").GetComponent<TMPro.TextMeshProUGUI>().text);
 		// 3 of the 6 cats of info/cat_list
 		Assert.Equal("Friends (3)", Text(screen.headerSetGameObject, "Text"));
 		Assert.Equal("50%", Text(screen.headerSetGameObject, "subText"));

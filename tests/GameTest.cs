@@ -15,12 +15,13 @@ public abstract class GameTest : IDisposable
 	protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 	protected readonly StringWriter output = new StringWriter();
 	protected readonly Player player;
-	/// <summary>A fresh game servers' stand-in for each test.</summary>
-	protected readonly Server server = Server.Start();
+	/// <summary>A fresh game servers' stand-in for each test, its store in the test's folder.</summary>
+	protected Server server;
 
 	protected GameTest()
 	{
 		Directory.CreateDirectory(dataDir);
+		server = Server.Start(Path.Combine(dataDir, "server"));
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
 		EngineHost.Echo = false;
@@ -47,6 +48,9 @@ public abstract class GameTest : IDisposable
 	/// <summary>A new start of the app on the same data: the engine and static state begin anew;
 	/// beforeStart is what the device hands the app as it opens.</summary>
 	protected void Relaunch(Action beforeStart = null) { EngineHost.Reset(); beforeStart?.Invoke(); player.Start(); }
+
+	/// <summary>A file of the servers' store (kind/id.json), as the operators see it.</summary>
+	protected string ServerFile(string kind, string id) => Path.Combine(Directory.CreateDirectory(Path.Combine(server.folder, kind)).FullName, id + ".json");
 
 	protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 

@@ -25,6 +25,7 @@ public class GoodsTests : ShopGameTest
 		Home(700);
 		Run("call IndexScene.shopButtonCallback", "wait 2", "call UI_shop.tabButtonCallback goods", "click UI_shop/contentsGameObject/add_ground", "wait 1");
 		Assert.True(InScene("GoodsScene"));
+		Assert.Equal("700", Mesh(Scene.moneySetPanelGameObject, "numberTextMesh"));
 		Assert.Equal(new[] { "0,0", "1,0", "-1,0", "0,1" }, Names(Grid.gameObject));
 
 		Run("tap " + Point(Grid.Find("1,0").gameObject), "wait 0.5");

@@ -88,6 +88,7 @@ public class HomeTests : GameTest
 	public void APressOnAFishCollectsItAndADragCollectsEachFishPassedOver()
 	{
 		Home("sardine,fish,fish", "35,36,25");
+		Assert.Equal("0", Index.moneySetPanel.transform.Find("numberTextMesh").GetComponent<TextMeshProUGUI>().text);
 		var sardine = PileFish(0);
 		Run($"press {Point(sardine)}", "release", "wait 1");
 
@@ -131,16 +132,25 @@ public class HomeTests : GameTest
 	[Fact]
 	public void TheFirstLaunchNamesThePlayerAndTeachesFishingAndStories()
 	{
-		ObscuredPrefs.SetString("fishPositionIntList", "35,36,34,37,24,25,23,26");
+		// the first pile of eight on the ends of the slot rows, the farthest and widest among them
+		ObscuredPrefs.SetString("fishPositionIntList", "0,5,11,12,19,29,30,41");
 		player.Start();
 		Run("wait 6");
+		// every fish of the pile is on the screen
+		Assert.All(Enumerable.Range(0, Index.fishPanel.transform.childCount), i =>
+		{
+			var p = Camera.main.WorldToScreenPoint(PileFish(i).transform.position);
+			Assert.True(p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height && p.z > 0);
+		});
 		var window = Index.nameWindowPanelGameObject;
 		Assert.True(window.activeSelf);
 		var ok = window.transform.Find("window/buttonPanel/okButton").GetComponent<Button>();
 
-		Run("call IndexScene.inputFieldValueChange \"\"");
+		Run("type IndexScene/nameWindowPanelGameObject/window/InputField Bob");
+		Assert.True(ok.interactable);
+		Run("type IndexScene/nameWindowPanelGameObject/window/InputField");
 		Assert.False(ok.interactable);
-		Run("call IndexScene.nameRandomButtonCallback", "call IndexScene.inputFieldValueChange Sailor");
+		Run("call IndexScene.nameRandomButtonCallback");
 		Assert.True(ok.interactable);
 		Run("call IndexScene.nameOkButtonCallback");
 		Assert.Equal("Sailor", ObscuredPrefs.GetString("playerNameString"));

@@ -353,7 +353,7 @@ public class MakeTests : GameTest
 
 		Run("type MakeScene/postPanelGameObject/titleInputField A day at sea", "call MakeScene.sendButtonCallback", "wait 1");
 
-		var posted = JsonUtility.FromJson<Singleton.StoryClass>(server.stories["user/1"]);
+		var posted = JsonUtility.FromJson<Singleton.StoryClass>(File.ReadAllText(ServerFile("story_user", "1")));
 		Assert.Equal(("A day at sea", "Taro"), (posted.title, posted.name));
 		Assert.Equal(new[] { "One", "Two", "Three" }, posted.talk_a.Select(p => p.character_a_text));
 		var saved = JsonUtility.FromJson<Singleton.StoryClass>(File.ReadAllText(Path.Combine(dataDir, "story", "user", "1.json")));
@@ -370,6 +370,16 @@ public class MakeTests : GameTest
 		SocialConnector.SocialConnector.lastText = null;
 		Run("call MakeScene.shareUrlButtonCallback");
 		Assert.EndsWith("?1", SocialConnector.SocialConnector.lastText);
+
+		// a friend's device opens the link in a later run of the servers
+		server.Stop();
+		server = GameServer.Server.Start(server.folder);
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(dataDir, "friend"));
+		Relaunch(() => { Singleton.storyModeString = "user"; Singleton.urlSchemeString = "1"; });
+		Run("wait 1");
+		Assert.Equal("A day at sea", Find<StoryScene>().titlePanelGameObject.transform.Find("titleText").GetComponent<Text>().text);
+		Assert.True(File.Exists(Path.Combine(dataDir, "friend", "story", "user", "1.json")));
 		NoExceptions();
 	}
 
@@ -390,7 +400,7 @@ public class MakeTests : GameTest
 		Assert.Equal(1f, Post("titleInputField").localScale.x);
 
 		Run("wait 1");
-		Assert.Empty(server.stories);
+		Assert.False(File.Exists(ServerFile("story_user", "1")));
 		Assert.True(s.postPanelGameObject.activeSelf);
 		Assert.Equal(29L, (long)Singleton.haveFishDictionary["fish"]);
 		NoExceptions();

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -166,13 +167,13 @@ public class SettingTests : GameTest
 		Assert.Equal("Old Salt", Setting.nameWindowPanelGameObject.transform.Find("window/InputField").GetComponent<InputField>().text);
 		foreach (var blank in new[] { "", " ", "　" })
 		{
-			Run("type " + field + " " + blank, "call UI_setting.inputFieldValueChange \"" + blank + "\"");
+			Run("type " + field + " \"" + blank + "\"");
 			Assert.False(ok.interactable);
 		}
 
-		Run("call UI_setting.nameRandomButtonCallback", "call UI_setting.inputFieldValueChange " + Term("ui/setting/player_name"));
+		Run("call UI_setting.nameRandomButtonCallback");
 		Assert.True(ok.interactable);
-		Run("type " + field + " Captain Mew", "call UI_setting.inputFieldValueChange Captain Mew", "call UI_setting.nameOkButtonCallback");
+		Run("type " + field + " Captain Mew", "call UI_setting.nameOkButtonCallback");
 		Assert.False(Setting.nameWindowPanelGameObject.activeSelf);
 		Assert.Equal("Captain Mew", ObscuredPrefs.GetString("playerNameString"));
 		Assert.Equal("Captain Mew", Singleton.playerNameString);
@@ -333,7 +334,7 @@ public class SettingTests : GameTest
 		Run("call UI_setting.getPointWindowOkButtonCallback");
 		Assert.False(Setting.windowPanelGameObject.activeSelf);
 
-		server.compensations[id] = new GameServer.Server.Compensation { amount = "300", limit = "null" };
+		File.WriteAllText(ServerFile("compensation", id), "{\"amount\":\"300\",\"limit\":\"null\"}");
 		Run("call UI_setting.compensationButtonCallback", "wait 1");
 		Assert.Equal(string.Format(Term("ui/setting/compensation/ok"), 300, 0), TextOf(Setting.windowPanelGameObject, "window/Text"));
 		NoExceptions();
@@ -349,7 +350,7 @@ public class SettingTests : GameTest
 		Assert.True(window.transform.Find("window/oldButton").gameObject.activeInHierarchy);
 
 		Run("call UI_setting.cloudOldButtonCallback", "wait 1");
-		var saved = JsonUtility.FromJson<Singleton.CloudClass>(server.clouds[id]);
+		var saved = JsonUtility.FromJson<Singleton.CloudClass>(File.ReadAllText(ServerFile("cloud", id)));
 		Assert.Equal((1234, 3), (saved.money, saved.level));
 		Assert.Equal(Term("ui/setting/cloud/old_info"), TextOf(window, "window/Text"));
 		Assert.Equal(id, window.transform.Find("window/InputField").GetComponent<InputField>().text);

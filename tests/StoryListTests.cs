@@ -81,8 +81,8 @@ public class StoryListTests : GameTest
 	public void AStoryLinkDownloadsTheStorySavesItListsItFirstAndOpensIt()
 	{
 		FirstLaunch();
-		server.stories["user/3"] = Walk;
-		server.stories["master/4"] = Walk.Replace("A walk", "The lighthouse");
+		File.WriteAllText(ServerFile("story_user", "3"), Walk);
+		File.WriteAllText(ServerFile("story_master", "4"), Walk.Replace("A walk", "The lighthouse"));
 		Relaunch(() => { Singleton.storyModeString = "user"; Singleton.urlSchemeString = "3"; });
 		Run("wait 1");
 		Assert.True(InScene("StoryScene"));
@@ -106,7 +106,7 @@ public class StoryListTests : GameTest
 	public void AStoryLinkThatFailsToDownloadOrIsNotJsonShowsItsError()
 	{
 		FirstLaunch();
-		server.stories["user/6"] = "not a story";
+		File.WriteAllText(ServerFile("story_user", "6"), "not a story");
 		foreach (var (id, error) in new[] { ("2", "ERROR_LoadFile"), ("6", "ERROR_JsonParse") })
 		{
 			Relaunch(() => { Singleton.storyModeString = "user"; Singleton.urlSchemeString = id; });

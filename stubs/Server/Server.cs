@@ -1,20 +1,22 @@
 // Stand-in for the game's web servers: one HttpListener on 127.0.0.1 serves every path the game calls and answers
-// from what was posted to it (kept in memory, a fresh store per start). The replies are in the forms the callers read:
+// from what was posted to it. It keeps that in files under a folder of its own, which outlives a run: $GAME_SERVER_DIR,
+// by default game-server beside the game data. The replies are in the forms the callers read:
 // - POST /api/soc/index.php
-//     mode=save key=bottle json=...        keeps the bottle, "OK"
+//     mode=save key=bottle json=...        keeps the bottle (bottle/<id>.json), "OK"
 //     mode=load key=bottle                 a kept bottle, drawn at random: its JSON, "[id]", its id; none kept: 404
-//     mode=save key=story_<mode> json=...  keeps the story, replies its new id (served at /o/soc_story_<mode>/<id>.json)
-//     id=<userId> alone                    compensation: the compensations table (userId -> amount and limit, empty
-//                                          unless a test fills it) gives "ok:{"amount":..,"limit":..}", else
+//     mode=save key=story_<mode> json=...  keeps the story (story_<mode>/<id>.json), replies its new id
+//     id=<userId> alone                    compensation: what the operators put in compensation/<userId>.json
+//                                          ({"amount":"300","limit":"..."}) gives "ok:" and that, else
 //                                          "ng:{"data":"none"}" (the caller shows term ui/setting/compensation/none)
 // - GET /o/soc_story_<mode>/<id>.json      the kept story, else 404
-// - POST /api/cloud/index.php              mode=save key=soc id json: keeps it, "OK"; mode=load key=soc id: "OK" when
-//                                          that id has kept data, else 404
+// - POST /api/cloud/index.php              mode=save key=soc id json: keeps it (cloud/<id>.json), "OK"; mode=load
+//                                          key=soc id: "OK" when that id has kept data, else 404
 // - GET /macros/s/<script>/exec            the spreadsheet script: the sheets of the data file Server/sheets.json
 // Anything else: 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -24,31 +26,27 @@ namespace GameServer
 {
 	public class Server
 	{
-		public class Compensation { public string amount; public string limit; }
-
-		/// <summary>Compensations per userId; empty by default.</summary>
-		public readonly Dictionary<string, Compensation> compensations = new Dictionary<string, Compensation>();
-		/// <summary>Kept bottles: id -> JSON as posted.</summary>
-		public readonly Dictionary<int, string> bottles = new Dictionary<int, string>();
-		/// <summary>Kept stories: "user"/"master" + "/" + id -> JSON as posted.</summary>
-		public readonly Dictionary<string, string> stories = new Dictionary<string, string>();
-		/// <summary>Kept cloud saves: userId -> JSON as posted.</summary>
-		public readonly Dictionary<string, string> clouds = new Dictionary<string, string>();
+		/// <summary>The folder that keeps what was posted, and what the operators put there.</summary>
+		public readonly string folder;
 
 		readonly HttpListener listener = new HttpListener();
 		readonly Random random = new Random();
-		int nextId = 1;
+
+		Server(string folder) { this.folder = folder; }
 
 		public string Url { get; private set; }
 
-		/// <summary>Starts a fresh server on a free loopback port.</summary>
-		public static Server Start()
+		/// <summary>Starts the server on a free loopback port, keeping its store in that folder (by default
+		/// $GAME_SERVER_DIR, else game-server beside the game data).</summary>
+		public static Server Start(string folder = null)
 		{
+			folder ??= Environment.GetEnvironmentVariable("GAME_SERVER_DIR");
+			if (string.IsNullOrEmpty(folder)) folder = Path.Combine(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(UnityEngine.Application.persistentDataPath)), "game-server");
 			var tcp = new TcpListener(IPAddress.Loopback, 0);
 			tcp.Start();
 			int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
 			tcp.Stop();
-			var server = new Server { Url = "http://127.0.0.1:" + port };
+			var server = new Server(folder) { Url = "http://127.0.0.1:" + port };
 			server.listener.Prefixes.Add(server.Url + "/");
 			server.listener.Start();
 			server.listener.BeginGetContext(server.Serve, null);
@@ -81,39 +79,56 @@ namespace GameServer
 			{
 				if (mode == null && form["id"] != null)
 				{
-					if (!compensations.TryGetValue(form["id"], out var c)) return "ng:{\"data\":\"none\"}";
-					return "ok:{\"amount\":\"" + c.amount + "\",\"limit\":\"" + c.limit + "\"}";
+					var compensation = Kept("compensation", form["id"]);
+					return compensation == null ? "ng:{\"data\":\"none\"}" : "ok:" + compensation.Trim();
 				}
-				if (key == "bottle" && mode == "save" && json != null) { bottles[nextId++] = json; return "OK"; }
+				if (key == "bottle" && mode == "save" && json != null) { Keep("bottle", json); return "OK"; }
 				if (key == "bottle" && mode == "load")
 				{
-					if (bottles.Count == 0) return null;
-					var ids = new List<int>(bottles.Keys);
+					var ids = Ids("bottle");
+					if (ids.Count == 0) return null;
 					int id = ids[random.Next(ids.Count)];
-					return bottles[id] + "[id]" + id;
+					return Kept("bottle", id.ToString()) + "[id]" + id;
 				}
-				if ((key == "story_user" || key == "story_master") && mode == "save" && json != null)
-				{
-					int id = nextId++;
-					stories[key.Substring(6) + "/" + id] = json;
-					return id.ToString();
-				}
+				if ((key == "story_user" || key == "story_master") && mode == "save" && json != null) return Keep(key, json);
 				return null;
 			}
 			if (path.StartsWith("/o/soc_story_") && path.EndsWith(".json"))
 			{
-				stories.TryGetValue(path.Substring(13, path.Length - 18), out var story);
-				return story;
+				var story = path.Substring(13, path.Length - 18).Split('/');
+				return story.Length == 2 ? Kept("story_" + story[0], story[1]) : null;
 			}
 			if (path == "/api/cloud/index.php" && key == "soc" && form["id"] != null)
 			{
-				if (mode == "save" && json != null) { clouds[form["id"]] = json; return "OK"; }
-				if (mode == "load") return clouds.ContainsKey(form["id"]) ? "OK" : null;
+				if (mode == "save" && json != null) { Keep("cloud", json, form["id"]); return "OK"; }
+				if (mode == "load") return Kept("cloud", form["id"]) != null ? "OK" : null;
 				return null;
 			}
 			if (path.StartsWith("/macros/s/") && path.EndsWith("/exec"))
 				return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Server", "sheets.json"));
 			return null;
+		}
+
+		// the ids kept of a kind (bottle, story_user, ...): the names of its files
+		List<int> Ids(string kind)
+		{
+			var dir = Path.Combine(folder, kind);
+			if (!Directory.Exists(dir)) return new List<int>();
+			return Directory.GetFiles(dir, "*.json").Select(f => int.TryParse(Path.GetFileNameWithoutExtension(f), out var id) ? id : 0).Where(id => id > 0).ToList();
+		}
+
+		// keeps the JSON under that id of its kind, else under the next one
+		string Keep(string kind, string json, string id = null)
+		{
+			id ??= (Ids(kind).DefaultIfEmpty(0).Max() + 1).ToString();
+			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(folder, kind)).FullName, id + ".json"), json);
+			return id;
+		}
+
+		string Kept(string kind, string id)
+		{
+			var file = Path.Combine(folder, kind, id + ".json");
+			return File.Exists(file) ? File.ReadAllText(file) : null;
 		}
 	}
 }

@@ -573,7 +573,8 @@ namespace UnityEngine
 		}
 
 		// The Inspector's wiring of an event ("Dropdown.onValueChanged") of the object's component to a method of the
-		// scene's script; a parameter of that method takes the object's own component of its type, as the designer set it.
+		// scene's script; a parameter of the event's type takes its value (a dynamic string), any other the object's own
+		// component of its type, as the designer set it.
 		static void Wire(GameObject target, string ev, MonoBehaviour script, string methodName)
 		{
 			var dot = ev.LastIndexOf('.');
@@ -582,7 +583,7 @@ namespace UnityEngine
 			var unityEvent = (Events.UnityEventBase)type.GetField(ev.Substring(dot + 1)).GetValue(component);
 			var method = script.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			var ps = method.GetParameters();
-			unityEvent.persistentCalls.Add(() => method.Invoke(script, ps.Length == 0 ? null : new object[] { target.GetComponent(ps[0].ParameterType) }));
+			unityEvent.persistentCalls.Add(arg => method.Invoke(script, ps.Length == 0 ? null : new[] { ps[0].ParameterType.IsInstanceOfType(arg) ? arg : target.GetComponent(ps[0].ParameterType) }));
 		}
 
 		internal static SceneData BuildScene(string name, bool makeActive)

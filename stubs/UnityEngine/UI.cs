@@ -15,8 +15,8 @@ namespace UnityEngine.Events
 	{
 		public abstract int GetListenerCount();
 		/// <summary>The calls the designer wired in the Inspector; they run before those the code added.</summary>
-		internal readonly List<Action> persistentCalls = new List<Action>();
-		internal void InvokePersistent() { foreach (var c in persistentCalls.ToArray()) EngineHost.Guard(c); }
+		internal readonly List<Action<object>> persistentCalls = new List<Action<object>>();
+		internal void InvokePersistent(object arg) { foreach (var c in persistentCalls.ToArray()) EngineHost.Guard(() => c(arg)); }
 	}
 	[Serializable]
 	public class UnityEvent : UnityEventBase
@@ -25,7 +25,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) => calls.Add(call);
 		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke() { InvokePersistent(); foreach (var c in calls.ToArray()) EngineHost.Guard(() => c()); }
+		public void Invoke() { InvokePersistent(null); foreach (var c in calls.ToArray()) EngineHost.Guard(() => c()); }
 		public override int GetListenerCount() => calls.Count;
 	}
 	[Serializable]
@@ -35,7 +35,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
 		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke(T0 arg) { InvokePersistent(); foreach (var c in calls.ToArray()) EngineHost.Guard(() => c(arg)); }
+		public void Invoke(T0 arg) { InvokePersistent(arg); foreach (var c in calls.ToArray()) EngineHost.Guard(() => c(arg)); }
 		public override int GetListenerCount() => calls.Count;
 	}
 }
