@@ -237,7 +237,7 @@ public class StoryScene : MonoBehaviour
             
             SingletonMonoBehaviour<AudioManager>.Instance.PlayBGM("main");
             // Outside Japanese, the main story skips straight to the last page of talk_a and opens
-            // the mission at once.
+            // the mission at once when the story has one.
             nowPageInt = storyClass.talk_a.Count - 1;
             talkFunction(true);
             if (storyClass.mission != null && storyClass.mission != string.Empty) initMissionFunction();
