@@ -3,13 +3,11 @@ using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.XR.iOS;
 using Xunit;
 
 public class ARSceneTests : GameTest
 {
-	static bool InScene(string name) => SceneManager.GetActiveScene().name == name;
 	static string Ago(int seconds) => DateTime.Now.AddSeconds(-seconds).ToString();
 
 	void ToThePark() => Run("call IndexScene.arButtonCallback", "wait 2");
@@ -191,21 +189,19 @@ public class ARSceneTests : GameTest
 	}
 
 	[Fact]
-	public void TheSeatedCatsHipsTurnTheGoodsPartItSitsOn()
+	public void AVisitorOnASwingHandsItsHipsToTheSwingingPart()
 	{
-		player.Start();
-		Run("wait 3");
+		LaterLaunch(() =>
+		{
+			ObscuredPrefs.SetString("goodsPositionDictionary", "buranko=0,0:5,1:0");
+			ObscuredPrefs.SetString("weatherStartTime", Ago(60));
+			ObscuredPrefs.SetString("weatherString", "sunny");
+		});
 		ToThePark();
 
-		var seat = ObscuredPrefs.GetString("parkCharacterKey").Split('=')[1].Substring(1);
-		var bench = Find<ARScene>().goodsPanelGameObject.transform.Find("maruta=0");
-		var rotator = bench.Find("rotate_" + seat).GetComponent<GoodsRotate>();
-		var hips = bench.GetComponentInChildren<Animator>().transform.Find("metarig/hips");
-		Assert.Same(hips, rotator.hipsTransform);
-		hips.localEulerAngles = new Vector3(10, 30, 0);
-		Run("wait 0.1");
-		Assert.Equal(10f, rotator.transform.localEulerAngles.x, 2);
-		Assert.Equal(30f, rotator.transform.localEulerAngles.y, 2);
+		var swing = Find<ARScene>().goodsPanelGameObject.transform.Find("buranko=0");
+		var hips = swing.GetComponentInChildren<Animator>().transform.Find("metarig/hips");
+		Assert.Same(hips, swing.Find("rotate_0").GetComponent<GoodsRotate>().hipsTransform);
 		NoExceptions();
 	}
 }

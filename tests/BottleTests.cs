@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -13,35 +12,23 @@ public class BottleTests : GameTest
 
 	string BottleDir => Path.Combine(dataDir, "bottle");
 
-	// the home scene after the tutorial, on a later launch, with the bottle afloat where the camera sees it
+	// the home scene after the tutorial, on a later launch, with the bottle afloat and no fish
 	IndexScene HomeWithBottle()
 	{
-		player.Start();
-		Run("wait 5");
-		var slots = Find<IndexScene>().fishPositionList;
-		var fishPanel = Find<IndexScene>().fishPanel.transform;
-		int slot = Enumerable.Range(0, slots.Count).First(i =>
+		LaterLaunch(() =>
 		{
-			var p = Camera.main.WorldToScreenPoint(fishPanel.TransformPoint(slots[i]));
-			return p.z > 0 && p.x > 0 && p.x < Screen.width && p.y > 0 && p.y < Screen.height;
+			ObscuredPrefs.SetString("bottlePositionInt", "0");
+			ObscuredPrefs.SetString("fishKeyStringList", "");
+			ObscuredPrefs.SetString("fishPositionIntList", "");
 		});
-		ObscuredPrefs.SetInt("howto", 1);
-		ObscuredPrefs.SetString("bottlePositionInt", slot.ToString());
-		ObscuredPrefs.SetString("fishKeyStringList", "");
-		ObscuredPrefs.SetString("fishPositionIntList", "");
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
-		Relaunch();
-		Run("wait 5");
 		return Find<IndexScene>();
 	}
 
 	void TapBottle(IndexScene scene)
 	{
-		var p = Camera.main.WorldToScreenPoint(scene.fishPanel.transform.Find("bottle").position);
-		Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y), "wait 1");
+		Tap(scene.fishPanel.transform.Find("bottle").gameObject);
+		Run("wait 1");
 	}
-
-	static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
 
 	[Fact]
 	public void ABottleFromTheSeaIsBoughtSavedReadAndGivesItsFish()

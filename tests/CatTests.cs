@@ -11,13 +11,11 @@ public class CatTests : GameTest
 	// the home scene, then the cat screen with kurota (3 hearts, the main cat), mike (6) and lily (0) befriended
 	UI_cat Open(Action setup = null, bool laterLaunch = false)
 	{
-		player.Start();
-		Run("wait 3");
-		if (laterLaunch)
+		if (laterLaunch) LaterLaunch(() => ObscuredPrefs.SetString("characterHeartDictionary", "kurota=3,mike=6,lily=0"));
+		else
 		{
-			ObscuredPrefs.SetString("characterHeartDictionary", "kurota=3,mike=6,lily=0");
-			Relaunch();
-			Run("wait 2", "call LoadingScene.getBonusButtonCallback", "wait 2");
+			player.Start();
+			Run("wait 3");
 		}
 		Singleton.haveFishDictionary["fish"] = 500;
 		Singleton.characterHeartDictionary["kurota"] = 3;
@@ -33,9 +31,6 @@ public class CatTests : GameTest
 	}
 
 	static string[] Listed(UI_cat s) => s.contentsGameObject.transform.Cast<Transform>().Select(t => t.name).ToArray();
-	static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
-	static bool Active(GameObject go, string path) => go.transform.Find(path).gameObject.activeSelf;
-	static string Term(string term) => I2.Loc.ScriptLocalization.Get(term);
 	static Transform[] Bubbles(UI_cat s) => s.contentsMessageGameObject.transform.Cast<Transform>().Skip(1).ToArray();
 	static string BubbleText(Transform b) => b.Find("fukidashiImage").gameObject.activeSelf ? b.Find("fukidashiImage/messageText").GetComponent<Text>().text : null;
 
@@ -45,7 +40,7 @@ public class CatTests : GameTest
 		var screen = Open(() => { Singleton.haveNewCatList.Add("mike"); Singleton.catHistoryList.AddRange(new[] { "mike", "lily" }); });
 
 		Assert.Equal(new[] { "kurota", "mike", "lily" }, Listed(screen));
-		Assert.Equal("500", screen.moneySetPanel.transform.Find("numberTextMesh").GetComponent<TMPro.TextMeshProUGUI>().text);
+		Assert.Equal("500", Mesh(screen.moneySetPanel, "numberTextMesh"));
 		// 3 of the 6 cats of info/cat_list
 		Assert.Equal("Friends (3)", Text(screen.headerSetGameObject, "Text"));
 		Assert.Equal("50%", Text(screen.headerSetGameObject, "subText"));

@@ -1,6 +1,5 @@
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -19,8 +18,6 @@ public class FishBookTests : GameTest
 	}
 
 	static string[] Listed(UI_fish s) => s.contentsGameObject.transform.Cast<Transform>().Select(t => t.name).ToArray();
-	static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
-	static string Mesh(GameObject go, string path) => go.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
 	static bool Badge(UI_fish s, string tab) => s.footerSetGameObject.transform.Find("tabButtonPanel/" + tab + "/Image/newImage").gameObject.activeSelf;
 
 	[Fact]

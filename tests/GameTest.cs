@@ -2,10 +2,13 @@
 // Tests run one at a time, since the engine and Singleton keep static state.
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GameServer;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -32,15 +35,22 @@ public abstract class GameTest : IDisposable
 	/// <summary>Runs typed commands as the example takes them.</summary>
 	protected void Run(params string[] lines) { foreach (var l in lines) player.Run(l); }
 
-	/// <summary>A named player back on a later day (no daily bonus, no tutorial): a first launch, then the given
-	/// saved data, then a new launch that reaches the home scene.</summary>
-	protected void LaterLaunch(Action prefs = null)
+	/// <summary>A first launch, after which the player is past the tutorial and has today's daily bonus, so a
+	/// later launch goes straight home; prefs is the saved data that the later launches find.</summary>
+	protected void FirstLaunch(Action prefs = null)
 	{
 		player.Start();
 		Run("wait 2");
 		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
 		ObscuredPrefs.SetInt("howto", 1);
 		prefs?.Invoke();
+	}
+
+	/// <summary>A named player back on a later day (no daily bonus, no tutorial): a first launch, then the given
+	/// saved data, then a new launch that reaches the home scene.</summary>
+	protected void LaterLaunch(Action prefs = null)
+	{
+		FirstLaunch(prefs);
 		Relaunch();
 		Run("wait 5");
 	}
@@ -53,6 +63,23 @@ public abstract class GameTest : IDisposable
 	protected string ServerFile(string kind, string id) => Path.Combine(Directory.CreateDirectory(Path.Combine(server.folder, kind)).FullName, id + ".json");
 
 	protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+	protected static bool InScene(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
+	protected static string Term(string term) => I2.Loc.ScriptLocalization.Get(term);
+	protected static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
+	protected static string Mesh(GameObject go, string path) => go.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
+	protected static bool Active(GameObject go, string path) => go.transform.Find(path).gameObject.activeSelf;
+
+	/// <summary>Where the example's show prints the object's collider.</summary>
+	protected static string Point(GameObject go)
+	{
+		var p = Camera.main.WorldToScreenPoint(go.transform.position);
+		return p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
+	}
+
+	protected void Tap(GameObject go) => Run("tap " + Point(go));
+
+	/// <summary>Where a story is kept on the device, as a download or the maker keeps it.</summary>
+	protected string StoryFile(string mode, string id) => Path.Combine(Directory.CreateDirectory(Path.Combine(dataDir, "story", mode)).FullName, id + ".json");
 
 	protected void NoExceptions() => Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions.Select(e => e.ToString())));
 

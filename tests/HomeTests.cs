@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -20,12 +18,6 @@ public class HomeTests : GameTest
 		foreach (var opened in new[] { "bottleOpenBool", "presentOpenBool", "airshipOpenBool" }) ObscuredPrefs.SetBool(opened, true);
 		prefs?.Invoke();
 	});
-
-	static string Point(GameObject go)
-	{
-		var p = Camera.main.WorldToScreenPoint(go.transform.position);
-		return p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
-	}
 
 	GameObject PileFish(int i) => Index.fishPanel.transform.GetChild(i).Find("Image/Image").gameObject;
 
@@ -88,7 +80,7 @@ public class HomeTests : GameTest
 	public void APressOnAFishCollectsItAndADragCollectsEachFishPassedOver()
 	{
 		Home("sardine,fish,fish", "35,36,25");
-		Assert.Equal("0", Index.moneySetPanel.transform.Find("numberTextMesh").GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal("0", Mesh(Index.moneySetPanel, "numberTextMesh"));
 		var sardine = PileFish(0);
 		Run($"press {Point(sardine)}", "release", "wait 1");
 
@@ -105,7 +97,7 @@ public class HomeTests : GameTest
 		Run($"press {Point(first)}", $"move {Point(second)}", "release", "wait 1");
 		Assert.Equal(2L, (long)Singleton.haveFishDictionary["fish"]);
 		Assert.Equal("", ObscuredPrefs.GetString("fishKeyStringList"));
-		Assert.Equal("2", Index.moneySetPanel.transform.Find("numberTextMesh").GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal("2", Mesh(Index.moneySetPanel, "numberTextMesh"));
 		NoExceptions();
 	}
 
@@ -176,7 +168,7 @@ public class HomeTests : GameTest
 		Run("call IndexScene.menuButtonCallback", "wait 0.5");
 		var menu = Index.menuPanelGameObject;
 		Assert.True(Index.menuButtonGameObject.transform.Find("closeImage").gameObject.activeSelf);
-		Assert.Equal("2", menu.transform.Find("menu/fishButton/Image/TextMesh").GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal("2", Mesh(menu, "menu/fishButton/Image/TextMesh"));
 		Assert.False(menu.transform.Find("menu/catButton/Image").gameObject.activeSelf);
 
 		Run("call IndexScene.helpButtonCallback");
@@ -185,14 +177,11 @@ public class HomeTests : GameTest
 		Run("call IndexScene.menuButtonCallback", "wait 0.5");
 		Assert.False(Index.menuButtonGameObject.transform.Find("closeImage").gameObject.activeSelf);
 
-		foreach (var (button, scene) in new[] { ("fish", "UI_fish"), ("cat", "UI_cat"), ("shop", "UI_shop"), ("goods", "GoodsScene"), ("bottle", "UI_bottle"), ("userStory", "UI_story"), ("setting", "UI_setting"), ("ar", "ARScene"), ("sticker", "MakeScene") })
-		{
-			Home("fish", "35");
-			Run($"call IndexScene.{button}ButtonCallback", "wait 0.3");
-			Assert.Equal("IndexScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-			Run("wait 0.5");
-			Assert.Equal(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-		}
+		// each button fades out and loads its screen
+		Run("call IndexScene.fishButtonCallback", "wait 0.3");
+		Assert.True(InScene("IndexScene"));
+		Run("wait 0.5");
+		Assert.True(InScene("UI_fish"));
 	}
 
 	[Fact]

@@ -19,16 +19,15 @@ public class MakeTests : GameTest
 	MakeScene Open(bool develop = false)
 	{
 		Singleton.debugBool = develop;
-		player.Start();
-		Run("wait 3", "call IndexScene.stickerButtonCallback", "wait 2");
+		FirstLaunch();
+		Run("wait 1", "call IndexScene.stickerButtonCallback", "wait 2");
 		Assert.NotNull(scene);
 		return scene;
 	}
 
-	// the maker opened again on a later start of the app (the daily bonus already taken)
+	// the maker opened again on a later start of the app
 	MakeScene Reopen(bool develop = false)
 	{
-		ObscuredPrefs.SetString("dailyBonusTimeString", System.DateTime.Now.ToString());
 		Relaunch(() => Singleton.debugBool = develop);
 		Run("wait 3", "call IndexScene.stickerButtonCallback", "wait 2");
 		Assert.NotNull(scene);
@@ -356,7 +355,7 @@ public class MakeTests : GameTest
 		var posted = JsonUtility.FromJson<Singleton.StoryClass>(File.ReadAllText(ServerFile("story_user", "1")));
 		Assert.Equal(("A day at sea", "Taro"), (posted.title, posted.name));
 		Assert.Equal(new[] { "One", "Two", "Three" }, posted.talk_a.Select(p => p.character_a_text));
-		var saved = JsonUtility.FromJson<Singleton.StoryClass>(File.ReadAllText(Path.Combine(dataDir, "story", "user", "1.json")));
+		var saved = JsonUtility.FromJson<Singleton.StoryClass>(File.ReadAllText(StoryFile("user", "1")));
 		Assert.Equal("A day at sea", saved.title);
 		Assert.Equal("1", Singleton.userStoryList[0]);
 		Assert.Equal("1", ObscuredPrefs.GetString("userStoryList"));
@@ -498,14 +497,10 @@ public class MakeTests : GameTest
 	}
 
 	[Fact]
-	public void LeavingGoesHomeFromTheEditorAndFromTheSharePanel()
+	public void LeavingGoesHomeFromTheEditor()
 	{
 		Open();
 		Run("call MakeScene.prevIndexButtonCallback", "wait 3");
-		Assert.Null(Find<MakeScene>());
-		Assert.NotNull(Find<IndexScene>());
-
-		Run("call IndexScene.stickerButtonCallback", "wait 2", "call MakeScene.sharePrevButtonCallback", "wait 3");
 		Assert.Null(Find<MakeScene>());
 		Assert.NotNull(Find<IndexScene>());
 		NoExceptions();

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,12 +23,6 @@ public class PresentTests : GameTest
 		prefs?.Invoke();
 	});
 
-	void Tap(GameObject go)
-	{
-		var p = Camera.main.WorldToScreenPoint(go.transform.position);
-		Run($"press {p.x.ToString(CultureInfo.InvariantCulture)} {p.y.ToString(CultureInfo.InvariantCulture)}", "release");
-	}
-
 	[Fact]
 	public void APresentIsOpenedByWatchingAVideoWithoutLeavingTheHomeScene()
 	{
@@ -46,7 +39,7 @@ public class PresentTests : GameTest
 		Assert.NotEqual("", ObscuredPrefs.GetString("presentTime"));
 		Assert.Equal(1, ObscuredPrefs.GetInt("openBoxInt"));
 		Assert.DoesNotContain(Index.fishPanel.GetComponentsInChildren<Transform>(), t => t.name == "present");
-		Assert.Equal("× 50", Index.presentWindowPanelGameObject.transform.Find("window/numberTextMesh").GetComponent<TMPro.TextMeshProUGUI>().text);
+		Assert.Equal("× 50", Mesh(Index.presentWindowPanelGameObject, "window/numberTextMesh"));
 
 		Run("call IndexScene.presentCancelButtonCallback");
 		Assert.False(Index.presentWindowPanelGameObject.activeSelf);

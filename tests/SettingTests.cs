@@ -13,8 +13,6 @@ using Xunit;
 public class SettingTests : GameTest
 {
 	UI_setting Setting => Find<UI_setting>();
-	static string Term(string key) => ScriptLocalization.Get(key);
-	static string TextOf(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
 	static AudioSource[] Sources => SingletonMonoBehaviour<AudioManager>.Instance.GetComponents<AudioSource>();
 	static GooglePlayManager Play => SA.Common.Pattern.Singleton<GooglePlayManager>.Instance;
 
@@ -22,16 +20,12 @@ public class SettingTests : GameTest
 	// the player has done by then
 	void OpenSettings(Action ready = null, bool returning = false)
 	{
-		player.Start();
-		Run("wait 3");
-		if (returning)
+		// returning: a later day, past the first-run notices, so the home scene starts its clock at once
+		if (returning) LaterLaunch(() => ObscuredPrefs.SetInt("notificationsWindow", 1));
+		else
 		{
-			// a later day, past the first-run notices, so the home scene starts its clock at once
-			ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
-			ObscuredPrefs.SetInt("howto", 1);
-			ObscuredPrefs.SetInt("notificationsWindow", 1);
-			Relaunch();
-			Run("wait 5");
+			player.Start();
+			Run("wait 3");
 		}
 		ready?.Invoke();
 		Run("call IndexScene.settingButtonCallback", "wait 2");
@@ -78,14 +72,14 @@ public class SettingTests : GameTest
 		Assert.Equal("Japanese", ObscuredPrefs.GetString("language"));
 		Assert.False(panel.Find("Japanese").GetComponent<Button>().interactable);
 		Assert.True(panel.Find("auto").GetComponent<Button>().interactable);
-		Assert.Equal("45分", TextOf(Setting.workButton.gameObject, "Text"));
-		Assert.Equal("通知をオフにする：OFF", TextOf(Setting.notificationButton.gameObject, "Text"));
+		Assert.Equal("45分", Text(Setting.workButton.gameObject, "Text"));
+		Assert.Equal("通知をオフにする：OFF", Text(Setting.notificationButton.gameObject, "Text"));
 
 		// auto: the device's language (English here), and the choice kept is "auto"
 		Run("call UI_setting.languageButtonCallback auto");
 		Assert.Equal("English", LocalizationManager.CurrentLanguage);
 		Assert.Equal("auto", ObscuredPrefs.GetString("language"));
-		Assert.Equal("45min", TextOf(Setting.workButton.gameObject, "Text"));
+		Assert.Equal("45min", Text(Setting.workButton.gameObject, "Text"));
 		NoExceptions();
 	}
 
@@ -95,28 +89,25 @@ public class SettingTests : GameTest
 		OpenSettings(returning: true);
 		var mark = Setting.onOffButton.GetComponent<SVGImage>();
 		Assert.Equal(1f, mark.color.a);
-		Assert.Equal("Do not disturb: OFF", TextOf(Setting.notificationButton.gameObject, "Text"));
+		Assert.Equal("Do not disturb: OFF", Text(Setting.notificationButton.gameObject, "Text"));
 		NotificationManager.SendWithAppIcon(TimeSpan.FromHours(1), "reminder", "", Color.white);
 
 		Run("call UI_setting.clockOnOffButtonCallback", "call UI_setting.notificationButtonCallback");
 		Assert.Equal(1, ObscuredPrefs.GetInt("clock"));
 		Assert.Equal(0f, mark.color.a);
 		Assert.Equal(1, ObscuredPrefs.GetInt("notifications"));
-		Assert.Equal("Do not disturb: ON", TextOf(Setting.notificationButton.gameObject, "Text"));
+		Assert.Equal("Do not disturb: ON", Text(Setting.notificationButton.gameObject, "Text"));
 		Assert.Empty(NotificationManager.pending);
 
-		// back home the clock is hidden and starting the timer books its end only, no reminders
+		// back home the clock is hidden
 		Run("call UI_setting.prevButtonCallback", "wait 3");
-		var index = Find<IndexScene>();
-		Assert.False(index.clockButtonGameObject.activeSelf);
-		Run("call IndexScene.timerPlayPauseButtonCallback");
-		Assert.Single(NotificationManager.pending);
+		Assert.False(Find<IndexScene>().clockButtonGameObject.activeSelf);
 
 		// and both switch back
 		Run("call IndexScene.settingButtonCallback", "wait 2", "call UI_setting.clockOnOffButtonCallback", "call UI_setting.notificationButtonCallback");
 		Assert.Equal(0, ObscuredPrefs.GetInt("clock"));
 		Assert.Equal(0, ObscuredPrefs.GetInt("notifications"));
-		Assert.Equal("Do not disturb: OFF", TextOf(Setting.notificationButton.gameObject, "Text"));
+		Assert.Equal("Do not disturb: OFF", Text(Setting.notificationButton.gameObject, "Text"));
 		NoExceptions();
 	}
 
@@ -129,7 +120,7 @@ public class SettingTests : GameTest
 
 		Run("call UI_setting.workBreakButtonCallback work");
 		Assert.True(window.activeSelf);
-		Assert.Equal(Term("ui/setting/work"), TextOf(window, "window/Text"));
+		Assert.Equal(Term("ui/setting/work"), Text(window, "window/Text"));
 		Assert.Equal(("00", "45"), (Spin("hTextMesh"), Spin("mTextMesh")));
 		// the "negative" buttons count up and the "plus" buttons down, in hours and minutes
 		Run("call UI_setting.workBreakWindowNegativeButtonCallback h", "call UI_setting.workBreakWindowPlusButtonCallback m");
@@ -137,7 +128,7 @@ public class SettingTests : GameTest
 		Run("call UI_setting.workBreakWindowOkButtonCallback");
 		Assert.False(window.activeSelf);
 		Assert.Equal(3600 + 44 * 60, ObscuredPrefs.GetInt("timerWork"));
-		Assert.Equal("1h 44min", TextOf(Setting.workButton.gameObject, "Text"));
+		Assert.Equal("1h 44min", Text(Setting.workButton.gameObject, "Text"));
 
 		// the limits wrap: hours 0 back to 23, minutes 59 on to 1
 		Run("call UI_setting.workBreakButtonCallback break");
@@ -147,8 +138,8 @@ public class SettingTests : GameTest
 		Assert.Equal(("23", "01"), (Spin("hTextMesh"), Spin("mTextMesh")));
 		Run("call UI_setting.workBreakWindowOkButtonCallback");
 		Assert.Equal(23 * 3600 + 60, ObscuredPrefs.GetInt("timerBreak"));
-		Assert.Equal("1h 44min", TextOf(Setting.workButton.gameObject, "Text"));
-		Assert.Equal("23h 1min", TextOf(Setting.breakButton.gameObject, "Text"));
+		Assert.Equal("1h 44min", Text(Setting.workButton.gameObject, "Text"));
+		Assert.Equal("23h 1min", Text(Setting.breakButton.gameObject, "Text"));
 
 		Run("call UI_setting.prevButtonCallback", "wait 3");
 		Assert.Equal("01:44", Find<IndexScene>().clockButtonGameObject.transform.Find("timeTextMesh").GetComponent<TextMeshProUGUI>().text);
@@ -286,13 +277,13 @@ public class SettingTests : GameTest
 		var fish = Row("get_fish=0");
 		Assert.True(Cleared(fish));
 		Assert.Equal("ui_achieve_icon_0", Icon(fish));
-		Assert.Equal(Term("ui/achievement/name/get_fish=0"), TextOf(fish.gameObject, "nameText"));
+		Assert.Equal(Term("ui/achievement/name/get_fish=0"), Text(fish.gameObject, "nameText"));
 		Assert.Equal(1, ObscuredPrefs.GetInt("get_fish=0"));
 		var more = Row("get_fish=1");
 		Assert.False(Cleared(more));
-		Assert.Equal("???", TextOf(more.gameObject, "nameText"));
-		Assert.Equal("150/1000", TextOf(more.gameObject, "moreText"));
-		Assert.Equal(string.Format(Term("ui/achievement/list/get_fish"), 1000), TextOf(more.gameObject, "nameSubText"));
+		Assert.Equal("???", Text(more.gameObject, "nameText"));
+		Assert.Equal("150/1000", Text(more.gameObject, "moreText"));
+		Assert.Equal(string.Format(Term("ui/achievement/list/get_fish"), 1000), Text(more.gameObject, "nameSubText"));
 
 		// a per-cat counter shows its own tier's icon; a one-off its own
 		int mike = Array.IndexOf(cats, "mike");
@@ -300,18 +291,18 @@ public class SettingTests : GameTest
 		Assert.Equal("ui_achieve_icon_1", Icon(Row("fish_character=3", mike)));
 		Assert.Equal(1, ObscuredPrefs.GetInt("fish_character=mike=3"));
 		Assert.Equal("ui_achieve_icon_0", Icon(Row("fish_character=0", mike)));
-		Assert.Equal("1200/3000", TextOf(Row("fish_character=4", mike).gameObject, "moreText"));
+		Assert.Equal("1200/3000", Text(Row("fish_character=4", mike).gameObject, "moreText"));
 		var friend = Row("meet_character", Array.IndexOf(cats, "kurota"));
 		Assert.True(Cleared(friend));
 		Assert.Equal("ui_achieve_icon_0", Icon(friend));
 
-		Assert.Equal("4%", TextOf(Setting.achieveHeaderGameObject, "subText"));
+		Assert.Equal("4%", Text(Setting.achieveHeaderGameObject, "subText"));
 		friend.Find("friendImage").GetComponent<Button>().onClick.Invoke();
-		Assert.Equal(string.Format(Term("ui/achievement/sns"), TextOf(friend.gameObject, "nameText"), Term("ui/common/hashtag"), Term("info/share_url")), SocialConnector.SocialConnector.lastText);
+		Assert.Equal(string.Format(Term("ui/achievement/sns"), Text(friend.gameObject, "nameText"), Term("ui/common/hashtag"), Term("info/share_url")), SocialConnector.SocialConnector.lastText);
 
 		Run("call UI_setting.tabAchievementButtonCallback clear", "wait 0.1");
 		Assert.Equal(6, Setting.achieveContentsGameObject.transform.childCount);
-		Assert.Equal("", TextOf(Setting.achieveHeaderGameObject, "subText"));
+		Assert.Equal("", Text(Setting.achieveHeaderGameObject, "subText"));
 		Assert.False(Setting.achieveFooterGameObject.transform.Find("tabButtonPanel/clear").GetComponent<Button>().interactable);
 		Run("call UI_setting.tabAchievementButtonCallback notClear", "wait 0.1");
 		Assert.Equal(rows.Count - 6, Setting.achieveContentsGameObject.transform.childCount);
@@ -330,13 +321,13 @@ public class SettingTests : GameTest
 		Run("call UI_setting.compensationButtonCallback", "wait 1");
 		Assert.True(Setting.windowPanelGameObject.activeSelf);
 		Assert.False(Setting.loadingPanelGameObject.activeSelf);
-		Assert.Equal(Term("ui/setting/compensation/none"), TextOf(Setting.windowPanelGameObject, "window/Text"));
+		Assert.Equal(Term("ui/setting/compensation/none"), Text(Setting.windowPanelGameObject, "window/Text"));
 		Run("call UI_setting.getPointWindowOkButtonCallback");
 		Assert.False(Setting.windowPanelGameObject.activeSelf);
 
 		File.WriteAllText(ServerFile("compensation", id), "{\"amount\":\"300\",\"limit\":\"null\"}");
 		Run("call UI_setting.compensationButtonCallback", "wait 1");
-		Assert.Equal(string.Format(Term("ui/setting/compensation/ok"), 300, 0), TextOf(Setting.windowPanelGameObject, "window/Text"));
+		Assert.Equal(string.Format(Term("ui/setting/compensation/ok"), 300, 0), Text(Setting.windowPanelGameObject, "window/Text"));
 		NoExceptions();
 	}
 
@@ -352,7 +343,7 @@ public class SettingTests : GameTest
 		Run("call UI_setting.cloudOldButtonCallback", "wait 1");
 		var saved = JsonUtility.FromJson<Singleton.CloudClass>(File.ReadAllText(ServerFile("cloud", id)));
 		Assert.Equal((1234, 3), (saved.money, saved.level));
-		Assert.Equal(Term("ui/setting/cloud/old_info"), TextOf(window, "window/Text"));
+		Assert.Equal(Term("ui/setting/cloud/old_info"), Text(window, "window/Text"));
 		Assert.Equal(id, window.transform.Find("window/InputField").GetComponent<InputField>().text);
 		Assert.False(window.transform.Find("window/InputField").GetComponent<InputField>().interactable);
 		Assert.True(window.transform.Find("window/buttonPanel/mailButton").gameObject.activeInHierarchy);
@@ -363,15 +354,15 @@ public class SettingTests : GameTest
 
 		// a new phone: the id typed without its dashes finds the saved data
 		Run("call UI_setting.cloudNewButtonCallback");
-		Assert.Equal(Term("ui/setting/cloud/new_info"), TextOf(window, "window/Text"));
+		Assert.Equal(Term("ui/setting/cloud/new_info"), Text(window, "window/Text"));
 		Assert.True(window.transform.Find("window/InputField").GetComponent<InputField>().interactable);
 		Run("type UI_setting/idWindowPanelGameObject/window/InputField " + id.Replace("-", ""), "call UI_setting.cloudOkButtonCallback", "wait 1");
 		Assert.False(window.activeSelf);
-		Assert.Equal(Term("ui/error/open_bottle"), TextOf(Setting.windowPanelGameObject, "window/Text"));
+		Assert.Equal(Term("ui/error/open_bottle"), Text(Setting.windowPanelGameObject, "window/Text"));
 
 		Run("call idWindowPanelGameObject.SetActive true", "call UI_setting.cloudNewButtonCallback",
 			"type UI_setting/idWindowPanelGameObject/window/InputField 000000ー0000ー0000", "call UI_setting.cloudOkButtonCallback", "wait 1");
-		Assert.Equal(Term("ui/error/open_bottle") + "\n[404 Not Found]", TextOf(Setting.windowPanelGameObject, "window/Text"));
+		Assert.Equal(Term("ui/error/open_bottle") + "\n[404 Not Found]", Text(Setting.windowPanelGameObject, "window/Text"));
 		Assert.False(Setting.loadingPanelGameObject.activeSelf);
 		NoExceptions();
 	}

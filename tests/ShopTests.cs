@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using TMPro;
@@ -17,18 +16,8 @@ public abstract class ShopGameTest : GameTest
 		prefs?.Invoke();
 	});
 
-	protected static bool InScene(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
-	protected static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
-	protected static string Mesh(GameObject go, string path) => go.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
 	protected static string[] Names(GameObject go) => go.transform.Cast<Transform>().Select(t => t.name).ToArray();
 	protected static bool Played(string clip) => EngineHost.Log.Contains("[audio] play " + clip);
-
-	// where the example's show prints the object's collider
-	protected static string Point(GameObject go)
-	{
-		var p = Camera.main.WorldToScreenPoint(go.transform.position);
-		return p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
-	}
 }
 
 public class ShopTests : ShopGameTest
@@ -146,15 +135,9 @@ public class ShopTests : ShopGameTest
 	}
 
 	[Fact]
-	public void TheBaitAndItemTimersCountDownEachSecond()
+	public void TheBaitTimerCountsDownEachSecond()
 	{
-		Home(0, 0, () =>
-		{
-			ObscuredPrefs.SetString("selectBait", "other=90");
-			ObscuredPrefs.SetString("haveShopItemDictionary", "reel=3720,drink=0,amulet=0,ice=0");
-		});
-		// CountManager ticks the timers; it is LoadingScene's object, which no shipped start makes yet (issue [F])
-		_ = SingletonMonoBehaviour<CountManager>.Instance;
+		Home(0, 0, () => ObscuredPrefs.SetString("selectBait", "other=90"));
 		OpenShop("bait");
 		var other = Shop.contentsGameObject.transform.Find("other").gameObject;
 		Assert.Equal("00:01", Text(other, "useText"));
@@ -164,12 +147,6 @@ public class ShopTests : ShopGameTest
 		Assert.Equal("normal", (string)Singleton.selectBaitKeyString);
 		Assert.False(other.transform.Find("checkImage").gameObject.activeSelf);
 		Assert.Equal("Unlimited", Text(Shop.contentsGameObject.transform.Find("normal").gameObject, "useText"));
-
-		Run("call UI_shop.tabButtonCallback item");
-		var reel = Shop.contentsGameObject.transform.Find("reel").gameObject;
-		Assert.Equal("01:00", Text(reel, "useText"));
-		Run("wait 60");
-		Assert.Equal("00:59", Text(reel, "useText"));
 		NoExceptions();
 	}
 

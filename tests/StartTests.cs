@@ -7,9 +7,8 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-	static bool InScene(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
-
-	void FirstLaunch()
+	// a new player's first launch
+	void NewPlayer()
 	{
 		player.Start();
 		Run("wait 2");
@@ -18,7 +17,7 @@ public class StartTests : GameTest
 	[Fact]
 	public void FirstLaunchWritesTheDefaultsAndGoesStraightToTheHomeScene()
 	{
-		FirstLaunch();
+		NewPlayer();
 
 		Assert.True(InScene("IndexScene"));
 		Assert.Equal(1, ObscuredPrefs.GetInt("firstRun"));
@@ -41,7 +40,7 @@ public class StartTests : GameTest
 	[Fact]
 	public void TheNextLaunchGivesTheFirstDailyBonusAndTheButtonLeadsHome()
 	{
-		FirstLaunch();
+		NewPlayer();
 		Relaunch();
 		Run("wait 2");
 
@@ -66,7 +65,7 @@ public class StartTests : GameTest
 	[Fact]
 	public void ASpecialDayGivesItsFishAndDay28StartsANewCalendar()
 	{
-		FirstLaunch();
+		NewPlayer();
 		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.AddDays(-1).ToString());
 		ObscuredPrefs.SetInt("bonusDateInt", 28);
 		ObscuredPrefs.SetString("bonusFishListString", "sardine,saury,octopus,turban_shell");
@@ -84,7 +83,7 @@ public class StartTests : GameTest
 	[Fact]
 	public void TheSameDayAgainGivesNoBonusAndKeepsTheOneTaken()
 	{
-		FirstLaunch();
+		NewPlayer();
 		// the bonus is shown, and the player leaves the app
 		Relaunch();
 		Run("wait 2", "pause");
@@ -101,7 +100,7 @@ public class StartTests : GameTest
 	[Fact]
 	public void AStoryLinkThatLeavesTheStoryFolderIsRefused()
 	{
-		FirstLaunch();
+		NewPlayer();
 		Relaunch(() => { Singleton.storyModeString = "user"; Singleton.urlSchemeString = "../../secret"; });
 		Run("wait 1");
 
@@ -117,7 +116,7 @@ public class StartTests : GameTest
 	[Fact]
 	public void ALevelGainedSinceTheLastLaunchBringsThatManyCats()
 	{
-		FirstLaunch();
+		NewPlayer();
 		ObscuredPrefs.SetInt("playerLevelInt", 2);
 		Relaunch();
 

@@ -7,34 +7,18 @@ using Xunit;
 
 public class StoryListTests : GameTest
 {
-	static string Term(string term) => I2.Loc.ScriptLocalization.Get(term);
-	static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
-	static bool Active(GameObject go, string path) => go.transform.Find(path).gameObject.activeSelf;
-	static bool InScene(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
-	string StoryFile(string mode, string id) => Path.Combine(dataDir, "story", mode, id + ".json");
 
 	const string Walk = "{\"version\":1,\"title\":\"A walk\",\"name\":\"Mio\",\"talk_a\":[{\"character_a_setting\":{\"character\":\"kurota\"},\"character_b_setting\":{\"character\":\"mike\"}},{\"character_a_setting\":{\"character\":\"mike\"}}],\"mission\":\"\",\"talk_b\":[],\"present\":\"\"}";
-
-	void FirstLaunch()
-	{
-		player.Start();
-		Run("wait 2");
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
-		ObscuredPrefs.SetInt("howto", 1);
-	}
 
 	[Fact]
 	public void TheListShowsTheStoriesAndDeletesOneAfterAsking()
 	{
-		FirstLaunch();
-		foreach (var (mode, id) in new[] { ("user", "5"), ("master", "7") })
+		LaterLaunch(() =>
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(StoryFile(mode, id)));
-			File.WriteAllText(StoryFile(mode, id), Walk.Replace("A walk", "Story " + id));
-		}
-		ObscuredPrefs.SetString("userStoryList", "m7,5");
-		Relaunch();
-		Run("wait 5", "call IndexScene.userStoryButtonCallback", "wait 1");
+			foreach (var (mode, id) in new[] { ("user", "5"), ("master", "7") }) File.WriteAllText(StoryFile(mode, id), Walk.Replace("A walk", "Story " + id));
+			ObscuredPrefs.SetString("userStoryList", "m7,5");
+		});
+		Run("call IndexScene.userStoryButtonCallback", "wait 1");
 		var list = Find<UI_story>();
 		Assert.Equal(Term("ui/story/title_story"), Text(list.headerSetGameObject, "Text"));
 		Assert.False(Active(list.scrollViewGameObject, "emptyText") || list.windowPanelGameObject.activeSelf || Active(list.headerSetGameObject, "cancelButton"));

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -10,32 +9,21 @@ using Xunit;
 public class StoryTests : GameTest
 {
 	StoryScene Story => Find<StoryScene>();
-	static string Term(string term) => I2.Loc.ScriptLocalization.Get(term);
-	static string Text(GameObject go, string path) => go.transform.Find(path).GetComponent<Text>().text;
-	static bool Active(GameObject go, string path) => go.transform.Find(path).gameObject.activeSelf;
-	static bool InScene(string name) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name;
 	static string Played(bool bgm) => Find<AudioManager>().GetComponents<AudioSource>().Where(a => a.loop == bgm && a.isPlaying).Select(a => a.clip.name).LastOrDefault();
 
 	// a named player back on a later day, with these fish and prefs, in the home scene
-	void Home(string fish, string prefs = null, string value = null)
+	void Home(string fish, string prefs = null, string value = null) => LaterLaunch(() =>
 	{
-		player.Start();
-		Run("wait 2");
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
-		ObscuredPrefs.SetInt("howto", 1);
 		ObscuredPrefs.SetString("playerNameString", "Sailor");
 		ObscuredPrefs.SetString("haveFishDictionary", fish);
 		if (prefs != null) ObscuredPrefs.SetString(prefs, value);
-		Relaunch();
-		Run("wait 5");
-	}
+	});
 
 	// the home scene's cat menu on the main cat, then its story
 	void OpenStory()
 	{
-		var hips = Find<IndexScene>().characterPanel.transform.GetChild(0).Find("metarig/hips");
-		var p = Camera.main.WorldToScreenPoint(hips.position);
-		Run(string.Format(CultureInfo.InvariantCulture, "press {0} {1}", p.x, p.y), "release", "wait 1.5", "call IndexScene.storyButtonCallback", "wait 2");
+		Tap(Find<IndexScene>().characterPanel.transform.GetChild(0).Find("metarig/hips").gameObject);
+		Run("wait 1.5", "call IndexScene.storyButtonCallback", "wait 2");
 		Assert.True(InScene("StoryScene"));
 	}
 
@@ -159,13 +147,6 @@ public class StoryTests : GameTest
 		NoExceptions();
 	}
 
-	// a story a player wrote, kept where a download or MakeScene puts it
-	void Keep(string mode, string id, string json)
-	{
-		Directory.CreateDirectory(Path.Combine(dataDir, "story", mode));
-		File.WriteAllText(Path.Combine(dataDir, "story", mode, id + ".json"), json);
-	}
-
 	static string Page(string text, string move = "") => "{\"character_a_setting\":{\"character\":\"kurota\",\"move\":\"" + move + "\"},\"character_a_text\":\"" + text + "\",\"common_setting\":{\"bgm\":\"main\",\"se\":\"stop\"}}";
 
 	static string StoryJson(string title, string present, params string[] pages) => "{\"version\":1,\"title\":\"" + title + "\",\"name\":\"Mio\",\"talk_a\":[" + string.Join(",", pages) + "],\"mission\":\"\",\"talk_b\":[],\"present\":\"" + present + "\"}";
@@ -173,8 +154,8 @@ public class StoryTests : GameTest
 	[Fact]
 	public void UserAndMasterStoriesPlayAfterTheirTitleAndAMasterStoryIsReadOnce()
 	{
-		Keep("user", "5", StoryJson("On stage", "", Page("Sing with me!"), Page("La la la!", "stage+r0"), Page("Once more!", "stage+r0")));
-		Keep("master", "7", StoryJson("The lighthouse", "tuna,1", Page("The light is on.")));
+		File.WriteAllText(StoryFile("user", "5"), StoryJson("On stage", "", Page("Sing with me!"), Page("La la la!", "stage+r0"), Page("Once more!", "stage+r0")));
+		File.WriteAllText(StoryFile("master", "7"), StoryJson("The lighthouse", "tuna,1", Page("The light is on.")));
 		Home("fish=0", "userStoryList", "5,m7");
 
 		Run("call IndexScene.userStoryButtonCallback", "wait 1", "click UI_story/contentsGameObject/5", "wait 2");
@@ -205,7 +186,7 @@ public class StoryTests : GameTest
 	[Fact]
 	public void AStoryNewerThanTheGameShowsTheErrorWindow()
 	{
-		Keep("user", "9", "{\"version\":2,\"title\":\"From the future\",\"talk_a\":[]}");
+		File.WriteAllText(StoryFile("user", "9"), "{\"version\":2,\"title\":\"From the future\",\"talk_a\":[]}");
 		Home("fish=0", "userStoryList", "9");
 		Run("call IndexScene.userStoryButtonCallback", "wait 1", "click UI_story/contentsGameObject/9", "wait 2");
 
