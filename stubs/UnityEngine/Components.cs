@@ -11,43 +11,28 @@ namespace UnityEngine
 		public byte r, g, b, a;
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-		public static implicit operator Color32(Color c) => new Color32((byte)Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.a) * 255));
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) => new Shader { name = name };
 	}
 
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
-		public Shader shader;
 		public Material() { }
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; name = source.name; foreach (var p in source.properties) properties[p.Key] = p.Value; }
+		public Material(Material source) { name = source.name; foreach (var p in source.properties) properties[p.Key] = p.Value; }
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+		public Texture mainTexture { set => SetTexture("_MainTex", value); }
 		public void SetColor(string name, Color value) => properties[name] = value;
 		public Color GetColor(string name) => properties.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
 		public void SetFloat(string name, float value) => properties[name] = value;
-		public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0;
 		public void SetTexture(string name, Texture value) => properties[name] = value;
-		public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? v as Texture : null;
-		public bool HasProperty(string name) => true;
 		public void SetInt(string name, int value) => properties[name] = value;
 		public int renderQueue = -1;
-		readonly HashSet<string> keywords = new HashSet<string>();
-		public void EnableKeyword(string keyword) => keywords.Add(keyword);
-		public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-		public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-		readonly Dictionary<string, string> tags = new Dictionary<string, string>();
-		public void SetOverrideTag(string tag, string value) => tags[tag] = value;
-		public string GetTag(string tag, bool searchFallbacks) => tags.TryGetValue(tag, out var v) ? v : "";
+		public void EnableKeyword(string keyword) { }
+		public void DisableKeyword(string keyword) { }
+		public void SetOverrideTag(string tag, string value) { }
 	}
 
 	public class Texture : Object { public int width = 1, height = 1; }
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4 }
 
 	public static class ColorUtility
 	{
@@ -66,8 +51,6 @@ namespace UnityEngine
 			color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
 			return true;
 		}
-		public static string ToHtmlStringRGB(Color c) { Color32 k = c; return $"{k.r:X2}{k.g:X2}{k.b:X2}"; }
-		public static string ToHtmlStringRGBA(Color c) { Color32 k = c; return $"{k.r:X2}{k.g:X2}{k.b:X2}{k.a:X2}"; }
 	}
 
 	public static class GUIUtility
@@ -83,108 +66,63 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 		public bool LoadImage(byte[] data) => data != null;
-		public byte[] EncodeToPNG() => BlankPng;
-		public void Apply() { }
 	}
 	public class Sprite : Object
 	{
-		public Texture2D texture = new Texture2D();
-		public Rect rect => new Rect(0, 0, texture.width, texture.height);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
 	}
 	public class Mesh : Object { public Vector3[] vertices = new Vector3[0]; }
-	public class AudioClip : Object { public float length; }
+	public class AudioClip : Object { }
 	public class GUISkin : Object { }
 
 	public class Renderer : Component
 	{
 		Material[] mats;
-		public bool enabled = true;
-		public Material material { get { if (mats == null || mats.Length == 0) mats = new[] { new Material { name = name } }; return mats[0]; } set => mats = new[] { value }; }
-		public Material sharedMaterial { get => material; set => material = value; }
-		public Material[] materials { get { if (mats == null) material.ToString(); return mats; } set => mats = value; }
-		public Material[] sharedMaterials { get => materials; set => materials = value; }
-		public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
-		public int sortingOrder;
+		public Material material { get { if (mats == null || mats.Length == 0) mats = new[] { new Material { name = name } }; return mats[0]; } }
+		public Material[] materials { get { if (mats == null) material.ToString(); return mats; } }
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
-	public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
-	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get => mesh; set => mesh = value; } }
+	public class MeshFilter : Component { public Mesh mesh = new Mesh(); }
 
-	public struct Bounds
-	{
-		public Vector3 center, size;
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-		public Vector3 extents => size / 2;
-		public Vector3 min => center - extents;
-		public Vector3 max => center + extents;
-	}
-
-	public enum LightType { Spot, Directional, Point }
 	public class Light : Behaviour
 	{
 		public float intensity = 1;
 		public Color color = Color.white;
-		public LightType type = LightType.Directional;
-		public float shadowStrength = 1;
 	}
-	public class LensFlare : Behaviour { public float brightness = 1; public Color color = Color.white; }
+	public class LensFlare : Behaviour { }
 
 	public static class RenderSettings
 	{
 		public static Material skybox = new Material { name = "skybox" };
-		public static Color ambientLight = Color.gray;
-		public static bool fog;
-		public static Color fogColor = Color.gray;
 	}
 
-	public class AudioListener : Behaviour { public static float volume = 1; }
+	public class AudioListener : Behaviour { }
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1;
 		public bool loop;
-		public float pitch = 1;
-		public bool playOnAwake = true;
-		public bool mute;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; Debug.Log("[audio] play " + clip?.name + (loop ? " (loop)" : "")); }
-		public void PlayOneShot(AudioClip c) { Debug.Log("[audio] play once " + c?.name); }
-		public void PlayOneShot(AudioClip c, float volumeScale) => PlayOneShot(c);
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 	}
 
-	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 	public class AnimatorControllerParameter
 	{
 		public string name;
-		public AnimatorControllerParameterType type = AnimatorControllerParameterType.Bool;
-		public bool defaultBool;
 	}
 	public struct AnimatorStateInfo
 	{
 		internal string stateName;
 		public bool IsName(string name) => stateName == name;
-		public float normalizedTime;
-		public float length;
 	}
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
-		public float speed = 1;
-		public RuntimeAnimatorController runtimeAnimatorController;
 		/// <summary>The parameters the controller declares; a parameter the code sets is declared by that.</summary>
-		public AnimatorControllerParameter[] parameters => values.Select(v => new AnimatorControllerParameter { name = v.Key, type = v.Value is bool ? AnimatorControllerParameterType.Bool : v.Value is int ? AnimatorControllerParameterType.Int : AnimatorControllerParameterType.Float }).ToArray();
+		public AnimatorControllerParameter[] parameters => values.Select(v => new AnimatorControllerParameter { name = v.Key }).ToArray();
 		public void SetBool(string name, bool value) => values[name] = value;
 		public bool GetBool(string name) => values.TryGetValue(name, out var v) && v is bool b && b;
-		public void SetInteger(string name, int value) => values[name] = value;
-		public int GetInteger(string name) => values.TryGetValue(name, out var v) && v is int i ? i : 0;
-		public void SetFloat(string name, float value) => values[name] = value;
-		public float GetFloat(string name) => values.TryGetValue(name, out var v) && v is float f ? f : 0;
-		public void SetTrigger(string name) => values[name] = true;
-		public void ResetTrigger(string name) => values.Remove(name);
 		/// <summary>The StateMachineBehaviours on the states of its controller, as the designer attached them.</summary>
 		public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		/// <summary>The last state played.</summary>
@@ -199,17 +137,11 @@ namespace UnityEngine
 			if (left != null) foreach (var b in behaviours.ToArray()) EngineHost.Guard(() => b.OnStateExit(this, new AnimatorStateInfo { stateName = left }, 0));
 			foreach (var b in behaviours.ToArray()) EngineHost.Guard(() => b.OnStateEnter(this, new AnimatorStateInfo { stateName = state }, 0));
 		}
-		public void Play(string state, int layer) => Play(state);
-		public void Play(string state, int layer, float normalizedTime) => Play(state);
-		public void CrossFade(string state, float duration) => Play(state);
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { stateName = currentState };
 	}
-	public class RuntimeAnimatorController : Object { }
 	public class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 	public class ScriptableObject : Object
 	{
@@ -218,30 +150,21 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
-		public void Clear() { }
-		public bool loop = true;
+		public void Play() { }
+		public void Stop() { }
 	}
 
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 	public class Canvas : Behaviour
 	{
 		public Camera worldCamera;
 		public float planeDistance = 100;
-		public RenderMode renderMode;
-		public float scaleFactor = 1;
-		public int sortingOrder;
 	}
 	public class CanvasGroup : Component
 	{
 		public float alpha = 1;
-		public bool interactable = true;
-		public bool blocksRaycasts = true;
 	}
 
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60;
@@ -252,11 +175,7 @@ namespace UnityEngine
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public int cullingMask = -1;
-		public float depth;
 		public float aspect => (float)Screen.width / Screen.height;
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 
 		public static Camera main
 		{
@@ -280,9 +199,7 @@ namespace UnityEngine
 			var y = local.y / (local.z * t);
 			return new Vector3((x + 1) / 2 * Screen.width, (y + 1) / 2 * Screen.height, local.z);
 		}
-		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 		public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-		public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * Screen.width, p.y * Screen.height, p.z);
 		public Ray ScreenPointToRay(Vector3 p)
 		{
 			var nx = p.x / Screen.width * 2 - 1;
@@ -299,41 +216,28 @@ namespace UnityEngine
 			var along = Vector3.Dot(ray.direction, transform.forward);
 			return ray.origin + ray.direction * (p.z / (along == 0 ? 1 : along));
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(ViewportToScreenPoint(p));
 	}
 
 	public struct Ray
 	{
 		public Vector3 origin, direction;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-		public Vector3 GetPoint(float d) => origin + direction * d;
 	}
 
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
-		public float distance;
-		public Transform transform => collider?.transform;
-		public Rigidbody rigidbody => collider?.GetComponent<Rigidbody>();
 	}
 
-	public class Rigidbody : Component { public bool isKinematic; public bool useGravity = true; public Vector3 velocity; }
-	public class Collider : Component { public bool enabled = true; public bool isTrigger; }
+	public class Collider : Component { public bool enabled = true; }
 	public class BoxCollider : Collider
 	{
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 	}
-	public class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
-	public class MeshCollider : Collider { }
-	public class CapsuleCollider : Collider { }
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
-		public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray, out hit, Mathf.Infinity, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray, out hit, maxDistance, DefaultRaycastLayers);
 		// the nearest active collider of the masked layers, each a box from its world position and lossy scale
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
 		{
@@ -349,14 +253,13 @@ namespace UnityEngine
 					Vector3 center = go.transform.position, half;
 					var ls = go.transform.lossyScale;
 					if (c is BoxCollider b) { center = go.transform.TransformPoint(b.center); half = Vector3.Scale(b.size, ls) / 2; }
-					else if (c is SphereCollider s) { center = go.transform.TransformPoint(s.center); half = ls * s.radius; }
 					else half = ls / 2;
 					half = new Vector3(Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z));
 					if (RayBox(ray, center - half, center + half, out var d) && d <= best)
 					{
 						best = d;
 						found = true;
-						hit = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+						hit = new RaycastHit { collider = c };
 					}
 				}
 			}
@@ -380,17 +283,12 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
-
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
 
 	// The pointer is set by the host (the example's tap, press and release, or a test).
 	public static class Input
@@ -399,7 +297,6 @@ namespace UnityEngine
 		static bool held, downFrame, upFrame;
 		static int downAt = -1, upAt = -1;
 		public static readonly List<Touch> touches = new List<Touch>();
-		public static bool multiTouchEnabled = true;
 
 		/// <summary>Puts the pointer down at a screen point; GetMouseButtonDown is true in the next frame.</summary>
 		public static void Press(Vector3 position) { mousePosition = position; held = true; downAt = Time.frameCount + 1; }
@@ -415,11 +312,6 @@ namespace UnityEngine
 		public static int touchCount => touches.Count;
 		public static Touch GetTouch(int i) => touches[i];
 		public static bool GetKey(string name) => false;
-		public static bool GetKey(KeyCode key) => false;
-		public static bool GetKeyDown(KeyCode key) => false;
-		public static bool GetKeyDown(string name) => false;
-		public static bool GetButtonDown(string name) => false;
-		public static float GetAxis(string name) => 0;
 	}
 
 	public static class RectTransformUtility
@@ -432,12 +324,10 @@ namespace UnityEngine
 			localPoint = new Vector2(screenPoint.x - origin.x, screenPoint.y - origin.y);
 			return true;
 		}
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => rect.rect.Contains(screenPoint - (Vector2)rect.position);
 	}
 }
 
 namespace UnityEngine.Rendering
 {
-	public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
-	public enum RenderQueue { Background = 1000, Geometry = 2000, AlphaTest = 2450, Transparent = 3000, Overlay = 4000 }
+	public enum BlendMode { Zero = 0, One = 1 }
 }
