@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -18,7 +17,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get => objectName; set => objectName = value; }
-		public int GetInstanceID() => instanceId;
 
 		static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 		public static bool operator ==(Object a, Object b)
@@ -34,8 +32,6 @@ namespace UnityEngine
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		public static void Destroy(Object o) => EngineHost.Destroy(o, 0);
-		public static void Destroy(Object o, float t) => EngineHost.Destroy(o, t);
-		public static void DestroyImmediate(Object o) => EngineHost.DestroyNow(o);
 		public static void DontDestroyOnLoad(Object o)
 		{
 			var go = o as GameObject ?? (o as Component)?.gameObject;
@@ -50,15 +46,7 @@ namespace UnityEngine
 		}
 
 		public static Object Instantiate(Object original) => EngineHost.Instantiate(original, null, null, null, true);
-		public static Object Instantiate(Object original, Transform parent) => EngineHost.Instantiate(original, parent, null, null, false);
-		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => EngineHost.Instantiate(original, parent, null, null, worldPositionStays);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineHost.Instantiate(original, null, position, rotation, true);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => EngineHost.Instantiate(original, parent, position, rotation, true);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type t) => FindObjectsOfType(t).FirstOrDefault();
@@ -76,9 +64,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
+	public enum SendMessageOptions { DontRequireReceiver }
 
 	public sealed class GameObject : Object
 	{
@@ -88,9 +74,7 @@ namespace UnityEngine
 		internal SceneData ownScene;	// for a root; children belong to their root's scene. null: an asset (prefab)
 		public string tag = "Untagged";
 		public int layer;
-		public HideFlags hideFlags;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, EngineHost.NewObjectScene()) { }
 		internal GameObject(string name, SceneData scene)
 		{
@@ -101,10 +85,6 @@ namespace UnityEngine
 			components.Add(transformComponent);
 			EngineHost.Register(this);
 		}
-		public GameObject(string name, params Type[] types) : this(name)
-		{
-			foreach (var t in types) AddComponent(t);
-		}
 
 		public GameObject gameObject => this;
 		public Transform transform => transformComponent;
@@ -112,8 +92,6 @@ namespace UnityEngine
 		internal SceneData sceneData => transformComponent.parentTransform != null ? transformComponent.parentTransform.gameObject.sceneData : ownScene;
 		internal bool isAsset => sceneData == null;
 		public bool activeInHierarchy => !destroyed && active && !isAsset && (transformComponent.parentTransform == null || transformComponent.parentTransform.gameObject.activeInHierarchy);
-		public Scene scene => new Scene(sceneData);
-		public bool isStatic { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -121,8 +99,6 @@ namespace UnityEngine
 			active = value;
 			EngineHost.Reconcile(this);
 		}
-
-		public bool CompareTag(string t) => tag == t;
 
 		public Component GetComponent(Type t)
 		{
@@ -137,7 +113,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
 		public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -154,27 +129,15 @@ namespace UnityEngine
 			Walk(this);
 			return list.ToArray();
 		}
-		public T GetComponentInParent<T>()
-		{
-			for (var t = transform; t != null; t = t.parent)
-				foreach (var c in t.gameObject.GetComponents<T>()) return c;
-			return default;
-		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type t) => EngineHost.AddComponent(this, t);
 
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			foreach (var c in components.ToArray())
 				if (c is MonoBehaviour mb && !mb.destroyed) EngineHost.CallByName(mb, methodName, value, value != null);
-		}
-		public void BroadcastMessage(string methodName, object value = null)
-		{
-			foreach (var mb in GetComponentsInChildren<MonoBehaviour>(true)) EngineHost.CallByName(mb, methodName, value, value != null);
 		}
 
 		public static GameObject Find(string name)
@@ -186,9 +149,6 @@ namespace UnityEngine
 			var root = new GameObject(path[0]);
 			return path.Length == 1 ? root : root.transform.Find(string.Join("/", path.Skip(1))).gameObject;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
 	}
 
@@ -198,20 +158,11 @@ namespace UnityEngine
 		public GameObject gameObject => gameObjectRef;
 		public Transform transform => gameObjectRef?.transform;
 		public override string name { get => gameObjectRef?.name; set => gameObjectRef.name = value; }
-		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public Component GetComponent(Type t) => gameObject.GetComponent(t);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-		public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-		public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-		public bool CompareTag(string t) => gameObject.CompareTag(t);
-		public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null) => gameObject.BroadcastMessage(methodName, value);
 	}
 
 	public class Behaviour : Component
@@ -233,7 +184,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started, enableCalled;
-		public bool useGUILayout { get; set; }
 
 		public static void print(object message) => Debug.Log(message);
 
@@ -244,27 +194,12 @@ namespace UnityEngine
 			var routine = EngineHost.CallByName(this, methodName, value, value != null) as IEnumerator;
 			return routine == null ? null : EngineHost.StartCoroutine(this, routine, methodName);
 		}
-		public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, c => c.routine == routine);
-		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, c => c == routine);
-		public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, c => c.methodName == methodName);
-		public void StopAllCoroutines() => EngineHost.StopCoroutines(this, c => true);
 
 		public void Invoke(string methodName, float time) => EngineHost.Invoke(this, methodName, time, -1);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.Invoke(this, methodName, time, repeatRate);
-		public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
-		public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
-		public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute(float height) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Method)] public class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }

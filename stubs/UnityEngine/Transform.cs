@@ -43,34 +43,12 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
 
-		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
+		public Vector3 forward { get => rotation * Vector3.forward; }
 
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-		public void Translate(Vector3 v) => Translate(v, Space.Self);
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Translate(Vector3 v, Space space) => position += space == Space.Self ? TransformDirection(v) : v;
-		public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void Rotate(Vector3 euler, Space space)
-		{
-			var q = Quaternion.Euler(euler);
-			if (space == Space.Self) localRot = localRot * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(Vector3 axis, float angle) => localRot = localRot * Quaternion.AngleAxis(angle, axis);
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 		public void LookAt(Transform target) => LookAt(target.position);
 		public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
 
@@ -99,7 +77,6 @@ namespace UnityEngine
 		public Transform root => parentTransform == null ? this : parentTransform.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int i) => children[i];
-		public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
 		public void SetSiblingIndex(int i)
 		{
 			if (parentTransform == null) return;
@@ -107,9 +84,6 @@ namespace UnityEngine
 			list.Remove(this);
 			list.Insert(Math.Max(0, Math.Min(i, list.Count)), this);
 		}
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
@@ -133,7 +107,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) => Find(path);
 		internal Transform FindExisting(string path)
 		{
 			var t = this;
@@ -154,7 +127,6 @@ namespace UnityEngine
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 		public Vector2 offsetMin
 		{
 			get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
@@ -165,8 +137,5 @@ namespace UnityEngine
 			get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
 			set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
 		}
-		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-		public void SetSizeWithCurrentAnchors(Axis axis, float size) { if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size; }
-		public enum Axis { Horizontal, Vertical }
 	}
 }
