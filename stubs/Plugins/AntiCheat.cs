@@ -11,18 +11,15 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	{
 		readonly int value;
 		ObscuredInt(int v) { value = v; }
-		public int GetDecrypted() => value;
 		public static implicit operator ObscuredInt(int v) => new ObscuredInt(v);
 		public static implicit operator int(ObscuredInt v) => v.value;
 		public static implicit operator ObscuredLong(ObscuredInt v) => v.value;
 		public static ObscuredInt operator ++(ObscuredInt v) => new ObscuredInt(v.value + 1);
-		public static ObscuredInt operator --(ObscuredInt v) => new ObscuredInt(v.value - 1);
 		public bool Equals(ObscuredInt o) => value == o.value;
 		public int CompareTo(ObscuredInt o) => value.CompareTo(o.value);
 		public override bool Equals(object o) => o is ObscuredInt i ? i.value == value : o is int n && n == value;
 		public override int GetHashCode() => value.GetHashCode();
 		public override string ToString() => value.ToString();
-		public string ToString(string format) => value.ToString(format);
 	}
 
 	[Serializable]
@@ -30,7 +27,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	{
 		readonly long value;
 		ObscuredLong(long v) { value = v; }
-		public long GetDecrypted() => value;
 		public static implicit operator ObscuredLong(long v) => new ObscuredLong(v);
 		public static implicit operator long(ObscuredLong v) => v.value;
 		public static ObscuredLong operator ++(ObscuredLong v) => new ObscuredLong(v.value + 1);
@@ -40,21 +36,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public override bool Equals(object o) => o is ObscuredLong i ? i.value == value : o is long n && n == value;
 		public override int GetHashCode() => value.GetHashCode();
 		public override string ToString() => value.ToString();
-		public string ToString(string format) => value.ToString(format);
-	}
-
-	[Serializable]
-	public struct ObscuredFloat : IEquatable<ObscuredFloat>
-	{
-		readonly float value;
-		ObscuredFloat(float v) { value = v; }
-		public float GetDecrypted() => value;
-		public static implicit operator ObscuredFloat(float v) => new ObscuredFloat(v);
-		public static implicit operator float(ObscuredFloat v) => v.value;
-		public bool Equals(ObscuredFloat o) => value == o.value;
-		public override bool Equals(object o) => o is ObscuredFloat i && i.value == value;
-		public override int GetHashCode() => value.GetHashCode();
-		public override string ToString() => value.ToString();
 	}
 
 	[Serializable]
@@ -62,7 +43,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	{
 		readonly bool value;
 		ObscuredBool(bool v) { value = v; }
-		public bool GetDecrypted() => value;
 		public static implicit operator ObscuredBool(bool v) => new ObscuredBool(v);
 		public static implicit operator bool(ObscuredBool v) => v.value;
 		public bool Equals(ObscuredBool o) => value == o.value;
@@ -85,7 +65,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public override bool Equals(object o) => o is ObscuredString s ? s.value == value : o is string t && t == value;
 		public override int GetHashCode() => value?.GetHashCode() ?? 0;
 		public override string ToString() => value;
-		public int Length => value.Length;
 	}
 
 	public static class ObscuredPrefs
@@ -101,8 +80,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static void SetLong(string key, long value) => PlayerPrefs.SetString(key, value.ToString(CultureInfo.InvariantCulture));
 		public static long GetLong(string key, long defaultValue = 0) => long.TryParse(PlayerPrefs.GetString(key, null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
 		public static bool HasKey(string key) => PlayerPrefs.HasKey(key);
-		public static void DeleteKey(string key) => PlayerPrefs.DeleteKey(key);
-		public static void DeleteAll() => PlayerPrefs.DeleteAll();
 		public static void Save() => PlayerPrefs.Save();
 	}
 }

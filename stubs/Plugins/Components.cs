@@ -8,10 +8,8 @@ namespace TMPro
 	public class TMP_Text : MaskableGraphic
 	{
 		public string text = "";
-		public float fontSize = 36;
 	}
 	public class TextMeshProUGUI : TMP_Text { }
-	public class TextMeshPro : TMP_Text { }
 }
 
 namespace SVGImporter
@@ -20,13 +18,10 @@ namespace SVGImporter
 	public class SVGImage : MaskableGraphic
 	{
 		public SVGAsset vectorGraphics;
-		public bool preserveAspect;
 	}
 	public class SVGRenderer : Behaviour
 	{
 		public SVGAsset vectorGraphics;
-		public Color color = Color.white;
-		public int sortingOrder;
 	}
 }
 
@@ -42,6 +37,6 @@ namespace LPWAsset
 
 namespace UnityStandardAssets.ImageEffects
 {
-	public class Blur : Behaviour { public int iterations = 3; public float blurSpread = 0.6f; }
-	public class VignetteAndChromaticAberration : Behaviour { public float intensity = 0.036f; public float blur; public float chromaticAberration = 0.2f; }
+	public class Blur : Behaviour { }
+	public class VignetteAndChromaticAberration : Behaviour { }
 }

@@ -11,13 +11,12 @@ namespace SocialConnector
 {
 	public static class SocialConnector
 	{
-		/// <summary>What was last shared: text, url, image path.</summary>
-		public static string lastText, lastUrl, lastImagePath;
+		/// <summary>What was last shared: text, image path.</summary>
+		public static string lastText, lastImagePath;
 		public static void Share(string text) => Share(text, null, null);
-		public static void Share(string text, string url) => Share(text, url, null);
 		public static void Share(string text, string url, string imagePath)
 		{
-			lastText = text; lastUrl = url; lastImagePath = imagePath;
+			lastText = text; lastImagePath = imagePath;
 			Debug.Log("[share sheet] " + text + (string.IsNullOrEmpty(url) ? "" : " " + url) + (string.IsNullOrEmpty(imagePath) ? "" : " [" + imagePath + "]"));
 		}
 	}
@@ -25,22 +24,21 @@ namespace SocialConnector
 
 namespace Assets.SimpleAndroidNotifications
 {
-	public enum NotificationIcon { Bell, Clock, Event, Heart, Message, Star }
+	public enum NotificationIcon { Bell, Star }
 
 	public static class NotificationManager
 	{
-		public class Booked { public int id; public DateTime at; public string title, message; }
+		public class Booked { public int id; public DateTime at; public string title; }
 		/// <summary>The notifications booked and not cancelled.</summary>
 		public static List<Booked> pending = new List<Booked>();
 		static int nextId = 1;
 		public static int SendWithAppIcon(TimeSpan delay, string title, string message, Color smallIconColor, NotificationIcon smallIcon = NotificationIcon.Bell)
 		{
-			var n = new Booked { id = nextId++, at = DateTime.Now + delay, title = title, message = message };
+			var n = new Booked { id = nextId++, at = DateTime.Now + delay, title = title };
 			pending.Add(n);
 			Debug.Log("[notification] booked in " + delay + ": " + title);
 			return n.id;
 		}
-		public static void Cancel(int id) => pending.RemoveAll(n => n.id == id);
 		public static void CancelAll() { pending.Clear(); Debug.Log("[notification] all cancelled"); }
 	}
 }
@@ -59,22 +57,18 @@ public static class Everyplay
 	public static void StartRecording() { recording = true; Debug.Log("[screen recording] start"); }
 	public static void StopRecording() { if (recording) recordings++; recording = false; Debug.Log("[screen recording] stop"); }
 	public static void PlayLastRecording() { Debug.Log("[screen recording] play recording " + recordings); }
-	public static bool IsRecording() => recording;
 }
 
 public class ScreenRecorder : MonoBehaviour
 {
-	public bool recording;
-	public void StartRecording() { recording = true; Debug.Log("[screen recording] start"); }
-	public void StopRecording() { recording = false; Debug.Log("[screen recording] stop"); }
+	public void StartRecording() { Debug.Log("[screen recording] start"); }
 }
 
 public class Record : MonoBehaviour
 {
 	public class Recorder
 	{
-		public int saved;
-		public void Save() { saved++; Debug.Log("[screen recording] saved"); }
+		public void Save() { Debug.Log("[screen recording] saved"); }
 	}
 	public Recorder m_Recorder = new Recorder();
 	public float m_Progress;
@@ -114,8 +108,8 @@ namespace SA.Common.Pattern
 }
 
 public class GooglePlayConnectionResult { public bool IsSuccess = true; }
-public class GP_LeaderboardResult { public bool IsSucceeded = true; public string leaderboardId; public long score; }
-public class GP_AchievementResult { public bool IsSucceeded = true; public string achievementId; }
+public class GP_LeaderboardResult { public bool IsSucceeded = true; }
+public class GP_AchievementResult { public bool IsSucceeded = true; }
 
 // sign-in stand-in: Connect succeeds unless the player declines the sign-in dialog
 public class GooglePlayConnection : SA.Common.Pattern.Singleton<GooglePlayConnection>
@@ -141,12 +135,12 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 	public void SubmitScoreById(string leaderboardId, long score, string tag)
 	{
 		scores[leaderboardId] = score;
-		ActionScoreSubmited?.Invoke(new GP_LeaderboardResult { leaderboardId = leaderboardId, score = score });
+		ActionScoreSubmited?.Invoke(new GP_LeaderboardResult());
 	}
 	public void UnlockAchievementById(string achievementId)
 	{
 		if (!achievements.Contains(achievementId)) achievements.Add(achievementId);
-		ActionAchievementUpdated?.Invoke(new GP_AchievementResult { achievementId = achievementId });
+		ActionAchievementUpdated?.Invoke(new GP_AchievementResult());
 	}
 	public void ShowLeaderBoardsUI() => Debug.Log("[google play] leaderboards: " + string.Join(", ", scores));
 	public void ShowAchievementsUI() => Debug.Log("[google play] achievements: " + string.Join(", ", achievements));

@@ -68,12 +68,10 @@ namespace I2.Loc
 		public static string CurrentLanguageCode
 		{
 			get => GetLanguageCode(CurrentLanguage);
-			set { var name = GetLanguageFromCode(value); if (name != null) CurrentLanguage = name; }
 		}
 		public static bool HasLanguage(string language) { Load(); return languages.Any(l => l.Equals(language, StringComparison.OrdinalIgnoreCase)); }
 		public static string GetLanguageCode(string language) => codes.TryGetValue(language, out var c) ? c : language;
 		public static string GetLanguageFromCode(string code) => codes.FirstOrDefault(p => p.Value == code).Key;
-		public static List<string> GetAllLanguages() { Load(); return languages.ToList(); }
 
 		/// <summary>The full names of the terms whose category (the part before the last '/') is that one.</summary>
 		public static List<string> GetTermsList(string category = null)

@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic, easeInQuint, easeOutQuint, easeInOutQuint, easeOutBack, easeInBack, easeInOutBack, easeOutExpo, easeInOutExpo, easeInSine, easeOutSine, easeInOutSine, spring, easeOutBounce, punch }
+	public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic, easeInQuint, easeOutQuint, easeOutBack, easeInBack, easeOutExpo, easeInSine, easeOutSine, easeInOutSine }
 	public enum LoopType { none, loop, pingPong }
 
 	public string type, method;
@@ -29,10 +29,7 @@ public class iTween : MonoBehaviour
 	}
 
 	public static void MoveTo(GameObject target, Hashtable args) => Launch(target, args, "move", "to");
-	public static void MoveTo(GameObject target, Vector3 position, float time) => MoveTo(target, Hash("position", position, "time", time));
-	public static void MoveBy(GameObject target, Hashtable args) => Launch(target, args, "move", "by");
 	public static void ScaleTo(GameObject target, Hashtable args) => Launch(target, args, "scale", "to");
-	public static void ScaleTo(GameObject target, Vector3 scale, float time) => ScaleTo(target, Hash("scale", scale, "time", time));
 	public static void RotateTo(GameObject target, Hashtable args) => Launch(target, args, "rotate", "to");
 	public static void RotateBy(GameObject target, Hashtable args) => Launch(target, args, "rotate", "by");
 	public static void ValueTo(GameObject target, Hashtable args) => Launch(target, args, "value", "to");
@@ -54,10 +51,7 @@ public class iTween : MonoBehaviour
 
 	static float Number(Hashtable args, string key, float fallback) => args[key] == null ? fallback : Convert.ToSingle(args[key]);
 
-	public static void Stop() { foreach (var t in FindObjectsOfType<iTween>()) t.Dispose(); }
-	public static void Stop(string type) { foreach (var t in FindObjectsOfType<iTween>().Where(x => x.type == type)) t.Dispose(); }
 	public static void Stop(GameObject target) => Stop(target, null, false);
-	public static void Stop(GameObject target, bool includeChildren) => Stop(target, null, includeChildren);
 	public static void Stop(GameObject target, string type) => Stop(target, type, false);
 	public static void Stop(GameObject target, string type, bool includeChildren)
 	{
