@@ -64,8 +64,6 @@ namespace UnityEngine
 			finally { inFrame = was; }
 		}
 
-		public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
-
 		public static void RunFrame()
 		{
 			inFrame = true;
@@ -73,7 +71,6 @@ namespace UnityEngine
 			{
 				var dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 				Time.frameCount++;
-				Time.unscaledDeltaTime = dt;
 				Time.unscaledTimeAsDouble += dt;
 				Time.deltaTime = dt * Time.timeScale;
 				Time.timeAsDouble += dt * Time.timeScale;
@@ -309,7 +306,7 @@ namespace UnityEngine
 			Guard(() =>
 			{
 				var r = m.Invoke(mb, null);
-				if (r is IEnumerator e && (name == "Start" || name == "Awake")) StartCoroutine(mb, e, name);
+				if (r is IEnumerator e && (name == "Start" || name == "Awake")) StartCoroutine(mb, e);
 			});
 		}
 
@@ -335,9 +332,9 @@ namespace UnityEngine
 		#endregion
 
 		#region coroutines and invoke
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Step(co);
@@ -398,8 +395,6 @@ namespace UnityEngine
 			invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.timeAsDouble + time, repeat = repeat });
 		internal static void CancelInvoke(MonoBehaviour owner, string method) =>
 			invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-		internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-			invokes.Any(i => i.owner == (object)owner && i.method == method);
 		#endregion
 
 		#region instantiate
@@ -654,8 +649,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
-		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal int waitFrame;
@@ -675,18 +668,6 @@ namespace UnityEngine
 		public bool MoveNext() => keepWaiting;
 		public void Reset() { }
 	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => !predicate();
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => predicate();
-	}
 
 	// simulated time, kept in double precision as Unity keeps it
 	public static class Time
@@ -695,14 +676,10 @@ namespace UnityEngine
 		public static double unscaledTimeAsDouble { get; internal set; }
 		public static float time => (float)timeAsDouble;
 		public static float deltaTime { get; internal set; } = 1f / 30;
-		public static float unscaledTime => (float)unscaledTimeAsDouble;
-		public static float unscaledDeltaTime { get; internal set; } = 1f / 30;
 		public static float realtimeSinceStartup => (float)unscaledTimeAsDouble;
-		public static float timeSinceLevelLoad => time - levelLoadTime;
-		internal static float levelLoadTime;
 		public static int frameCount { get; internal set; }
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
-		internal static void Reset() { timeAsDouble = unscaledTimeAsDouble = 0; levelLoadTime = 0; frameCount = 0; timeScale = 1; }
+		internal static void Reset() { timeAsDouble = unscaledTimeAsDouble = 0; frameCount = 0; timeScale = 1; }
 	}
 }

@@ -192,7 +192,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			var routine = EngineHost.CallByName(this, methodName, value, value != null) as IEnumerator;
-			return routine == null ? null : EngineHost.StartCoroutine(this, routine, methodName);
+			return routine == null ? null : EngineHost.StartCoroutine(this, routine);
 		}
 
 		public void Invoke(string methodName, float time) => EngineHost.Invoke(this, methodName, time, -1);

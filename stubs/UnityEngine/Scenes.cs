@@ -12,9 +12,7 @@ namespace UnityEngine
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
 		public bool allowSceneActivation = true;
-		public int priority;
-		public event Action<AsyncOperation> completed;
-		internal void Complete() { isDone = true; progress = 1; completed?.Invoke(this); }
+		internal void Complete() { isDone = true; progress = 1; }
 	}
 }
 
@@ -28,12 +26,6 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { this.data = data; }
 		public string name => data?.name;
 		public bool isLoaded => data != null && data.isLoaded;
-		public int handle => data?.handle ?? 0;
-		public bool IsValid() => data != null;
-		public int buildIndex => -1;
-		public GameObject[] GetRootGameObjects() { var d = data; return EngineHost.LiveObjects().Where(o => o.sceneData == d && o.transform.parent == null).ToArray(); }
-		public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-		public static bool operator !=(Scene a, Scene b) => a.data != b.data;
 		public override bool Equals(object o) => o is Scene s && s.data == data;
 		public override int GetHashCode() => data?.handle ?? 0;
 	}
@@ -45,18 +37,8 @@ namespace UnityEngine.SceneManagement
 		public static event Action<Scene, Scene> activeSceneChanged;
 		static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
 
-		public static int sceneCount => EngineHost.loadedScenes.Count;
 		public static Scene GetActiveScene() => new Scene(EngineHost.activeScene);
-		public static Scene GetSceneAt(int i) => new Scene(EngineHost.loadedScenes[i]);
 		public static Scene GetSceneByName(string name) => new Scene(EngineHost.loadedScenes.FirstOrDefault(s => s.name == name));
-		public static bool SetActiveScene(Scene s)
-		{
-			if (s.data == null || !s.data.isLoaded) return false;
-			var old = EngineHost.activeScene;
-			EngineHost.activeScene = s.data;
-			activeSceneChanged?.Invoke(new Scene(old), s);
-			return true;
-		}
 
 		public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
 		public static void LoadScene(string name, LoadSceneMode mode) => EngineHost.AtEndOfFrame(() => Load(name, mode));
@@ -71,12 +53,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		[Obsolete] public static bool UnloadScene(string name) { EngineHost.AtEndOfFrame(() => Unload(name)); return true; }
-		public static AsyncOperation UnloadSceneAsync(string name)
-		{
-			var op = new AsyncOperation();
-			EngineHost.AtEndOfFrame(() => { Unload(name); op.Complete(); });
-			return op;
-		}
 
 		// The loading part takes one frame; the scene is activated in a later frame once allowed.
 		internal static void ProgressAsyncLoads()
@@ -105,7 +81,6 @@ namespace UnityEngine.SceneManagement
 			{
 				// objects the scene's scripts make in their Awake belong to the new scene
 				data = EngineHost.BuildScene(name, true);
-				Time.levelLoadTime = Time.time;
 				EngineHost.Guard(() => activeSceneChanged?.Invoke(new Scene(old), new Scene(data)));
 			}
 			else data = EngineHost.BuildScene(name, false);

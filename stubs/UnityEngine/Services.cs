@@ -12,18 +12,13 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { English, Japanese }
 
 	public static class Application
 	{
 		public static int targetFrameRate = -1;
 		public static string version = "1.0";
-		public static string productName = "Game";
-		public static RuntimePlatform platform = RuntimePlatform.Android;
-		public static bool isPlaying = true;
-		public static bool isEditor = false;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		/// <summary>The last URL the game opened.</summary>
 		public static string lastOpenedURL;
@@ -53,7 +48,6 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("[device] open URL: " + url); }
-		public static void Quit() { Debug.Log("[device] quit"); }
 
 		// The renderer is not there: the screenshot is a blank PNG where the code looks for it.
 		public static void CaptureScreenshot(string fileName) => ScreenCapture.CaptureScreenshot(fileName);
@@ -72,18 +66,14 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Write(message?.ToString());
-		public static void Log(object message, Object context) => Write(message?.ToString());
 		public static void LogFormat(string format, params object[] args) => Write(string.Format(format, args));
 		public static void LogWarning(object message) => Write("Warning: " + message);
 		public static void LogError(object message) => Write("Error: " + message);
-		public static void LogErrorFormat(string format, params object[] args) => Write("Error: " + string.Format(format, args));
 		public static void LogException(Exception e)
 		{
 			EngineHost.Exceptions.Add(e);
 			Write(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 		}
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
 		static void Write(string line)
 		{
 			EngineHost.Log.Add(line);
@@ -97,17 +87,12 @@ namespace UnityEngine
 		public static int width = 750;
 		public static int height = 1334;
 		public static float dpi = 326;
-		public static bool fullScreen = true;
-		public static int sleepTimeout;
 	}
-
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class SystemInfo
 	{
 		public static string operatingSystem => "Android OS 10 / API-29";
 		public static string deviceModel => "Stand-in Device";
-		public static string deviceUniqueIdentifier => "stand-in-device";
 	}
 
 	public static class Handheld
@@ -143,8 +128,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && v.StartsWith("f:") ? float.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v.StartsWith("s:") ? v.Substring(2) : defaultValue;
 		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
 		/// <summary>Every saved key with its value, for the host's `prefs` command.</summary>
 		public static IEnumerable<KeyValuePair<string, string>> All() => Values.OrderBy(p => p.Key).Select(p => new KeyValuePair<string, string>(p.Key, p.Value.Substring(2)));
@@ -160,7 +143,6 @@ namespace UnityEngine
 			return 8 + names.IndexOf(name);
 		}
 		public static string LayerToName(int layer) => layer == 0 ? "Default" : layer - 8 >= 0 && layer - 8 < names.Count ? names[layer - 8] : "";
-		public static int GetMask(params string[] layerNames) => layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n));
 	}
 
 	// Unity's JsonUtility: the public and [SerializeField] fields of [Serializable] classes.
@@ -286,7 +268,6 @@ namespace UnityEngine
 	{
 		public string text { get; }
 		public byte[] bytes { get; }
-		public TextAsset(string text) { this.text = text; bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { this.bytes = bytes; text = Encoding.UTF8.GetString(bytes); }
 		public override string ToString() => text;
 	}
@@ -346,8 +327,6 @@ namespace UnityEngine
 			var one = Load<T>(path);
 			return one == null ? new T[0] : new[] { one };
 		}
-
-		public static void UnloadUnusedAssets() { }
 
 		internal static JsonDocument LoadSceneStart(string scene)
 		{
