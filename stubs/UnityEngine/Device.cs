@@ -1,4 +1,4 @@
-// Stand-ins for device services the game calls: Unity Analytics (keeps each event and logs it) and the
+// Stand-ins for device services the game calls: Unity Analytics (logs each event) and the
 // ARKit plugin's session (UnityEngine.XR.iOS), which keeps whether it runs.
 using System.Collections.Generic;
 
@@ -7,15 +7,11 @@ namespace UnityEngine.Analytics
 	public enum AnalyticsResult { Ok }
 	public static class Analytics
 	{
-		/// <summary>The events sent, in order.</summary>
-		public static List<KeyValuePair<string, IDictionary<string, object>>> events = new List<KeyValuePair<string, IDictionary<string, object>>>();
 		public static AnalyticsResult CustomEvent(string name, IDictionary<string, object> data)
 		{
-			events.Add(new KeyValuePair<string, IDictionary<string, object>>(name, data));
 			Debug.Log("[analytics] " + name + " " + string.Join(", ", data ?? new Dictionary<string, object>()));
 			return AnalyticsResult.Ok;
 		}
-		public static AnalyticsResult CustomEvent(string name) => CustomEvent(name, null);
 	}
 }
 
@@ -25,7 +21,7 @@ namespace UnityEngine.XR.iOS
 	public enum UnityARSessionRunOption { ARSessionRunOptionResetTracking = 1, ARSessionRunOptionRemoveExistingAnchors = 2 }
 	public enum UnityARAlignment { UnityARAlignmentGravity, UnityARAlignmentGravityAndHeading, UnityARAlignmentCamera }
 	[System.Flags]
-	public enum UnityARPlaneDetection { None = 0, Horizontal = 1, Vertical = 2, HorizontalAndVertical = 3 }
+	public enum UnityARPlaneDetection { None = 0, Horizontal = 1 }
 	public class UnityARCameraManager : MonoBehaviour { }
 	public class UnityARSessionNativeInterface
 	{

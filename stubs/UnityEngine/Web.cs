@@ -2,7 +2,6 @@
 // host of every URL, so the game's servers resolve to the servers' stand-in (stubs/Server) on this machine.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -13,8 +12,6 @@ namespace UnityEngine
 	{
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value ?? ""));
-		public void AddField(string name, int value) => AddField(name, value.ToString());
-		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
 	}
 
 	public class WWW : CustomYieldInstruction, IDisposable
@@ -22,20 +19,16 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task task;
 		byte[] body;
-		public string url { get; }
 		public string error { get; private set; }
 		// frames run in simulated time without sleeping, so a reply counts as arrived by the first frame that looks for it
 		public bool isDone { get { task.Wait(); return true; } }
-		public float progress => isDone ? 1 : 0;
 		public string text => body == null ? "" : Encoding.UTF8.GetString(body);
 		public byte[] bytes => body ?? new byte[0];
-		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 		public override bool keepWaiting => !isDone;
 
 		public WWW(string url) : this(url, (WWWForm)null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			var target = Redirect(url);
 			task = Task.Run(async () =>
 			{
@@ -59,7 +52,6 @@ namespace UnityEngine
 		}
 
 		public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "").Replace("%20", "+");
-		public static string UnEscapeURL(string s) => Uri.UnescapeDataString((s ?? "").Replace("+", " "));
 		public void Dispose() { }
 	}
 }
