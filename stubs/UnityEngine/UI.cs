@@ -86,8 +86,7 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		bool on;
-		public bool isOn { get => on; }
+		public bool isOn { get => false; }
 	}
 
 	public class Slider : Selectable
