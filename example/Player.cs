@@ -140,7 +140,6 @@ public class Player
 				case InputField f: line += " [input \"" + f.text + "\"]"; break;
 				case Dropdown d: line += " [dropdown " + d.value + (d.value < d.options.Count ? " " + d.options[d.value].text : "") + "]"; break;
 				case Slider s: line += " [slider " + s.value.ToString(CultureInfo.InvariantCulture) + "]"; break;
-				case Toggle t: line += " [toggle " + t.isOn + "]"; break;
 				case Button b when !b.interactable: line += " [button off]"; break;
 				case Collider col when col.enabled && Camera.main != null:
 					var p = Camera.main.WorldToScreenPoint(col.transform.position);

@@ -84,11 +84,6 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 	}
 
-	public class Toggle : Selectable
-	{
-		public bool isOn { get => false; }
-	}
-
 	public class Slider : Selectable
 	{
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
