@@ -58,7 +58,8 @@ namespace GoogleMobileAds.Api
 		bool loaded;
 		public event EventHandler<Reward> OnAdRewarded;
 		public event EventHandler<EventArgs> OnAdClosed;
-		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		// ads always load here, so nothing is kept to call
+		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad { add { } remove { } }
 		public void LoadAd(AdRequest request, string adUnitId) { loaded = true; }
 		public bool IsLoaded() => loaded;
 		// a watched ad: the app goes to the background, the video plays to its end, the app comes back

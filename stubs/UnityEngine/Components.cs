@@ -294,7 +294,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static Vector3 mousePosition;
-		static bool held, downFrame, upFrame;
+		static bool held;
 		static int downAt = -1, upAt = -1;
 		public static readonly List<Touch> touches = new List<Touch>();
 
