@@ -901,8 +901,8 @@ public class GoodsScene : MonoBehaviour
 				// Touches in the corner button areas, widened by the safe-area anchors of xPanel,
 				// are treated as UI. touchUiBool then holds scene input off until that finger ends
 				// or is cancelled.
-				if((touchPos.x < (240-32f)/2/1920 + padding || touchPos.x > (1920-((240-32f)/2))/1920 - paddingMax) && touchPos.y < 135f/1080 + paddingMaxY ||
-				(touchPos.x < (120-32f)/2/1920 + padding || touchPos.x > (1920-((120-32f)/2))/1920 - paddingMax) && touchPos.y > (1080-(106.65f+32f))/1080 - paddingY)
+				if((touchPos.x < (240-32f)/2/1920 + padding || touchPos.x > (1920-((240-32f)/2))/1920 - paddingMax) && touchPos.y < 135f/1080 + paddingY ||
+				(touchPos.x < (120-32f)/2/1920 + padding || touchPos.x > (1920-((120-32f)/2))/1920 - paddingMax) && touchPos.y > (1080-(106.65f+32f))/1080 - paddingMaxY)
 				{
 					touchUiBool = true;
 					return;
@@ -995,10 +995,10 @@ public class GoodsScene : MonoBehaviour
 				iTween.Stop(nowSelectGoodsGameObject,"move");
 				tapGoodsBool = true;
 
-				Vector3 mousePos = Input.mousePosition;
-				// The press and release positions are converted the same way. A tap is a release
-				// within 10 units of the press on both axes, and anything further counts as a
-				// drag.
+				Vector3 mousePos = mainCameraGameObject.GetComponent<Camera>().ScreenToViewportPoint(Input.mousePosition);
+				// The press and release positions are converted the same way, from the viewport to
+				// canvas units. A tap is a release within 10 units of the press on both axes, and
+				// anything further counts as a drag.
 				startTouchPositionVector2 = new Vector2(mousePos.x*canvas.GetComponent<RectTransform>().sizeDelta.x - canvas.GetComponent<RectTransform>().sizeDelta.x * 0.5f,mousePos.y*canvas.GetComponent<RectTransform>().sizeDelta.y - canvas.GetComponent<RectTransform>().sizeDelta.y * 0.5f);
 			}
 			else 
@@ -1058,7 +1058,7 @@ public class GoodsScene : MonoBehaviour
 				if(!sameTopGoodsBool)//違うトップのオブジェクトタッチ時
 				{
 					//追加されたばかりのオブジェクトタップ時にクリックと判断してサブメニュー出す判定
-					Vector3 mousePos = Input.mousePosition;
+					Vector3 mousePos = mainCameraGameObject.GetComponent<Camera>().ScreenToViewportPoint(Input.mousePosition);
 					Vector2 endTouchPositionVector2 = new Vector2(mousePos.x*canvas.GetComponent<RectTransform>().sizeDelta.x - canvas.GetComponent<RectTransform>().sizeDelta.x * 0.5f,mousePos.y*canvas.GetComponent<RectTransform>().sizeDelta.y - canvas.GetComponent<RectTransform>().sizeDelta.y * 0.5f);
 					if(startTouchPositionVector2.x + 10 > endTouchPositionVector2.x && startTouchPositionVector2.x - 10 < endTouchPositionVector2.x && 
 					startTouchPositionVector2.y + 10 > endTouchPositionVector2.y && startTouchPositionVector2.y - 10 < endTouchPositionVector2.y)
@@ -1120,7 +1120,7 @@ public class GoodsScene : MonoBehaviour
 				if(tapGoodsBool)
 				{
 					//移動時トップをグリッドに合わせて移動
-					Vector3 mousePos = Input.mousePosition;
+					Vector3 mousePos = mainCameraGameObject.GetComponent<Camera>().ScreenToViewportPoint(Input.mousePosition);
 					Vector2 endTouchPositionVector2 = new Vector2(mousePos.x*canvas.GetComponent<RectTransform>().sizeDelta.x - canvas.GetComponent<RectTransform>().sizeDelta.x * 0.5f,mousePos.y*canvas.GetComponent<RectTransform>().sizeDelta.y - canvas.GetComponent<RectTransform>().sizeDelta.y * 0.5f);
 					// The object snaps to cells only after the pointer has left the 10-unit tap
 					// box, so a plain tap does not move it.

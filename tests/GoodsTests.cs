@@ -111,7 +111,9 @@ public class GoodsTests : ShopGameTest
 		Run("call GoodsScene.closeSubMenuButtonCallback", "press " + Point(bench.gameObject), "move " + Cell("0,0:2,5"), "release", "wait 0.5");
 		Assert.Equal("maruta=0,0:2,5:180&takibi=0,0:7,4:90", Placed);
 
-		Run("tap " + Point(Goods.Find("takibi=0").gameObject), "wait 1", "call GoodsScene.deleteButtonCallback");
+		// a finger that shifts by a pixel still taps
+		var fire = Camera.main.WorldToScreenPoint(Goods.Find("takibi=0").position);
+		Run("press " + Point(Goods.Find("takibi=0").gameObject), FormattableString.Invariant($"move {fire.x + 1} {fire.y}"), "release", "wait 1", "call GoodsScene.deleteButtonCallback");
 		Assert.False(Scene.subMenuButtonSetGameObject.activeSelf);
 		Assert.Equal("0/30", Mesh(Scene.havePanelGameObject, "numberObjectTextMesh"));
 		Assert.Equal("maruta=0,0:2,5:180&takibi=", Placed);
