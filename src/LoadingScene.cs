@@ -6,6 +6,7 @@ using System.IO.IsolatedStorage;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.SceneManagement;
 
 
@@ -750,7 +751,7 @@ public class LoadingScene : MonoBehaviour {
 			// activates it.
 			initDailyBonusFunction();
 			
-			ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
+			ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString(CultureInfo.InvariantCulture));
 			ObscuredPrefs.Save();
 			
 			// The panel and the scene load start together. Activation waits for the bonus exit
@@ -760,10 +761,9 @@ public class LoadingScene : MonoBehaviour {
 			
 		} else {
 			
-			// The stored value is written by DateTime.Now.ToString() and read back by
-			// DateTime.Parse, and both use the current culture. The round trip depends on the
-			// culture staying the same between launches.
-			DateTime past = DateTime.Parse(ObscuredPrefs.GetString("dailyBonusTimeString"));
+			// The stored value is written and read back in the invariant culture, so a change of
+			// the device's region or language between launches reads the same time.
+			DateTime past = DateTime.Parse(ObscuredPrefs.GetString("dailyBonusTimeString"), CultureInfo.InvariantCulture);
 			DateTime now = DateTime.Now;
 			
 			
@@ -815,7 +815,7 @@ public class LoadingScene : MonoBehaviour {
 				
 				
 				// 最終起動日時を更新
-				ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
+				ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString(CultureInfo.InvariantCulture));
 				ObscuredPrefs.Save();
 				
 				SingletonMonoBehaviour<FadeManager>.Instance.LoadAsyncLevel("IndexScene");

@@ -3,6 +3,7 @@ using Assets.SimpleAndroidNotifications;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using I2.Loc;
 using UnityEngine.UI;
 
@@ -1210,9 +1211,9 @@ public class Singleton : MonoBehaviour{
 
 	#region    その他の関数
 	public static void setTimeFunction(string prefsName){
-		// Stored with the current culture's DateTime format, and read back with DateTime.Parse
-		// under the same culture; a change of device locale could make the parse fail.
-		ObscuredPrefs.SetString(prefsName,DateTime.Now.ToString());
+		// Stored in the invariant culture and read back in it, so a change of device locale
+		// reads the same time.
+		ObscuredPrefs.SetString(prefsName,DateTime.Now.ToString(CultureInfo.InvariantCulture));
 		ObscuredPrefs.Save();
 	}
 
@@ -1222,9 +1223,9 @@ public class Singleton : MonoBehaviour{
 		if(ObscuredPrefs.GetString(prefsName) != string.Empty){
 			// A stored time later than now means the clock went backwards; the stored time is
 			// returned formatted, and "ok" otherwise.
-			if(DateTime.Now < DateTime.Parse(ObscuredPrefs.GetString(prefsName))){
+			if(DateTime.Now < DateTime.Parse(ObscuredPrefs.GetString(prefsName), CultureInfo.InvariantCulture)){
 				str = DateTime.Parse(
-					ObscuredPrefs.GetString(prefsName)
+					ObscuredPrefs.GetString(prefsName), CultureInfo.InvariantCulture
 				).ToString("yyyy/MM/dd HH:mm:ss");
 			}
 		}
@@ -1236,10 +1237,10 @@ public class Singleton : MonoBehaviour{
 		ulong time = 0;
 
 		if(ObscuredPrefs.GetString(prefsName) != string.Empty){
-			if(DateTime.Now > DateTime.Parse(ObscuredPrefs.GetString(prefsName))){
+			if(DateTime.Now > DateTime.Parse(ObscuredPrefs.GetString(prefsName), CultureInfo.InvariantCulture)){
 				// Whole seconds since the stored time, rounded down; 0 when nothing is stored or
 				// the stored time is in the future.
-				time = (ulong)(DateTime.Now - DateTime.Parse(ObscuredPrefs.GetString(prefsName))).TotalSeconds;
+				time = (ulong)(DateTime.Now - DateTime.Parse(ObscuredPrefs.GetString(prefsName), CultureInfo.InvariantCulture)).TotalSeconds;
 			}
 		}
 
@@ -1251,7 +1252,7 @@ public class Singleton : MonoBehaviour{
 		if(ObscuredPrefs.GetString(str) != string.Empty){
 			DateTime dt = DateTime.Today;
 			DateTime prefsDate = DateTime.Parse(
-				ObscuredPrefs.GetString(str)
+				ObscuredPrefs.GetString(str), CultureInfo.InvariantCulture
 			);
 
 			// True when the stored date is before today's midnight, meaning a new day has started;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -8,7 +9,7 @@ using Xunit;
 
 public class ARSceneTests : GameTest
 {
-	static string Ago(int seconds) => DateTime.Now.AddSeconds(-seconds).ToString();
+	static string Ago(int seconds) => DateTime.Now.AddSeconds(-seconds).ToString(CultureInfo.InvariantCulture);
 
 	void ToThePark() => Run("call IndexScene.arButtonCallback", "wait 2");
 	void BackHome() => Run("call ARScene.prevButtonCallback", "wait 1");

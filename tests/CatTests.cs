@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -133,7 +134,7 @@ public class CatTests : GameTest
 		Assert.Equal(Term("ui/message/fish_character"), Status("kurota"));
 		ObscuredPrefs.SetString("parkCharacterKey", "");
 		Assert.Equal(Term("ui/message/other_character"), Status("mike"));
-		ObscuredPrefs.SetString("callCharacterTime", DateTime.Now.AddMinutes(-11).ToString());
+		ObscuredPrefs.SetString("callCharacterTime", DateTime.Now.AddMinutes(-11).ToString(CultureInfo.InvariantCulture));
 		Assert.Equal(Term("ui/message/came_character"), Status("lily"));
 
 		// kurota is at story 1, which is shipped: nothing to reset

@@ -141,7 +141,7 @@ public class ClockTests : GameTest
 	[Fact]
 	public void TheWeatherIsDrawnHourlyAndTheSkyFollowsTheClock()
 	{
-		Home(prefs: () => { ObscuredPrefs.SetString("weatherString", "rainy"); ObscuredPrefs.SetString("weatherStartTime", DateTime.Now.AddMinutes(-10).ToString()); });
+		Home(prefs: () => { ObscuredPrefs.SetString("weatherString", "rainy"); ObscuredPrefs.SetString("weatherStartTime", DateTime.Now.AddMinutes(-10).ToString(CultureInfo.InvariantCulture)); });
 		Assert.Equal("rainy", Singleton.nowWeatherString);
 		Assert.True(Index.groundPanelGameObject.transform.Find("weather/rainy").gameObject.activeSelf);
 		Assert.False(Index.groundKamomeGameObject.activeSelf);
@@ -152,7 +152,7 @@ public class ClockTests : GameTest
 		var night = DateTime.Now.Hour < 6 || DateTime.Now.Hour >= 18;
 		Assert.Equal(!night, Index.directionalLightGameObject.GetComponent<Light>().enabled);
 
-		Home(prefs: () => { ObscuredPrefs.SetString("weatherString", "rainy"); ObscuredPrefs.SetString("weatherStartTime", DateTime.Now.AddHours(-2).ToString()); });
+		Home(prefs: () => { ObscuredPrefs.SetString("weatherString", "rainy"); ObscuredPrefs.SetString("weatherStartTime", DateTime.Now.AddHours(-2).ToString(CultureInfo.InvariantCulture)); });
 		Assert.InRange((DateTime.Now - DateTime.Parse(ObscuredPrefs.GetString("weatherStartTime"))).TotalSeconds, 0, 60);
 		Assert.Equal(ObscuredPrefs.GetString("weatherString"), Singleton.nowWeatherString);
 	}
@@ -160,7 +160,7 @@ public class ClockTests : GameTest
 	[Fact]
 	public void TheParkSeatsItsVisitorsAndACalledCat()
 	{
-		Home(prefs: () => { ObscuredPrefs.SetInt("playerLevelInt", 3); ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddHours(-1).ToString()); });
+		Home(prefs: () => { ObscuredPrefs.SetInt("playerLevelInt", 3); ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddHours(-1).ToString(CultureInfo.InvariantCulture)); });
 		var visitors = ObscuredPrefs.GetString("parkCharacterKey").Split('@');
 		Assert.Equal(2, visitors.Length);
 		var seated = Index.goodsPanelGameObject.transform.Find("maruta=0");
@@ -170,9 +170,9 @@ public class ClockTests : GameTest
 		Home(prefs: () =>
 		{
 			ObscuredPrefs.SetString("parkCharacterKey", visitors[0]);
-			ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddMinutes(-1).ToString());
+			ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
 			ObscuredPrefs.SetString("callCharacter", caller + "=10");
-			ObscuredPrefs.SetString("callCharacterTime", DateTime.Now.AddSeconds(-60).ToString());
+			ObscuredPrefs.SetString("callCharacterTime", DateTime.Now.AddSeconds(-60).ToString(CultureInfo.InvariantCulture));
 		});
 		Assert.StartsWith(caller + "&", ObscuredPrefs.GetString("parkCharacterKey"));
 		Assert.Equal("", ObscuredPrefs.GetString("callCharacter"));
@@ -187,9 +187,9 @@ public class ClockTests : GameTest
 			ObscuredPrefs.SetString("goodsPositionDictionary", "beach_parasol=0,0:1,1:0");
 			ObscuredPrefs.SetString("haveShopGoodsDictionary", "beach_parasol=1");
 			ObscuredPrefs.SetString("weatherString", "rainy");
-			ObscuredPrefs.SetString("weatherStartTime", DateTime.Now.AddMinutes(-10).ToString());
+			ObscuredPrefs.SetString("weatherStartTime", DateTime.Now.AddMinutes(-10).ToString(CultureInfo.InvariantCulture));
 			ObscuredPrefs.SetString("callCharacter", ObscuredPrefs.GetString("comeCatList").Split(',')[1] + "=10");
-			ObscuredPrefs.SetString("callCharacterTime", DateTime.Now.AddSeconds(-60).ToString());
+			ObscuredPrefs.SetString("callCharacterTime", DateTime.Now.AddSeconds(-60).ToString(CultureInfo.InvariantCulture));
 		});
 		var called = ObscuredPrefs.GetString("comeCatList").Split(',')[1];
 		Assert.Equal("", ObscuredPrefs.GetString("parkCharacterKey"));

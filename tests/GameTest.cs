@@ -41,7 +41,7 @@ public abstract class GameTest : IDisposable
 	{
 		player.Start();
 		Run("wait 2");
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString());
+		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.ToString(CultureInfo.InvariantCulture));
 		ObscuredPrefs.SetInt("howto", 1);
 		prefs?.Invoke();
 	}

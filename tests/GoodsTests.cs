@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
@@ -180,14 +181,14 @@ public class GoodsTests : ShopGameTest
 	{
 		Action sunny = () =>
 		{
-			ObscuredPrefs.SetString("weatherStartTime", DateTime.Now.AddMinutes(-1).ToString());
+			ObscuredPrefs.SetString("weatherStartTime", DateTime.Now.AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
 			ObscuredPrefs.SetString("weatherString", "sunny");
 		};
 		Home(0, 2, () =>
 		{
 			ObscuredPrefs.SetString("goodsPositionDictionary", "maruta=0,0:3,7:90&takibi=0,0:7,4:90&ike=0,0:1,1:0&buranko=0,0:5,1:0&koinobori=0,0:6,6:0");
 			ObscuredPrefs.SetString("parkCharacterKey", "tony&buranko+0,0:5,1:0=p0");
-			ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddSeconds(-10).ToString());
+			ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddSeconds(-10).ToString(CultureInfo.InvariantCulture));
 			sunny();
 		});
 		var park = Find<IndexScene>().goodsPanelGameObject.transform;

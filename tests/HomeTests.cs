@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
@@ -62,17 +63,17 @@ public class HomeTests : GameTest
 	[Fact]
 	public void TheFishCaughtWhileAwayArriveAndDryAfterEightHoursWithoutIce()
 	{
-		Home("fish", "35", () => ObscuredPrefs.SetString("fishStartTime", DateTime.Now.AddSeconds(-301).ToString()));
+		Home("fish", "35", () => ObscuredPrefs.SetString("fishStartTime", DateTime.Now.AddSeconds(-301).ToString(CultureInfo.InvariantCulture)));
 		Assert.Equal(11, ObscuredPrefs.GetString("fishKeyStringList").Split(',').Length);
 		Assert.DoesNotContain("himono", ObscuredPrefs.GetString("fishKeyStringList"));
 
-		Home("fish,fish,fish", "35,36,37", () => ObscuredPrefs.SetString("fishStartTime", DateTime.Now.AddHours(-10.5).ToString()));
+		Home("fish,fish,fish", "35,36,37", () => ObscuredPrefs.SetString("fishStartTime", DateTime.Now.AddHours(-10.5).ToString(CultureInfo.InvariantCulture)));
 		var pile = ObscuredPrefs.GetString("fishKeyStringList").Split(',');
 		Assert.Equal(20, pile.Length);
 		Assert.Equal(new[] { "himono", "himono" }, pile.Take(2));
 		Assert.NotEqual("himono", pile[2]);
 
-		Home("fish", "35", () => { ObscuredPrefs.SetString("fishStartTime", DateTime.Now.AddHours(-10.5).ToString()); ObscuredPrefs.SetString("haveShopItemDictionary", "reel=0,drink=0,amulet=0,ice=40000"); });
+		Home("fish", "35", () => { ObscuredPrefs.SetString("fishStartTime", DateTime.Now.AddHours(-10.5).ToString(CultureInfo.InvariantCulture)); ObscuredPrefs.SetString("haveShopItemDictionary", "reel=0,drink=0,amulet=0,ice=40000"); });
 		Assert.DoesNotContain("himono", ObscuredPrefs.GetString("fishKeyStringList"));
 	}
 
@@ -192,7 +193,7 @@ public class HomeTests : GameTest
 			var friendKey = ObscuredPrefs.GetString("comeCatList").Split(',')[1];
 			ObscuredPrefs.SetString("characterHeartDictionary", "kurota=1," + friendKey + "=2");
 			ObscuredPrefs.SetString("parkCharacterKey", friendKey + "&maruta+0,0:3,7:90=p0");
-			ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddMinutes(-1).ToString());
+			ObscuredPrefs.SetString("parkCharacterTime", DateTime.Now.AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
 		});
 		var main = Index.characterPanel.transform.GetChild(0).Find("metarig/hips").gameObject;
 		Run($"press {Point(main)}", "release", "wait 1.5");

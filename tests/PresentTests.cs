@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -150,7 +151,7 @@ public class PresentTests : GameTest
 		// the app goes to the background for 100 seconds of the real clock; the home scene reloads
 		Run("pause");
 		Assert.NotEqual("", ObscuredPrefs.GetString("itemStartTime"));
-		ObscuredPrefs.SetString("itemStartTime", DateTime.Now.AddSeconds(-100).ToString());
+		ObscuredPrefs.SetString("itemStartTime", DateTime.Now.AddSeconds(-100).ToString(CultureInfo.InvariantCulture));
 		Run("resume");
 		Assert.InRange((long)Singleton.haveShopItemDictionary["drink"], drink - 102, drink - 99);
 		Assert.Equal(0L, (long)Singleton.haveShopItemDictionary["ice"]);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using TMPro;
@@ -166,7 +167,7 @@ public class ShopTests : ShopGameTest
 	public void AnItemOrBaitBoughtAnHourAfterThePauseKeepsItsTimeAfterARestart()
 	{
 		// the app last went to the background an hour ago
-		Action anHourAgo = () => ObscuredPrefs.SetString("itemStartTime", DateTime.Now.AddHours(-1).ToString());
+		Action anHourAgo = () => ObscuredPrefs.SetString("itemStartTime", DateTime.Now.AddHours(-1).ToString(CultureInfo.InvariantCulture));
 		Home(1000, 0, anHourAgo);
 		OpenShop("item");
 		Run("click UI_shop/contentsGameObject/ice", "call UI_shop.buyButtonCallback", "wait 0.5");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
@@ -66,7 +67,7 @@ public class StartTests : GameTest
 	public void ASpecialDayGivesItsFishAndDay28StartsANewCalendar()
 	{
 		NewPlayer();
-		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.AddDays(-1).ToString());
+		ObscuredPrefs.SetString("dailyBonusTimeString", DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
 		ObscuredPrefs.SetInt("bonusDateInt", 28);
 		ObscuredPrefs.SetString("bonusFishListString", "sardine,saury,octopus,turban_shell");
 		Relaunch();
@@ -84,10 +85,10 @@ public class StartTests : GameTest
 	public void TheSameDayAgainGivesNoBonusAndKeepsTheOneTaken()
 	{
 		NewPlayer();
-		// the bonus is shown, and the player leaves the app
-		Relaunch();
+		// the bonus is shown, and the player leaves the app; the device's region goes from month-first to day-first
+		Relaunch(() => CultureInfo.CurrentCulture = new CultureInfo("en-US"));
 		Run("wait 2", "pause");
-		Relaunch();
+		Relaunch(() => CultureInfo.CurrentCulture = new CultureInfo("en-GB"));
 		Run("wait 1");
 
 		Assert.True(InScene("IndexScene"));
