@@ -704,6 +704,10 @@ public class UI_bottle : MonoBehaviour {
 		if(deleteBool){
 
 			deleteFileFunction(selectThumbnailGameObject.name);
+			//20個以下になったら先頭から
+			if(Singleton.bottleList.Count <= 20){
+				nowLineInt = 0;
+			}
 			changeBottleThumbnailFunction();
 
 			contentsGameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(408,10+108*Mathf.CeilToInt(Singleton.bottleList.Count/4f));
@@ -928,8 +932,8 @@ public class UI_bottle : MonoBehaviour {
 	public void nextTextButtonCallback(){
 		messageIdInt ++;
 
-		if(messageStringList.Count <= messageIdInt){
-			messageIdInt = messageStringList.Count-1;
+		if((textModeString == "default" ? messageStringList : messageTranslateStringList).Count <= messageIdInt){
+			messageIdInt = (textModeString == "default" ? messageStringList : messageTranslateStringList).Count-1;
 
 			prevButtonCallback();
 		}else{
@@ -954,7 +958,7 @@ public class UI_bottle : MonoBehaviour {
 		}else{
 			infoPanelGameObject.transform.Find("prevTextButton").gameObject.SetActive(true);
 		}
-		if(messageStringList.Count-1==messageIdInt){
+		if((textModeString == "default" ? messageStringList : messageTranslateStringList).Count-1==messageIdInt){
 			infoPanelGameObject.transform.Find("nextTextButton").gameObject.SetActive(false);
 		}else{
 			infoPanelGameObject.transform.Find("nextTextButton").gameObject.SetActive(true);

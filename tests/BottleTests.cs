@@ -140,6 +140,11 @@ public class BottleTests : GameTest
 		ui.contentsGameObject.transform.localPosition = new Vector3(0, 10 + 216, 0);
 		Run("wait 0.1");
 		Assert.Equal(names.Skip(8), Thumbnails(ui));
+
+		// four deleted down there leave twenty, which all show again from the first
+		foreach (var name in names.Skip(8).Take(4))
+			Run("call UI_bottle.deleteButtonCallback", "click UI_bottle/contentsGameObject/" + name, "call UI_bottle.sendPrevSaveYesButtonCallback", "wait 0.1");
+		Assert.Equal(names.Take(8).Concat(names.Skip(12)), Thumbnails(ui));
 		NoExceptions();
 	}
 
@@ -164,6 +169,12 @@ public class BottleTests : GameTest
 		Run("call UI_bottle.translateButtonCallback", "wait 1");
 		Assert.Equal("English", button.Find("TextMesh").GetComponent<TMPro.TextMeshProUGUI>().text);
 		Assert.Equal("Bottle 0", Text(ui.infoPanelGameObject, "infoPanel/infoText"));
+
+		// the translation service answers with an error page: one page, and next leaves it
+		Run("call UI_bottle.OnTranslationReady <!DOCTYPE", "wait 1");
+		Assert.Equal(Term("ui/error/translate"), Text(ui.infoPanelGameObject, "infoPanel/infoText"));
+		Assert.False(ui.infoPanelGameObject.transform.Find("nextTextButton").gameObject.activeSelf);
+		Run("call UI_bottle.nextTextButtonCallback", "wait 1");
 		NoExceptions();
 	}
 
