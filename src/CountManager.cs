@@ -191,12 +191,19 @@ public class CountManager : SingletonMonoBehaviour<CountManager>
         // own message.
         achievePanel.transform.Find("shareButton").GetComponent<Button>().onClick.AddListener(() => shareButtonCallback(msgStr));
 
+        // The slot is freed by this manager, which outlives the scene, so a scene change that
+        // destroys the panel and its tweens first does not keep the slot taken.
+        Invoke("freeAchieveDelayFunction", achiveDelayFloat + 6.3f);
         achiveDelayFloat += 6.6f;
     }
 
     void endAchieveFunction(GameObject go)
     {
         Destroy(go);
+    }
+
+    void freeAchieveDelayFunction()
+    {
         // Frees this pop-up's slot in the delay queue.
         achiveDelayFloat -= 6.6f;
     }

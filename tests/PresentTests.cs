@@ -183,6 +183,13 @@ public class PresentTests : GameTest
 		Run("wait 7");
 		Assert.False(panels[0]);
 		Assert.False(panels[1]);
+
+		// a pop-up whose scene is left at once still frees its slot: the next one comes in at once
+		CountManager.Instance.getAchievementFunction(0, "one", "");
+		Run("call IndexScene.shopButtonCallback", "wait 8");
+		CountManager.Instance.getAchievementFunction(0, "two", "");
+		Run("wait 1");
+		Assert.Equal(152f, GameObject.Find("AchievementPanel(Clone)").transform.localPosition.y, 2);
 	}
 
 	[Fact]
