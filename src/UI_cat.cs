@@ -260,9 +260,9 @@ public class UI_cat : MonoBehaviour
 	private IEnumerator Share (string text, string url, string streamAssetsImagePath)
 	{
 		// The image is read through WWW because the streaming assets path may not be a plain file
-		// path on every platform. It is then written to the cache folder so the share call gets a
-		// real file.
-		WWW _www = new WWW (streamAssetsImagePath);
+		// path on every platform; a plain file path gets the file scheme, which WWW needs. It is
+		// then written to the cache folder so the share call gets a real file.
+		WWW _www = new WWW ((streamAssetsImagePath.Contains ("://") ? string.Empty : "file://") + streamAssetsImagePath);
 
 		yield return _www;
 
@@ -270,6 +270,7 @@ public class UI_cat : MonoBehaviour
 
 		// ファイルを生成
 		File.WriteAllBytes (_imagePath, _www.bytes);
+		_www.Dispose ();
 
 		SocialConnector.SocialConnector.Share (text, url, _imagePath);
 	}

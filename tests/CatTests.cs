@@ -92,7 +92,7 @@ public class CatTests : GameTest
 		Run("call UI_cat.snsButtonCallback");
 		for (int i = 0; i < 500 && SocialConnector.SocialConnector.lastText == null; i++) { System.Threading.Thread.Sleep(10); Run("wait 0.1"); }
 		Assert.Equal(Term("ui/cat/sns_info"), SocialConnector.SocialConnector.lastText);
-		Assert.True(File.Exists(SocialConnector.SocialConnector.lastImagePath));
+		Assert.NotEmpty(File.ReadAllBytes(SocialConnector.SocialConnector.lastImagePath));
 
 		// no story 3 is shipped for mike: his story has run out and can be reset
 		Assert.True(Active(info, "resetStoryButton"));

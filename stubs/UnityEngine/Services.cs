@@ -35,7 +35,8 @@ namespace UnityEngine
 		}
 		public static string dataPath => Sub("Data");
 		public static string temporaryCachePath => Sub("Cache");
-		public static string streamingAssetsPath => Sub("StreamingAssets");
+		/// <summary>src/StreamingAssets as the build copies it beside the game.</summary>
+		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		static string Sub(string name) { var d = Path.Combine(persistentDataPath, name); Directory.CreateDirectory(d); return d; }
 
 		public static SystemLanguage systemLanguage

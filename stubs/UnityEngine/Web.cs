@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's WWW and WWWForm: real HTTP. GAME_SERVER_URL, when set, replaces the scheme and
-// host of every URL, so the game's servers resolve to the servers' stand-in (stubs/Server) on this machine.
+// Stand-in for the Unity engine's WWW and WWWForm: real HTTP, and a local file for a file:// URL. GAME_SERVER_URL,
+// when set, replaces the scheme and host of every other URL, so the game's servers resolve to the servers' stand-in
+// (stubs/Server) on this machine.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -34,6 +35,7 @@ namespace UnityEngine
 			{
 				try
 				{
+					if (target.StartsWith("file://")) { body = System.IO.File.ReadAllBytes(new Uri(target).LocalPath); return; }
 					HttpResponseMessage r = form == null
 						? await client.GetAsync(target)
 						: await client.PostAsync(target, new FormUrlEncodedContent(form.fields));
@@ -47,7 +49,7 @@ namespace UnityEngine
 		internal static string Redirect(string url)
 		{
 			var server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-			if (string.IsNullOrEmpty(server) || !Uri.TryCreate(url, UriKind.Absolute, out var u)) return url;
+			if (string.IsNullOrEmpty(server) || !Uri.TryCreate(url, UriKind.Absolute, out var u) || u.IsFile) return url;
 			return server.TrimEnd('/') + u.PathAndQuery;
 		}
 
