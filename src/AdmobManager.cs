@@ -109,17 +109,17 @@ public class AdmobManager : SingletonMonoBehaviour <AdmobManager>
 				is_close_interstitial = false;
 		}
 
+		// RequestInterstitial destroys the closed ad before it loads the next one.
 		private void HandleAdClosed (object sender, System.EventArgs e)
 		{
 				is_close_interstitial = true;
-				interstitial.Destroy ();
 				RequestInterstitial ();
 		}
 
-		// インタースティシャル広告を破棄する
+		// インタースティシャル広告を破棄する(閉じた広告はRequestInterstitialが破棄する)
 		public void InterstitialDestroy ()
 		{
-				if (is_close_interstitial) {
+				if (!is_close_interstitial) {
 						interstitial.Destroy ();
 				}
 				RequestInterstitial ();

@@ -19,9 +19,11 @@ public static class AndroidRankingUtility
 			callBack = success => Debug.Log(success ? "認証成功" : "認証失敗");
 		}
 
-		// These subscriptions are added on every call and never removed here, so repeated Auth
-		// calls stack handlers on the same events.
+		// The handlers are taken off before they are added, so repeated Auth calls do not stack
+		// them on the same events.
+		GooglePlayManager.ActionScoreSubmited -= ReportScoreCallBack;
 		GooglePlayManager.ActionScoreSubmited += ReportScoreCallBack;
+		GooglePlayManager.ActionAchievementUpdated -= ReportProgressCallBack;
 		GooglePlayManager.ActionAchievementUpdated += ReportProgressCallBack;
 
 		// 認証結果受信イベント

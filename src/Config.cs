@@ -80,7 +80,7 @@ public static class Config
         {AchievementType.Achievement2, "ここにAndroidのアチーブメントID2"},
         {AchievementType.Achievement3, "ここにAndroidのアチーブメントID3"},
         {AchievementType.Achievement4, "ここにAndroidのアチーブメントID4"},
-        {AchievementType.Achievement5, "ここにAndroidのアチーブメントID4"}
+        {AchievementType.Achievement5, "ここにAndroidのアチーブメントID5"}
     };
 
     /// <summary>

@@ -27,6 +27,7 @@ public class UI_cat : MonoBehaviour
 	public GameObject selectThumbnailGameObject;
 
 	private int headerPercentInt;
+	private string tabModeString = "friend";
 	private int selectFishPriceInt;
 
 	public GameObject forcedButtonGameObject;
@@ -183,6 +184,7 @@ public class UI_cat : MonoBehaviour
 	public void tabButtonCallback (string mode)
 	{
 		SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("click_1");
+		tabModeString = mode;
 		newMarkFunction ();
 		foreach (Transform tabButtonPanel in footerSetGameObject.transform.Find("tabButtonPanel")) {
 			tabButtonPanel.GetComponent<Button> ().interactable = true;
@@ -350,8 +352,9 @@ public class UI_cat : MonoBehaviour
 			scrollViewGameObject.SetActive (true);
 			infoPanelGameObject.SetActive (false);
 			footerSetGameObject.SetActive (true);
-			headerSetGameObject.transform.Find("Text").GetComponent<Text>().text = string.Format(I2.Loc.ScriptLocalization.Get ("ui/cat/title_cat_friend"), Singleton.characterHeartDictionary.Count);
-			headerSetGameObject.transform.Find("subText").GetComponent<Text>().text = headerPercentInt + "%";
+			// The header goes back to that of the tab the profile was opened from.
+			headerSetGameObject.transform.Find("Text").GetComponent<Text>().text = string.Format(I2.Loc.ScriptLocalization.Get ("ui/cat/title_cat_" + tabModeString), Singleton.characterHeartDictionary.Count);
+			headerSetGameObject.transform.Find("subText").GetComponent<Text>().text = tabModeString == "friend" ? headerPercentInt + "%" : string.Empty;
 		} else {
 			contentsLoadPanelGameObject.SetActive (true);
 			SingletonMonoBehaviour<FadeManager>.Instance.LoadAsyncLevel ("IndexScene");

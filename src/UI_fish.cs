@@ -76,7 +76,7 @@ public class UI_fish : MonoBehaviour
             footerSetGameObject.SetActive(true);
 
             headerSetGameObject.transform.Find("Text").GetComponent<Text>().text = ScriptLocalization.Get("ui/fish/title_fish_" + tabModeString);
-            headerSetGameObject.transform.Find("subText").GetComponent<Text>().text = headerPercentInt + "%";
+            headerSetGameObject.transform.Find("subText").GetComponent<Text>().text = tabModeString == "mission" ? string.Empty : headerPercentInt + "%";
 
             // Refreshes the count on the thumbnail that was opened, since a buy or sell may have
             // changed it while the detail panel was showing.

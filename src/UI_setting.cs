@@ -561,6 +561,8 @@ public class UI_setting : MonoBehaviour {
 			// as an "ng:" reply whose "data" names a localization key.
 			if (www.text.IndexOf("ok:") > -1) {
 				subDict = Singleton.readJsonDataToDictionaryStringFunction (www.text.Replace ("ok:", string.Empty));
+				if (!subDict.ContainsKey ("amount")) subDict ["amount"] = null;
+				if (!subDict.ContainsKey ("limit")) subDict ["limit"] = null;
 				Debug.Log(subDict["amount"] == string.Empty);
 				// A missing, "null" or empty amount or limit is shown as 0, so the format string
 				// always gets a number.
@@ -791,9 +793,9 @@ public class UI_setting : MonoBehaviour {
 	}
 
 	public void cloudMailButtonCallback() {
-		// Both the subject and the body are URL-escaped, and the body includes the user ID for the
-		// transfer.
-		Application.OpenURL ("mailto:?subject=" + WWW.EscapeURL (string.Format(ScriptLocalization.Get ("ui/setting/cloud/mail_title"),ScriptLocalization.Get ("info/app_name_full"))) + "&body=" + WWW.EscapeURL (string.Format(ScriptLocalization.Get ("ui/setting/cloud/mail_script"), ScriptLocalization.Get ("info/app_name_full"),ObscuredPrefs.GetString("userId"))));
+		// Both the subject and the body are URL-escaped with spaces as %20, which mail apps read
+		// (a form's + would show as is), and the body includes the user ID for the transfer.
+		Application.OpenURL ("mailto:?subject=" + WWW.EscapeURL (string.Format(ScriptLocalization.Get ("ui/setting/cloud/mail_title"),ScriptLocalization.Get ("info/app_name_full"))).Replace ("+", "%20") + "&body=" + WWW.EscapeURL (string.Format(ScriptLocalization.Get ("ui/setting/cloud/mail_script"), ScriptLocalization.Get ("info/app_name_full"),ObscuredPrefs.GetString("userId"))).Replace ("+", "%20"));
 	}
 
 	/// <summary>
