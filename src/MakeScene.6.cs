@@ -478,10 +478,6 @@ public partial class MakeScene : MonoBehaviour
 
 			}
 
-			// This line runs after the month mapping, so "realtime" shows the summer panel and
-			// colours.
-			groundStr = "summer";
-
 		}
 		else
 		{

@@ -828,8 +828,6 @@ public class StoryScene : MonoBehaviour
 
                 seasonString = "winter";
             }
-
-            seasonString = "summer";
         }
 
         GameObject seasonGameObject = groundPanelGameObject.transform.Find("season").Find(seasonString).gameObject;

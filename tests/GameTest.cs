@@ -78,6 +78,9 @@ public abstract class GameTest : IDisposable
 
 	protected void Tap(GameObject go) => Run("tap " + Point(go));
 
+	/// <summary>The season that "realtime" stands for this month.</summary>
+	protected static string ThisSeason => "winter,winter,spring,spring,spring,summer,summer,summer,autumn,autumn,autumn,winter".Split(',')[DateTime.Now.Month - 1];
+
 	/// <summary>Where a story is kept on the device, as a download or the maker keeps it.</summary>
 	protected string StoryFile(string mode, string id) => Path.Combine(Directory.CreateDirectory(Path.Combine(dataDir, "story", mode)).FullName, id + ".json");
 

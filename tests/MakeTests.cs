@@ -205,6 +205,10 @@ public class MakeTests : GameTest
 		var c = Story.talk_a[0].common_setting;
 		Assert.Equal(new[] { "still_moon_320x320", "kirakira", "sea", "coin", "pier", "20", "rainy", "winter", "90", "in_1" },
 			new[] { c.still, c.effect, c.bgm, c.se, c.place, c.time, c.weather, c.season, c.rotate, c.zoom });
+
+		// realtime is the season of this month
+		Pick("backgroundInfoPanelGameObject/seasonDropdown", 0);
+		Assert.True(s.groundPanelGameObject.transform.Find("season/" + ThisSeason).gameObject.activeSelf);
 		NoExceptions();
 	}
 

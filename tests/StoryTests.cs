@@ -165,6 +165,8 @@ public class StoryTests : GameTest
 		Run("wait 2");
 		Assert.False(s.titlePanelGameObject.activeSelf);
 		Assert.Equal("Sing with me!", Text(s.characterFukidashiAGameObject, "Text"));
+		// a page with no season set shows this month's
+		Assert.Equal(new[] { ThisSeason }, s.groundPanelGameObject.transform.Find("season").Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
 		// each stage page puts one penlight in the left hand
 		Run("call StoryScene.nextPageButtonCallback", "wait 0.5", "call StoryScene.nextPageButtonCallback", "wait 0.5");
 		Assert.Equal("Once more!", Text(s.characterFukidashiAGameObject, "Text"));
