@@ -223,7 +223,11 @@ public class UI_story : MonoBehaviour {
 		// The thumbnail's name is the story key, so it names both the file and the saved-list
 		// entry.
 		deleteFileFunction(selectThumbnailGameObject.name);
-		// The visible slots are redrawn after the delete so they move past the removed story.
+		// The visible slots are redrawn after the delete so they move past the removed story;
+		// ten or fewer stories all fit, so they are drawn from the first again.
+		if (Singleton.userStoryList.Count <= 10) {
+			nowLineInt = 0;
+		}
 		changeBottleThumbnailFunction();
 		contentsGameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(contentsGameObject.GetComponent<RectTransform>().sizeDelta.x,(float)(41 * Singleton.userStoryList.Count));
 		windowPanelGameObject.SetActive(false);

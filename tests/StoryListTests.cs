@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.UI;
@@ -59,6 +60,30 @@ public class StoryListTests : GameTest
 		NoExceptions();
 		Run("call IndexScene.userStoryButtonCallback", "wait 1", "call UI_story.sendButtonCallback", "wait 1");
 		Assert.True(InScene("MakeScene"));
+	}
+
+	static string[] Shown(UI_story list) => list.thumbnailStoryGameObjectList.Where(t => t.activeSelf).Select(t => t.name).ToArray();
+
+	[Fact]
+	public void PastTenStoriesTheListScrollsAndADeleteDownThereListsTheRestFromTheFirst()
+	{
+		var ids = Enumerable.Range(1, 11).Select(i => i.ToString()).ToArray();
+		LaterLaunch(() =>
+		{
+			foreach (var id in ids) File.WriteAllText(StoryFile("user", id), Walk);
+			ObscuredPrefs.SetString("userStoryList", string.Join(",", ids));
+		});
+		Run("call IndexScene.userStoryButtonCallback", "wait 1");
+		var list = Find<UI_story>();
+		Assert.Equal(ids.Take(10), Shown(list));
+		// the player scrolls down a row
+		list.contentsGameObject.transform.localPosition = new Vector3(0, 20.5f + 41, 0);
+		Run("wait 0.1");
+		Assert.Equal(ids.Skip(1), Shown(list));
+
+		Run("call UI_story.deleteButtonCallback", "click UI_story/contentsGameObject/5", "call UI_story.deleteYesButtonCallback", "wait 0.1");
+		Assert.Equal(ids.Take(4).Concat(ids.Skip(5)), Shown(list));
+		NoExceptions();
 	}
 
 	[Fact]
