@@ -418,7 +418,8 @@ public partial class MakeScene : MonoBehaviour {
 				particleSystem.Stop();
 				// The skybox is copied so that the tint change does not touch the skybox_default
 				// asset itself.
-				Material nowskyboxmaterial = new Material(RenderSettings.skybox);
+				Destroy(skybox_overcast);
+				Material nowskyboxmaterial = skybox_overcast = new Material(RenderSettings.skybox);
 				RenderSettings.skybox = nowskyboxmaterial;
 				Color color = nowskyboxmaterial.GetColor("_SkyTint");
 				// A tint of -1 on every channel darkens the default sky, which stands in for a
@@ -442,7 +443,8 @@ public partial class MakeScene : MonoBehaviour {
 			if (this.getCommonClassFunction().weather == "cloudy" || this.getCommonClassFunction().weather == "rainy" || this.getCommonClassFunction().weather == "storm" || this.getCommonClassFunction().weather == "snowy") {
 				// This is the same copy-then-tint step as the night branch, but a milder -0.1
 				// gives a dim overcast day with the sun disc hidden.
-				Material nowskyboxmaterial = new Material(RenderSettings.skybox);
+				Destroy(skybox_overcast);
+				Material nowskyboxmaterial = skybox_overcast = new Material(RenderSettings.skybox);
 				RenderSettings.skybox = nowskyboxmaterial;
 				Color color = nowskyboxmaterial.GetColor("_SkyTint");
 				color.r = -0.1f;

@@ -43,6 +43,8 @@ public partial class MakeScene : MonoBehaviour
     public Material skybox_cloudy;
     public Material skybox_sunset;
     public Material skybox_star;
+    // The overcast sky's copy of skybox_default, destroyed when the next copy replaces it.
+    Material skybox_overcast;
     public Material nowSeaMaterial;
     public Material sea_normal;
     public Material sea_night;

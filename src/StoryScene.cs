@@ -37,6 +37,8 @@ public class StoryScene : MonoBehaviour
     public Material skybox_cloudy;
     public Material skybox_sunset;
     public Material skybox_star;
+    // The overcast sky's copy of skybox_default, destroyed when the next copy replaces it.
+    Material skybox_overcast;
 
     //海
     public Material nowSeaMaterial;
@@ -3120,7 +3122,8 @@ public class StoryScene : MonoBehaviour
 
                 // A new Material is made from the skybox so the tint change does not touch the
                 // shared skybox_default asset.
-                Material newSkybox = new Material (RenderSettings.skybox);
+                Destroy (skybox_overcast);
+                Material newSkybox = skybox_overcast = new Material (RenderSettings.skybox);
                 RenderSettings.skybox = newSkybox;
                 Color skyboxColor = newSkybox.GetColor ("_SkyTint");
                 // A negative tint on every channel pushes the sky to near black for overcast
@@ -3152,7 +3155,8 @@ public class StoryScene : MonoBehaviour
 
             if (weatherString == "cloudy" || weatherString == "rainy" || weatherString == "storm") {
 
-                Material newSkybox = new Material (RenderSettings.skybox);
+                Destroy (skybox_overcast);
+                Material newSkybox = skybox_overcast = new Material (RenderSettings.skybox);
                 RenderSettings.skybox = newSkybox;
                 Color skyboxColor = newSkybox.GetColor ("_SkyTint");
                 skyboxColor.r = -0.1f;

@@ -194,6 +194,11 @@ public class MakeTests : GameTest
 		var light = s.directionalLightGameObject;
 		Assert.False(light.GetComponent<Light>().enabled);
 		Assert.Equal(-1f, RenderSettings.skybox.GetColor("_SkyTint").r);
+		// the sky is redone each second, and the copy it replaces is destroyed
+		var sky = RenderSettings.skybox;
+		Run("wait 1");
+		Assert.False(sky);
+		Assert.Equal(-1f, RenderSettings.skybox.GetColor("_SkyTint").r);
 		Pick("backgroundInfoPanelGameObject/seasonDropdown", 4);
 		Assert.True(s.groundPanelGameObject.transform.Find("season/winter").gameObject.activeSelf);
 		Assert.Equal(Color.white, s.groundMaterial.color);
