@@ -315,7 +315,7 @@ public partial class MakeScene: MonoBehaviour {
 	//吹き出しのポジションを調整
 	private void changeFukidashiPositionFunction(GameObject fukidashi) {
             // 紐づいているキャラの座標を現在のメインカメラから2D座標に変換して移動させる
-            GameObject tempGameObject = characterAGameObject;
+            GameObject tempGameObject = null;
             switch (fukidashi.name) {
                 case "character_a":
                     if (characterAGameObject != null) {

@@ -194,11 +194,13 @@ public partial class MakeScene : MonoBehaviour {
                 var streamWriter = (StreamWriter)null;
                 var fileInfo = new FileInfo(filePath);
 
-                streamWriter = fileInfo.CreateText();
-
-                streamWriter.WriteLine(_json);
-                streamWriter.Flush();
-                streamWriter.Close();
+                // The writer is closed even when a write fails.
+                using (streamWriter = fileInfo.CreateText())
+                {
+                    streamWriter.WriteLine(_json);
+                    streamWriter.Flush();
+                    streamWriter.Close();
+                }
             }
             catch (IsolatedStorageException)
             {
@@ -268,12 +270,13 @@ public partial class MakeScene : MonoBehaviour {
 
         WWW www = new WWW(url);
         yield return www;
+        // A failed request keeps the current story.
         if (www.error == null)
         {
             Debug.Log(www.text);
+            storyClass = JsonUtility.FromJson<Singleton.StoryClass>(www.text);
         }
-
-        storyClass = JsonUtility.FromJson<Singleton.StoryClass>(www.text);
+        www.Dispose();
     }
 
     public void prevIndexButtonCallback()

@@ -277,16 +277,20 @@ public partial class MakeScene : MonoBehaviour
                 // The dropdowns rebuilt below therefore see the new data even if the write fails.
                 DevelopClass developTempClass = JsonUtility.FromJson<DevelopClass>(jsonText);
                 developClass = developTempClass;
-                Debug.Log(developTempClass.sheet[developTempClass.sheet.Count - 1].sheet[0].PLAYER);
+                if (developTempClass.sheet.Count > 0 && developTempClass.sheet[developTempClass.sheet.Count - 1].sheet.Count > 0)
+                    Debug.Log(developTempClass.sheet[developTempClass.sheet.Count - 1].sheet[0].PLAYER);
                 string json = JsonUtility.ToJson(developTempClass);
                 System.IO.StreamWriter streamWriter;
                 // CreateText creates the file or truncates an existing one, so each save fully
                 // replaces the previous develop.json or story file.
                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(fileName);
-                streamWriter = fileInfo.CreateText();
-                streamWriter.WriteLine(json);
-                streamWriter.Flush();
-                streamWriter.Close();
+                // The writer is closed even when a write fails.
+                using (streamWriter = fileInfo.CreateText())
+                {
+                    streamWriter.WriteLine(json);
+                    streamWriter.Flush();
+                    streamWriter.Close();
+                }
                 // The spreadsheet dropdowns are rebuilt only after a successful write. An IO
                 // failure is caught and printed, and the dropdowns keep their old keys.
                 initDropdownFunction("spreadsheet");
@@ -298,10 +302,13 @@ public partial class MakeScene : MonoBehaviour
                 string json = JsonUtility.ToJson(storyTempClass);
                 System.IO.StreamWriter streamWriter;
                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(fileName);
-                streamWriter = fileInfo.CreateText();
-                streamWriter.WriteLine(json);
-                streamWriter.Flush();
-                streamWriter.Close();
+                // The writer is closed even when a write fails.
+                using (streamWriter = fileInfo.CreateText())
+                {
+                    streamWriter.WriteLine(json);
+                    streamWriter.Flush();
+                    streamWriter.Close();
+                }
             }
         }
         catch (System.IO.IsolatedStorage.IsolatedStorageException)

@@ -166,11 +166,12 @@ public class StoryScene : MonoBehaviour
         SingletonMonoBehaviour<AdmobManager>.Instance.BannerHide();
 
         Debug.Log("ストーリー" + Singleton.storyModeString);
-        //データ読み込み
-        storyClass = JsonUtility.FromJson<Singleton.StoryClass>(loadFileFunction(Singleton.storyFileNameString));
+        //データ読み込み(読めなければ、新しいバージョンの物語と同じくエラーウィンドウ)
+        string storyString = loadFileFunction(Singleton.storyFileNameString);
+        storyClass = storyString == "ERROR" ? null : JsonUtility.FromJson<Singleton.StoryClass>(storyString);
 
         //バージョンチェック
-        if (storyClass.version > Singleton.version) {
+        if (storyClass == null || storyClass.version > Singleton.version) {
 
             errorWindowGameObject.SetActive (true);
             Singleton.openWindowAnimationFunction (this.errorWindowGameObject.transform.Find ("window").gameObject);
@@ -3098,7 +3099,8 @@ public class StoryScene : MonoBehaviour
         // with what talkFunction chose.
         if (weatherString == string.Empty || weatherString == null || weatherString == "random") {
 
-            weatherString = Singleton.nowWeatherString;
+            // Before any has been set there, talkFunction keeps the weather it rolled in prefs.
+            weatherString = Singleton.nowWeatherString != string.Empty ? Singleton.nowWeatherString : ObscuredPrefs.GetString("weatherString");
         }
 
         GameObject adjustParticleGameObject = groundPanelGameObject.transform.Find("Particle Star").GetComponent<ParticleSystem>().gameObject;

@@ -24,6 +24,8 @@ public class Typer : MonoBehaviour
     {
         // Converts the escaped "¥n" marker into real line breaks before typing.
         text = str.Replace("¥n", "\n");
+        // A typing still running stops, so only one writes the label.
+        StopAllCoroutines();
         StartCoroutine("TypeIn");
     }
 
@@ -32,9 +34,8 @@ public class Typer : MonoBehaviour
         float time = 0;
         while (time < startDelay)
         {
-            // Counts fixed-step time once per rendered frame, so the delay is in frames times
-            // fixedDeltaTime, not real time.
-            time += Time.fixedDeltaTime;
+            // Counts the time of each rendered frame, so the delay is in seconds.
+            time += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }
 
@@ -46,7 +47,7 @@ public class Typer : MonoBehaviour
             time = 0;
             while (time < typeDelay)
             {
-                time += Time.fixedDeltaTime;
+                time += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
             }
         }

@@ -679,7 +679,6 @@ namespace UnityEngine
 		public static float realtimeSinceStartup => (float)unscaledTimeAsDouble;
 		public static int frameCount { get; internal set; }
 		public static float timeScale = 1f;
-		public static float fixedDeltaTime = 0.02f;
 		internal static void Reset() { timeAsDouble = unscaledTimeAsDouble = 0; frameCount = 0; timeScale = 1; }
 	}
 }

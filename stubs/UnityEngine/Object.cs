@@ -195,6 +195,7 @@ namespace UnityEngine
 			return routine == null ? null : EngineHost.StartCoroutine(this, routine);
 		}
 
+		public void StopAllCoroutines() => EngineHost.StopCoroutines(this, co => true);
 		public void Invoke(string methodName, float time) => EngineHost.Invoke(this, methodName, time, -1);
 	}
 
