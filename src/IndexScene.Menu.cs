@@ -448,24 +448,24 @@ public partial class IndexScene : MonoBehaviour
 			shutterButtonGameObject.SetActive(false);
 			bottlePrevButtonGameObject.SetActive(false);
 			// The title image is shown only while the screenshot is taken, so it appears in the
-			// shared picture. Callback2 hides it again.
+			// shared picture. sharePhotoFunction hides it again.
 			titleImageGameObject.SetActive(true);
 
 			cameraMoveRotateButtonGameObject.SetActive(false);
 
-			StartCoroutine(ScreenshotCaptor.Capture("ss.png", Callback));
+			StartCoroutine(ScreenshotCaptor.Capture("ss.png", endCaptureFunction));
 
 		}
 
 
 	}
-	void Callback(){
+	void endCaptureFunction(){
 		loadingPanelGameObject.SetActive(true);
 		// Waits 2 seconds before sharing, with the loading panel up, before the shared file
 		// "ss.png" is read.
-		Invoke("Callback2", 2f);
+		Invoke("sharePhotoFunction", 2f);
 	}
-	void Callback2(){
+	void sharePhotoFunction(){
 		loadingPanelGameObject.SetActive(false);
 		// The file path is built from GetImgPath, so "ss.png" is expected to be written to
 		// persistentDataPath by ScreenshotCaptor.Capture.
