@@ -865,10 +865,10 @@ public partial class IndexScene : MonoBehaviour
 
 
 		//オブジェ消す
-		GameObject activeSeasonObj = groundPanelGameObject.transform.Find("weather").Find(weatherStr).gameObject;
+		GameObject activeWeatherObj = groundPanelGameObject.transform.Find("weather").Find(weatherStr).gameObject;
 		foreach (Transform child in groundPanelGameObject.transform.Find("weather"))
 		{
-			if (child.gameObject == activeSeasonObj)
+			if (child.gameObject == activeWeatherObj)
 			{
 				child.gameObject.SetActive(true);
 			}
