@@ -652,7 +652,7 @@ public partial class IndexScene : MonoBehaviour {
 						mats[i].mainTexture = (Texture)Resources.Load("Textures/cat/" + key + "/body");
 					}else if (mats[i].name.IndexOf("face") != -1){
 						mats[i].name = "face";						
-						mats[i].mainTexture = (Texture)Resources.Load("Textures/cat/" + key + "/face_" + tempTexture) as Texture;
+						mats[i].mainTexture = (Texture)Resources.Load("Textures/cat/" + key + "/face_" + tempTexture);
 					}
 				}
 			}			
