@@ -266,9 +266,9 @@ public partial class IndexScene : MonoBehaviour
 
 			// Terms look like "fish/name/<id>"; index 2 is the id that haveNewFishList stores. A
 			// term with fewer than three parts would throw here.
-			string b = termsList[i].Split('/')[2];
+			string fishKeyString = termsList[i].Split('/')[2];
 
-			if(Singleton.haveNewFishList.Contains(b)){
+			if(Singleton.haveNewFishList.Contains(fishKeyString)){
 				localNewFishCount++;
 			}
 
