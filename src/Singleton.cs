@@ -543,7 +543,7 @@ public class Singleton : MonoBehaviour{
 
 		// getTimeFunction returns 0 when the stored time is missing or later than now, so a clock
 		// set backwards takes no time off the timers.
-		long nowTime = (long)Singleton.getTimeFunction("itemStartTime");
+		long passTimeLong = (long)Singleton.getTimeFunction("itemStartTime");
 		string baitString = ObscuredPrefs.GetString("selectBait");
 		if(baitString != string.Empty){
 			string[] splitString = baitString.Split("="[0]);
@@ -551,7 +551,7 @@ public class Singleton : MonoBehaviour{
 			// The saved bait value minus the seconds elapsed since "itemStartTime" gives the
 			// seconds still left; e.g. 600 saved and 250 elapsed leaves 350. The result can go
 			// negative, which countDownFunction treats as expired.
-			selectBaitTimeLong = (long.Parse(splitString[1]) - nowTime);
+			selectBaitTimeLong = (long.Parse(splitString[1]) - passTimeLong);
 		}
 
 		haveShopItemDictionary = new Dictionary<string,ObscuredLong>();
@@ -562,7 +562,7 @@ public class Singleton : MonoBehaviour{
 				string[] splitString_2 = splitString[i].Split("="[0]);
 				haveShopItemDictionary.Add(
 					splitString_2[0],
-					(long.Parse(splitString_2[1]) - nowTime)
+					(long.Parse(splitString_2[1]) - passTimeLong)
 				);
 			}
 		}
