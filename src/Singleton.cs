@@ -474,12 +474,12 @@ public class Singleton : MonoBehaviour{
 		if(debugBool){
 			haveFishDictionary["fish"] = 50000;
 			
-			List<string> fish_name_ja = LocalizationManager.GetTermsList("fish/name");
+			List<string> fishTermList = LocalizationManager.GetTermsList("fish/name");
 
-			for(int i = 0; i < fish_name_ja.Count; i++){
+			for(int i = 0; i < fishTermList.Count; i++){
 				// The fish key is the third part of each "fish/name/..." term; in debug mode every
 				// missing fish is given 99.
-				string str = fish_name_ja[i].Split("/"[0])[2];
+				string str = fishTermList[i].Split("/"[0])[2];
 				if(!haveFishDictionary.ContainsKey(str)){
 					haveFishDictionary[str] = 99;
 				}
@@ -570,13 +570,13 @@ public class Singleton : MonoBehaviour{
 		/*
 		 * 未課金ユーザーでも新しく入れたアイテムを使えるように
 		 */
-		List<string> item_name_ja = LocalizationManager.GetTermsList("shop_item/name");
+		List<string> itemTermList = LocalizationManager.GetTermsList("shop_item/name");
 
 		// Every item term from the localization table is added with 0 seconds, so newly added
 		// items have a key even if never bought; countDownFunction and the save loop rely on every
 		// key being present.
-		for(int i = 0; i < item_name_ja.Count; i++){
-			string[] str = item_name_ja[i].Split("/"[0]);
+		for(int i = 0; i < itemTermList.Count; i++){
+			string[] str = itemTermList[i].Split("/"[0]);
 			// The item key is the third part of the term path, so a term with fewer than two
 			// slashes would throw here.
 			if(!haveShopItemDictionary.ContainsKey(str[2])){
