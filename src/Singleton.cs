@@ -406,8 +406,7 @@ public class Singleton : MonoBehaviour{
 		texture.LoadImage(textAsset.bytes);
 		// The pivot is Vector2.zero, so the sprite is anchored at its bottom-left corner, not its
 		// centre.
-		Sprite sprite = Sprite.Create(texture , new Rect(0, 0, texture.width, texture.height) , Vector2.zero);
-		return sprite;
+		return Sprite.Create(texture , new Rect(0, 0, texture.width, texture.height) , Vector2.zero);
 	}
 
 	public static Sprite GetSprite(string fileName, string spriteName) {
@@ -1285,10 +1284,7 @@ public class Singleton : MonoBehaviour{
 	}
 
 	public static string getAppStoreString(){
-		string appStoreUrl = string.Empty;
-
-		appStoreUrl = "https://play.google.com/store/apps/details?id=jp.bridaro.StoryOfCats";		//googleplay
-		return appStoreUrl;
+		return "https://play.google.com/store/apps/details?id=jp.bridaro.StoryOfCats";		//googleplay
 	}
 
 	public static string toKansuji(ulong number){
@@ -1298,7 +1294,6 @@ public class Singleton : MonoBehaviour{
         if (number < 10000) return number.ToString();
 
         String[] names = {"", "万", "億", "兆",  "京", "垓", "秭", "穰", "溝", "澗", "正"};
-        ulong my = number;
         ulong n = number;
         ulong times = 1;
         ulong count = 0;
@@ -1312,7 +1307,7 @@ public class Singleton : MonoBehaviour{
         // Shows only the largest unit, truncated: 123456789 gives n=1 after two divisions,
         // times=100000000, so the result is "1億"; 12345678 gives "1234万". The remainder below the
         // unit is dropped.
-        return ((my / times) + names[count]);
+        return ((number / times) + names[count]);
     }
 
 	//クラウドの送信関数
