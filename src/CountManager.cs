@@ -58,10 +58,10 @@ public class CountManager : SingletonMonoBehaviour<CountManager>
             ulong passTimeLong = Singleton.getTimeFunction ("itemStartTime");
 
             //それを持っているアイテムのタイマーから減らしていく
-            List<string> deletedItemList = new List<string> (Singleton.haveShopItemDictionary.Keys);
+            List<string> itemKeyList = new List<string> (Singleton.haveShopItemDictionary.Keys);
             // Loops over a copy of the keys because assigning through the indexer while
             // enumerating the dictionary would throw.
-            foreach (string itemString in deletedItemList) {
+            foreach (string itemString in itemKeyList) {
                 Singleton.haveShopItemDictionary [itemString] = (ObscuredLong)((long)Singleton.haveShopItemDictionary [itemString] - (long)passTimeLong);
                 // Timers clamp at 0, so a long absence leaves items expired rather than negative.
                 if ((long)Singleton.haveShopItemDictionary [itemString] <= 0) {
