@@ -407,8 +407,8 @@ public class LoadingScene : MonoBehaviour {
 		List<string> fishTermList = LocalizationManager.GetTermsList ("fish/name");
 
 
-		List<string> fish1List = new List<string>();
-		List<string> fish3List = new List<string>();
+		List<string> rare4FishList = new List<string>();
+		List<string> rare5FishList = new List<string>();
 
 
 		for(int i = 0; i < fishTermList.Count; i++) {
@@ -428,10 +428,10 @@ public class LoadingScene : MonoBehaviour {
 			if( fishClass.type != "present" && fishClass.notForSale == 0 && fishClass.type != "himono"  ) {
 				switch(rare) {
 				case 4:
-					fish1List.Add (fishID);
+					rare4FishList.Add (fishID);
 					break;
 				case 5:
-					fish3List.Add (fishID);
+					rare5FishList.Add (fishID);
 					break;
 				}
 			}
@@ -440,13 +440,13 @@ public class LoadingScene : MonoBehaviour {
 
 
 
-		fish1List.Shuffle ();
-		fish3List.Shuffle ();
+		rare4FishList.Shuffle ();
+		rare5FishList.Shuffle ();
 
 
 		// This needs at least two rare 4 and two rare 5 fish that pass the filter above, or the
 		// indexing throws.
-		ObscuredPrefs.SetString ("bonusFishListString", fish1List [0] + "," + fish1List [1] + "," + fish3List [0] + "," + fish3List [1]);
+		ObscuredPrefs.SetString ("bonusFishListString", rare4FishList [0] + "," + rare4FishList [1] + "," + rare5FishList [0] + "," + rare5FishList [1]);
 		ObscuredPrefs.Save();
 	}
 
