@@ -7,13 +7,13 @@ public class ArMarkerFadeOut : UnityEngine.MonoBehaviour {
 				"easeType", "linear",
 				"delay", 4f,
 				"time", 0f,
-				"onupdate", "UpdateTimeColonTextColorHandler",
+				"onupdate", "UpdateMarkerColorHandler",
 				"onupdatetarget", gameObject
 			)
 		);
 	}
 
-	void UpdateTimeColonTextColorHandler(UnityEngine.Color c) {
+	void UpdateMarkerColorHandler(UnityEngine.Color c) {
 		GetComponent<UnityEngine.MeshRenderer>().material.color = c;
 	}
 
