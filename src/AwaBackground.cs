@@ -42,7 +42,7 @@ public class AwaBackground : UnityEngine.MonoBehaviour {
 				"easeType", "easeOutQuad",
 				"delay", 0f,
 				"time", 0.4f,
-				"onupdate", "UpdateCameraSubColorHandler",
+				"onupdate", "UpdateAlphaHandler",
 				"onupdatetarget", gameObject,
 				"oncompletetarget", gameObject, 
 				"oncomplete", "completeFadeOutFunction"));
@@ -58,7 +58,7 @@ public class AwaBackground : UnityEngine.MonoBehaviour {
 				"easeType", "easeOutQuad",
 				"delay", 0f,
 				"time", 0.4f,
-				"onupdate", "UpdateCameraSubColorHandler",
+				"onupdate", "UpdateAlphaHandler",
 				"onupdatetarget", gameObject,
 				"oncompletetarget", gameObject, 
 				"oncomplete", "completeFadeInFunction"));
@@ -76,7 +76,7 @@ public class AwaBackground : UnityEngine.MonoBehaviour {
 		gameObject.SetActive (false);
 	}
 
-	void UpdateCameraSubColorHandler (float alpha) {
+	void UpdateAlphaHandler (float alpha) {
 		GetComponent<CanvasGroup> ().alpha = alpha;
 	}
 }
