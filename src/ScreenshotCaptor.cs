@@ -15,10 +15,9 @@ public static class ScreenshotCaptor
 	/// </summary>
 	public static IEnumerator Capture(string imageName = "image.png", Action callback = null)
 	{
-		string imagePath = imageName;
         // The old file is deleted first so the check below cannot find it. File.Delete ignores a
         // missing file.
-        imagePath = Path.Combine(Application.persistentDataPath, imageName);
+        string imagePath = Path.Combine(Application.persistentDataPath, imageName);
         // すでに画像があれば削除しておく
         File.Delete(imagePath);
         // スクリーンショット
