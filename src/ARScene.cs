@@ -254,20 +254,20 @@ public class ARScene : MonoBehaviour {
             prevButtonGameObject.SetActive(false);
             titleImageGameObject.SetActive(true);
 
-            // The capture runs as a coroutine; Callback runs when it finishes.
-            StartCoroutine(ScreenshotCaptor.Capture("ss.png", Callback));
+            // The capture runs as a coroutine; captureEndFunction runs when it finishes.
+            StartCoroutine(ScreenshotCaptor.Capture("ss.png", captureEndFunction));
         }
 
         return;
     }
 
-    private void Callback() {
+    private void captureEndFunction() {
         loadingPanelGameObject.SetActive(true);
         // The share sheet opens two seconds later while the loading panel is shown.
-        Invoke("Callback2", 2f);
+        Invoke("sharePhotoFunction", 2f);
     }
 
-    private void Callback2() {
+    private void sharePhotoFunction() {
         loadingPanelGameObject.SetActive(false);
 
         // The share text is the localized template with app name, share URL and hashtag as format
