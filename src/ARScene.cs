@@ -520,9 +520,9 @@ public class ARScene : MonoBehaviour {
                             var parameterBoolList = new List<string>();
                             // All animator parameters are cleared first so only the chosen motion
                             // bool is on.
-                            foreach (var sss in charaPrefab.GetComponent<Animator>().parameters) {
-                                charaPrefab.GetComponent<Animator>().SetBool(sss.name, false);
-                                parameterBoolList.Add(sss.name);
+                            foreach (var parameter in charaPrefab.GetComponent<Animator>().parameters) {
+                                charaPrefab.GetComponent<Animator>().SetBool(parameter.name, false);
+                                parameterBoolList.Add(parameter.name);
                             }
 
                             var motionKeyString = "";
@@ -594,16 +594,16 @@ public class ARScene : MonoBehaviour {
             model = "custom/" + getStr;
         }
 
-        var goodsPrefab =
+        var charaPrefab =
             Instantiate(Resources.Load("Prefabs/cat/" + model)) as GameObject;
 
-        goodsPrefab.transform.localScale = new Vector3(1f, 1f, 1f);
-        goodsPrefab.name = getStr;
-        goodsPrefab.transform.localPosition = new Vector3(0, 0, 0);
+        charaPrefab.transform.localScale = new Vector3(1f, 1f, 1f);
+        charaPrefab.name = getStr;
+        charaPrefab.transform.localPosition = new Vector3(0, 0, 0);
 
-        changeCharacterTextureFunction(goodsPrefab, getStr);
+        changeCharacterTextureFunction(charaPrefab, getStr);
 
-        return goodsPrefab;
+        return charaPrefab;
     }
 
     /// <summary>
