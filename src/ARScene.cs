@@ -96,8 +96,7 @@ public class ARScene : MonoBehaviour {
     }
 
     public void prevButtonCallback() {
-        var audioManager = SingletonMonoBehaviour<AudioManager>.Instance;
-        audioManager.PlaySE("click_1");
+        SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_1");
 
         // The session is paused before the scene load starts so tracking stops while the fade
         // runs.
@@ -114,8 +113,7 @@ public class ARScene : MonoBehaviour {
     }
 
     public void closeWindowButtonCallback(GameObject go) {
-        var audioManager = SingletonMonoBehaviour<AudioManager>.Instance;
-        audioManager.PlaySE("click_1");
+        SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_1");
 
         go.SetActive(false);
 
@@ -128,8 +126,7 @@ public class ARScene : MonoBehaviour {
     private string cameraModeString = "still";
 
     public void stillButtonCallback() {
-        var audioManager = SingletonMonoBehaviour<AudioManager>.Instance;
-        audioManager.PlaySE("click_1");
+        SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_1");
 
         cameraModeString = "still";
 
@@ -146,8 +143,7 @@ public class ARScene : MonoBehaviour {
     }
 
     public void videoButtonCallback() {
-        var audioManager = SingletonMonoBehaviour<AudioManager>.Instance;
-        audioManager.PlaySE("click_1");
+        SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_1");
 
         cameraModeString = "video";
 
@@ -167,8 +163,7 @@ public class ARScene : MonoBehaviour {
     /// same mode and only updating the highlight.
     /// </summary>
     public void cameraStillVideoButtonCallback(string mode = "") {
-        var audioManager = SingletonMonoBehaviour<AudioManager>.Instance;
-        audioManager.PlaySE("click_1");
+        SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_1");
 
         if ("" != mode) {
             if ("still" == mode)
@@ -205,8 +200,7 @@ public class ARScene : MonoBehaviour {
 
     public void shutterButtonCallback() {
         if ("video" == cameraModeString) {
-            var audioManager = SingletonMonoBehaviour<AudioManager>.Instance;
-            audioManager.PlaySE("click_2");
+            SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_2");
 
             //ビデオ
             if (shutterButtonGameObject.transform.Find("shootImage").gameObject.activeSelf) {
@@ -244,8 +238,7 @@ public class ARScene : MonoBehaviour {
         }
         else {
             //写真
-            var audioManager = SingletonMonoBehaviour<AudioManager>.Instance;
-            audioManager.PlaySE("camera");
+            SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("camera");
 
             // All buttons are hidden and the title shown before capture so the saved screenshot
             // carries the title and no controls.
