@@ -66,10 +66,10 @@ public class UI_shop : MonoBehaviour {
             for(int i = 0; i < _goodsPositionArray.Length; i++) {
                 // Only placed units (non-empty entries) count toward the goods and object caps.
                 if(_goodsPositionArray[i] != string.Empty) {
-                    var _onePositionDictionary = JsonUtility.FromJson<Singleton.GoodsClass>(ScriptLocalization.Get("shop_goods/param/" + elem.Key));
+                    var _goodsClass = JsonUtility.FromJson<Singleton.GoodsClass>(ScriptLocalization.Get("shop_goods/param/" + elem.Key));
                     // Capacity 0 marks an "object"; any capacity above 0 marks a "goods" item. The
                     // tabs and caps everywhere in this class use this same split.
-                    if(_onePositionDictionary.capacity == 0) {
+                    if(_goodsClass.capacity == 0) {
                         hasObjCount++;
                     } else {
                         hasGoodCount++;
@@ -313,12 +313,12 @@ public class UI_shop : MonoBehaviour {
                 // In placement mode only keys the player owns are listed.
                 if(Singleton.shopModeString == "goods") {
                     if(Singleton.goodsPositionDictionary.ContainsKey(_nameArray[2])) {
-                        var _onePositionDictionary = JsonUtility.FromJson<Singleton.GoodsClass>(ScriptLocalization.Get("shop_goods/param/" + _nameArray[2]));
-                        if(_onePositionDictionary.level <= (long)Singleton.playerLevelInt) {
-                            if(mode == "object" && _onePositionDictionary.capacity == 0) {
+                        var _goodsClass = JsonUtility.FromJson<Singleton.GoodsClass>(ScriptLocalization.Get("shop_goods/param/" + _nameArray[2]));
+                        if(_goodsClass.level <= (long)Singleton.playerLevelInt) {
+                            if(mode == "object" && _goodsClass.capacity == 0) {
                                 addThumbnailFunction(_nameArray[2]);
                                 _n++;
-                            } else if(mode == "goods" && _onePositionDictionary.capacity > 0) {
+                            } else if(mode == "goods" && _goodsClass.capacity > 0) {
                                 addThumbnailFunction(_nameArray[2]);
                                 _n++;
                             }
@@ -470,9 +470,9 @@ public class UI_shop : MonoBehaviour {
             scrollViewGameObject.SetActive(false);
             infoPanelGameObject.SetActive(true);
             footerSetGameObject.SetActive(false);
-            Singleton.ShopClass _onePositionDictionary;
+            Singleton.ShopClass _shopClass;
             Singleton.GoodsClass _itemDictionary;
-            string _fishSizeGameObject = string.Empty;
+            string _sizeString = string.Empty;
             int _notForSale = 0;
             if(tabModeString == "goods" || tabModeString == "object") {
                 _itemDictionary = JsonUtility.FromJson<Singleton.GoodsClass>(ScriptLocalization.Get("shop_goods/param/" + selectThumbnailGameObject.name));
@@ -502,34 +502,34 @@ public class UI_shop : MonoBehaviour {
                     _scale = 198 / _y;
                 }
                 float _haveY = _y * _scale;
-                GameObject _fishGameObject = Instantiate(Resources.Load("Prefabs/goods/" + selectThumbnailGameObject.name)) as GameObject;
+                GameObject _goodsGameObject = Instantiate(Resources.Load("Prefabs/goods/" + selectThumbnailGameObject.name)) as GameObject;
                 // The model is first parented under the dummy panel to place it, then moved under
                 // goodsInfoGameObject, which is cleared when the panel closes.
-                _fishGameObject.transform.parent = infoPanelDummyGameObject.transform.Find("fishImage");
-                _fishGameObject.transform.localScale = new Vector3(_scale, _scale, _scale);
-                _fishGameObject.transform.localPosition = new Vector3(0, (198 - _haveY) / 2, 100);
-                _fishGameObject.name = "object";
-                _fishGameObject.transform.parent = goodsInfoGameObject.transform ;
-                _fishGameObject.transform.localPosition = new Vector3(_fishGameObject.transform.localPosition.x , _fishGameObject.transform.localPosition.y , 50);
-                _fishGameObject.transform.localEulerAngles = new Vector3(-20 , 0 , 0);
+                _goodsGameObject.transform.parent = infoPanelDummyGameObject.transform.Find("fishImage");
+                _goodsGameObject.transform.localScale = new Vector3(_scale, _scale, _scale);
+                _goodsGameObject.transform.localPosition = new Vector3(0, (198 - _haveY) / 2, 100);
+                _goodsGameObject.name = "object";
+                _goodsGameObject.transform.parent = goodsInfoGameObject.transform ;
+                _goodsGameObject.transform.localPosition = new Vector3(_goodsGameObject.transform.localPosition.x , _goodsGameObject.transform.localPosition.y , 50);
+                _goodsGameObject.transform.localEulerAngles = new Vector3(-20 , 0 , 0);
                 Debug.Log(selectThumbnailGameObject.name);
-                iTween.RotateBy(_fishGameObject, iTween.Hash("y", 1, "easeType", "linear", "delay", 0f, "time", 15f, "isLocal", true, "loopType", "loop"));
+                iTween.RotateBy(_goodsGameObject, iTween.Hash("y", 1, "easeType", "linear", "delay", 0f, "time", 15f, "isLocal", true, "loopType", "loop"));
                 // Only the footprint, x by z, is shown to the player.
-                _fishSizeGameObject = _itemDictionary.size.Split(","[0])[0] + "x" + _itemDictionary.size.Split(","[0])[2];
+                _sizeString = _itemDictionary.size.Split(","[0])[0] + "x" + _itemDictionary.size.Split(","[0])[2];
                 if(_itemDictionary.sunny_only == 1) {
-                    _fishSizeGameObject = _fishSizeGameObject + ScriptLocalization.Get("ui/shop/goods_sunny_only");
+                    _sizeString = _sizeString + ScriptLocalization.Get("ui/shop/goods_sunny_only");
                 }
             } else {
-                _onePositionDictionary = JsonUtility.FromJson<Singleton.ShopClass>(ScriptLocalization.Get("shop_" + tabModeString + "/param/" + selectThumbnailGameObject.name));
-                selectFishTimeLong = _onePositionDictionary.time;
-                selectFishPriceInt = _onePositionDictionary.money;
-                _notForSale = _onePositionDictionary.notForSale;
+                _shopClass = JsonUtility.FromJson<Singleton.ShopClass>(ScriptLocalization.Get("shop_" + tabModeString + "/param/" + selectThumbnailGameObject.name));
+                selectFishTimeLong = _shopClass.time;
+                selectFishPriceInt = _shopClass.money;
+                _notForSale = _shopClass.notForSale;
                 infoPanelGameObject.transform.Find("fishImage").GetComponent<SVGImage>().enabled = true;
                 infoPanelGameObject.transform.Find("fishImage").GetComponent<SVGImage>().vectorGraphics = Resources.Load("SVG/shop/" + tabModeString + "/" + selectThumbnailGameObject.name) as SVGAsset;
             }
             haveNumberFunction();
             if(tabModeString == "object" || tabModeString == "goods") {
-                infoPanelGameObject.transform.Find("infoPanel").Find("infoText").GetComponent<Text>().text = string.Format(ScriptLocalization.Get("ui/shop/goods_size"), _fishSizeGameObject);
+                infoPanelGameObject.transform.Find("infoPanel").Find("infoText").GetComponent<Text>().text = string.Format(ScriptLocalization.Get("ui/shop/goods_size"), _sizeString);
                 headerSetGameObject.transform.Find("Text").GetComponent<Text>().text = ScriptLocalization.Get("shop_goods/name/" + selectThumbnailGameObject.name);
             } else {
                 infoPanelGameObject.transform.Find("infoPanel").Find("infoText").GetComponent<Text>().text = ScriptLocalization.Get("shop_" + tabModeString + "/info/" + selectThumbnailGameObject.name);
@@ -933,7 +933,7 @@ public class UI_shop : MonoBehaviour {
         if(mode != string.Empty) {
             _modeString = mode;
         }
-        Singleton.ShopClass _onePositionDictionary;
+        Singleton.ShopClass _shopClass;
         Singleton.GoodsClass _levelDictionary;
         string _moneyString = string.Empty;
         int _level = 0;
@@ -971,17 +971,17 @@ public class UI_shop : MonoBehaviour {
                 _scale = 68 / _y;
             }
             float _haveY = _y * _scale;
-            GameObject _fishGameObject = Instantiate(Resources.Load("Prefabs/goods/" + key)) as GameObject;
-            _fishGameObject.transform.parent = prefab.transform.Find("Image");
-            _fishGameObject.transform.localScale = new Vector3(_scale * 0.7f, _scale * 0.7f, _scale * 0.7f);
-            _fishGameObject.transform.localPosition = new Vector3(0, ((68 - _haveY) / 2) + 13, -100);
-            _fishGameObject.transform.localEulerAngles = new Vector3(-20, 0, 0);
-            _fishGameObject.name = "object";
-            iTween.RotateBy(_fishGameObject, iTween.Hash("y", 1, "easeType", "linear", "delay", 0f, "time", 15f, "isLocal", true, "loopType", "loop"));
+            GameObject _goodsGameObject = Instantiate(Resources.Load("Prefabs/goods/" + key)) as GameObject;
+            _goodsGameObject.transform.parent = prefab.transform.Find("Image");
+            _goodsGameObject.transform.localScale = new Vector3(_scale * 0.7f, _scale * 0.7f, _scale * 0.7f);
+            _goodsGameObject.transform.localPosition = new Vector3(0, ((68 - _haveY) / 2) + 13, -100);
+            _goodsGameObject.transform.localEulerAngles = new Vector3(-20, 0, 0);
+            _goodsGameObject.name = "object";
+            iTween.RotateBy(_goodsGameObject, iTween.Hash("y", 1, "easeType", "linear", "delay", 0f, "time", 15f, "isLocal", true, "loopType", "loop"));
             prefab.transform.Find("nameText").GetComponent<Text>().text = ScriptLocalization.Get("shop_goods/name/" + key);
         } else {
-            _onePositionDictionary = JsonUtility.FromJson<Singleton.ShopClass>(ScriptLocalization.Get("shop_" + _modeString + "/param/" + key));
-            _moneyString = _onePositionDictionary.money.ToString();
+            _shopClass = JsonUtility.FromJson<Singleton.ShopClass>(ScriptLocalization.Get("shop_" + _modeString + "/param/" + key));
+            _moneyString = _shopClass.money.ToString();
             prefab.transform.Find("Image").GetComponent<SVGImage>().vectorGraphics = Resources.Load("SVG/shop/" + _modeString + "/" + key) as SVGAsset;
             prefab.transform.Find("nameText").GetComponent<Text>().text = ScriptLocalization.Get("shop_" + _modeString + "/name/" + key);
         }
