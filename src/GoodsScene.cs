@@ -170,11 +170,11 @@ public class GoodsScene : MonoBehaviour
 	}
 
 
-	private void changeHavePanelFunction(int id = 0)
+	private void changeHavePanelFunction(int capacity = 0)
 	{
-		Debug.Log(id);
-		// An id of 0 opens the shop on objects next time, and any other value opens it on goods.
-		if(id == 0)
+		Debug.Log(capacity);
+		// A capacity of 0 opens the shop on objects next time, and any other value opens it on goods.
+		if(capacity == 0)
 		{
 			Singleton.shopModeString = "object";
 		}
