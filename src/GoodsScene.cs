@@ -209,7 +209,6 @@ public class GoodsScene : MonoBehaviour
 				// addGoodsFunction and checkGoodsPositionFunction. Changing its format breaks
 				// both.
 				createImageGameObject.name = x + "," + y + ":" + l%gridSingleX + "," + Mathf.Floor(l/gridSingleY);
-				createImageGameObject.GetComponent<MeshRenderer>().materials[0].color = new Color(1,1,1);
 				createImageGameObject.GetComponent<MeshRenderer>().materials[0].color = new Color(1,129/255f,90/255f);
 			}
 		}
