@@ -444,7 +444,7 @@ public class GoodsScene : MonoBehaviour
 			createImageGameObject.transform.parent = goodsPanelGameObject.transform.Find("grid");
 			// Plots are 8 units apart, with y = 2 at z = 0. For example, plot (1,3) sits at (8, 0,
 			// -8).
-			createImageGameObject.transform.localPosition = new Vector3(x*8 , 0 ,16-y*8);
+			createImageGameObject.transform.localPosition = new Vector3(x*gridSingleX , 0 ,16-y*gridSingleY);
 			createImageGameObject.name = key;
 
 		}
