@@ -97,22 +97,22 @@ public class CamAutoPos
         var vl = new Vector3(-cx, 0, -sx);
         var vr = new Vector3(cx, 0, -sx);
 
-        var maxloc = maxDotVec(targetPos, camRot * vd);
-        var maxloc2 = maxDotVec(targetPos, camRot * vu);
-        var maxloc3 = maxDotVec(targetPos, camRot * vl);
-        var maxloc4 = maxDotVec(targetPos, camRot * vr);
+        var maxDown = maxDotVec(targetPos, camRot * vd);
+        var maxUp = maxDotVec(targetPos, camRot * vu);
+        var maxLeft = maxDotVec(targetPos, camRot * vl);
+        var maxRight = maxDotVec(targetPos, camRot * vr);
 
-        var maxloc5 = maxDotVec(targetPos, camRot * Vector3.back);
+        var maxBack = maxDotVec(targetPos, camRot * Vector3.back);
         // Each pair of opposite planes is solved for equality to centre x and y. z takes the
         // farthest-back requirement, which includes staying Znear in front of the nearest target.
         // One target at the origin with no rotation gives (0, 0, -Znear).
         return camRot * new Vector3(
-            0.5f * (maxloc4 - maxloc3) / cx,
-            0.5f * (maxloc2 - maxloc) / cy,
+            0.5f * (maxRight - maxLeft) / cx,
+            0.5f * (maxUp - maxDown) / cy,
             -Mathf.Max(
-                0.5f * (maxloc3 + maxloc4) / sx,
-                0.5f * (maxloc + maxloc2) / sy,
-                maxloc5 + Znear
+                0.5f * (maxLeft + maxRight) / sx,
+                0.5f * (maxDown + maxUp) / sy,
+                maxBack + Znear
             )
         );
     }
