@@ -299,8 +299,8 @@ public class UI_setting : MonoBehaviour {
 			min++;
 		}
 
-		(workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text = hour.ToString();
-		(workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text = min.ToString();
+		workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> ().text = hour.ToString();
+		workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> ().text = min.ToString();
 		workBreakWindowPanelGameObject.transform.Find ("window").Find ("Text").GetComponent<Text> ().text = ScriptLocalization.Get ("ui/setting/" + setTimeModeString);
 		// Pads the freshly set values to two digits.
 		addZeroFunction ();
@@ -315,8 +315,8 @@ public class UI_setting : MonoBehaviour {
 
 		// The padded texts such as "05" still parse as integers. Example: 01 h and 30 min give
 		// 1*3600 + 30*60 = 5400 s.
-		int balueSec = int.Parse((workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text)*60*60;
-		balueSec += int.Parse((workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text)*60;
+		int balueSec = int.Parse(workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> ().text)*60*60;
+		balueSec += int.Parse(workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> ().text)*60;
 
 		if (setTimeModeString == "work") {
 			ObscuredPrefs.SetInt ("timerWork", balueSec);
@@ -338,19 +338,19 @@ public class UI_setting : MonoBehaviour {
 		SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_1");
 
 		if (mode == "h") {
-			int hour = int.Parse ((workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text);
+			int hour = int.Parse (workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> ().text);
 			hour++;
 			if (hour > 23) {
 				hour = 0;
 			}
-			(workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text = hour.ToString();
+			workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> ().text = hour.ToString();
 		} else {
-			int min = int.Parse ((workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text);
+			int min = int.Parse (workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> ().text);
 			min++;
 			if (min > 59) {
 				min = 1;
 			}
-			(workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text = min.ToString();
+			workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> ().text = min.ToString();
 		}
 
 		addZeroFunction ();
@@ -364,19 +364,19 @@ public class UI_setting : MonoBehaviour {
 		SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_1");
 
 		if (mode == "h") {
-			int hour = int.Parse ((workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text);
+			int hour = int.Parse (workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> ().text);
 			hour--;
 			if (hour < 0) {
 				hour = 23;
 			}
-			(workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text = hour.ToString();
+			workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").GetComponent<TextMeshProUGUI> ().text = hour.ToString();
 		} else {
-			int min = int.Parse ((workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text);
+			int min = int.Parse (workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> ().text);
 			min--;
 			if (min < 1) {
 				min = 59;
 			}
-			(workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> () as TMP_Text).text = min.ToString();
+			workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").GetComponent<TextMeshProUGUI> ().text = min.ToString();
 		}
 
 		addZeroFunction ();
@@ -389,11 +389,11 @@ public class UI_setting : MonoBehaviour {
 	void addZeroFunction() {
 		GameObject hGameObject = workBreakWindowPanelGameObject.transform.Find ("window").Find ("hTextMesh").gameObject;
 		GameObject mGameObject = workBreakWindowPanelGameObject.transform.Find ("window").Find ("mTextMesh").gameObject;
-		if ((hGameObject.GetComponent<TextMeshProUGUI> () as TMP_Text).text.Length == 1) {
-			(hGameObject.GetComponent<TextMeshProUGUI> () as TMP_Text).text = "0" + (hGameObject.GetComponent<TextMeshProUGUI> () as TMP_Text).text;
+		if (hGameObject.GetComponent<TextMeshProUGUI> ().text.Length == 1) {
+			hGameObject.GetComponent<TextMeshProUGUI> ().text = "0" + hGameObject.GetComponent<TextMeshProUGUI> ().text;
 		}
-		if ((mGameObject.GetComponent<TextMeshProUGUI> () as TMP_Text).text.Length == 1) {
-			(mGameObject.GetComponent<TextMeshProUGUI> () as TMP_Text).text = "0" + (mGameObject.GetComponent<TextMeshProUGUI> () as TMP_Text).text;
+		if (mGameObject.GetComponent<TextMeshProUGUI> ().text.Length == 1) {
+			mGameObject.GetComponent<TextMeshProUGUI> ().text = "0" + mGameObject.GetComponent<TextMeshProUGUI> ().text;
 		}
 	}
 
