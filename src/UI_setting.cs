@@ -505,15 +505,15 @@ public class UI_setting : MonoBehaviour {
 
 		SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("click_1");
 
-		int dirtyHeart = 0;
+		int totalHeart = 0;
 		// Each character's hearts go to that character's own leaderboard, and the loop also adds
 		// them up for the total-heart leaderboard.
 		foreach (KeyValuePair<string, ObscuredInt>kvp in Singleton.characterHeartDictionary) {
-			dirtyHeart += kvp.Value;
+			totalHeart += kvp.Value;
 			SingletonMonoBehaviour<RankingManager>.Instance.ReportScore (Config.RANKINGY_KEY_ORG_DICT ["character_heart_" + kvp.Key], kvp.Value);
 		}
 		SingletonMonoBehaviour<RankingManager>.Instance.ReportScore (Config.RankingType.total_fish, Singleton.totalFishLong);
-		SingletonMonoBehaviour<RankingManager>.Instance.ReportScore (Config.RankingType.total_heart, dirtyHeart);
+		SingletonMonoBehaviour<RankingManager>.Instance.ReportScore (Config.RankingType.total_heart, totalHeart);
 	}
 
 	public void achievementCloseButtonCallback() {
@@ -603,9 +603,9 @@ public class UI_setting : MonoBehaviour {
 			child.Find("Text").GetComponent<Text>().color = new Color(146.0f/255,146.0f/255, 146.0f/255);
 		}
 
-		Button child_b = achieveFooterGameObject.transform.Find("tabButtonPanel").Find(mode).GetComponent<Button>();
-		child_b.interactable = false;
-		child_b.transform.Find("Text").GetComponent<Text>().color = new Color(52.0f/255, 120.0f/255, 246.0f/255);
+		Button selectButton = achieveFooterGameObject.transform.Find("tabButtonPanel").Find(mode).GetComponent<Button>();
+		selectButton.interactable = false;
+		selectButton.transform.Find("Text").GetComponent<Text>().color = new Color(52.0f/255, 120.0f/255, 246.0f/255);
 
 		// Destroy takes effect at the end of the frame, so the old rows go away before the new
 		// ones are laid out.
