@@ -556,7 +556,7 @@ public class UI_setting : MonoBehaviour {
 				yield break;
 			}
 
-			Dictionary<string, ObscuredString> subDict = new Dictionary<string, ObscuredString>();
+			Dictionary<string, ObscuredString> subDict;
 			// A reply with the "ok:" prefix carries amount and limit. Any other reply is treated
 			// as an "ng:" reply whose "data" names a localization key.
 			if (www.text.IndexOf("ok:") > -1) {
