@@ -255,14 +255,14 @@ public class UI_fish : MonoBehaviour
 
                 for (var j = 0; j < missionArray.Length; j++)
                 {
-                    var missionArray2 = missionArray[j].Split(',');
+                    var missionObjectOptionArray = missionArray[j].Split(',');
 
                     //ミッションに登場する魚を追加
-                    if (missionArray2[1].IndexOf("cat") == -1 && ScriptLocalization.Get("fish/name/" + missionArray2[0]) != string.Empty)
+                    if (missionObjectOptionArray[1].IndexOf("cat") == -1 && ScriptLocalization.Get("fish/name/" + missionObjectOptionArray[0]) != string.Empty)
                     {
                         // Passing the mission key makes addThumbnailFunction overlay that
                         // character's mask image and skip the new mark.
-                        addThumbnailFunction(missionArray2[0], Singleton.haveMissionList[i]);
+                        addThumbnailFunction(missionObjectOptionArray[0], Singleton.haveMissionList[i]);
                         thumbnailCount++;
                     }
                 }
