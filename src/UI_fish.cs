@@ -35,10 +35,9 @@ public class UI_fish : MonoBehaviour
 
     void Awake()
     {
-        string eventName = "Scene";
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         parameters.Add("scene", "UI_fish");
-        Analytics.CustomEvent(eventName, parameters);
+        Analytics.CustomEvent("Scene", parameters);
     }
 
     // Use this for initialization
@@ -679,12 +678,11 @@ public class UI_fish : MonoBehaviour
             if (shopModeString == "buy")
             {
                 
-                var eventName = "Shop";
                 var parameters = new Dictionary<string, object>();
                 parameters.Add("shop", "fish");
                 parameters.Add("item", selectThumbnailGameObject.name);
                 parameters.Add("mode", "buy");
-                Analytics.CustomEvent(eventName, parameters);
+                Analytics.CustomEvent("Shop", parameters);
                 
                 // Balances are changed only after the flag checks pass. Each change is logged as a
                 // "Shop" analytics event before it is applied.
@@ -695,12 +693,11 @@ public class UI_fish : MonoBehaviour
             else
             {
                 
-                var eventName = "Shop";
                 var parameters = new Dictionary<string, object>();
                 parameters.Add("shop", "fish");
                 parameters.Add("item", selectThumbnailGameObject.name);
                 parameters.Add("mode", "sell");
-                Analytics.CustomEvent(eventName, parameters);
+                Analytics.CustomEvent("Shop", parameters);
                 
                 Singleton.haveFishDictionary[selectThumbnailGameObject.name] -= selectFishBuyNumberInt;
 
