@@ -97,44 +97,44 @@ public class UI_cat : MonoBehaviour
 
 		string timeString = hourString + ":" + minuteString;
 
-		GameObject _character = Instantiate (Resources.Load ("Prefabs/UI/" + fukidashiString))as GameObject;
-		_character.transform.parent = contentsMessageGameObject.transform;
-		_character.transform.localScale = new Vector3 (1f, 1f, 1f);
-		_character.transform.localPosition = new Vector3 (0, 0, 0);
+		GameObject _fukidashiGameObject = Instantiate (Resources.Load ("Prefabs/UI/" + fukidashiString))as GameObject;
+		_fukidashiGameObject.transform.parent = contentsMessageGameObject.transform;
+		_fukidashiGameObject.transform.localScale = new Vector3 (1f, 1f, 1f);
+		_fukidashiGameObject.transform.localPosition = new Vector3 (0, 0, 0);
 		if (player == false) {
-			_character.transform.Find ("maskImage").Find ("Image").GetComponent<SVGImporter.SVGImage> ().vectorGraphics = (SVGImporter.SVGAsset)Resources.Load ("SVG/cat/" + selectThumbnailGameObject.name);
+			_fukidashiGameObject.transform.Find ("maskImage").Find ("Image").GetComponent<SVGImporter.SVGImage> ().vectorGraphics = (SVGImporter.SVGAsset)Resources.Load ("SVG/cat/" + selectThumbnailGameObject.name);
 		}
-		_character.transform.Find ("stickerImage").gameObject.SetActive (false);
-		_character.transform.Find ("fukidashiImage").gameObject.SetActive (false);
-		_character.transform.Find ("movieButton").gameObject.SetActive (false);
+		_fukidashiGameObject.transform.Find ("stickerImage").gameObject.SetActive (false);
+		_fukidashiGameObject.transform.Find ("fukidashiImage").gameObject.SetActive (false);
+		_fukidashiGameObject.transform.Find ("movieButton").gameObject.SetActive (false);
 		// The literal message "movie" is reserved for the rewarded-ad bubble and is never shown as
 		// text.
 		if (message == "movie") {
-			_character.transform.Find ("movieButton").gameObject.SetActive (true);
-			_character.GetComponent<RectTransform> ().sizeDelta = new Vector2 (196f, 110f);
+			_fukidashiGameObject.transform.Find ("movieButton").gameObject.SetActive (true);
+			_fukidashiGameObject.GetComponent<RectTransform> ().sizeDelta = new Vector2 (196f, 110f);
 
-			_character.transform.Find ("movieButton").GetComponent<Button> ().onClick.AddListener (() => {
+			_fukidashiGameObject.transform.Find ("movieButton").GetComponent<Button> ().onClick.AddListener (() => {
 				movieButtonCallback ();
 			});
 			// Only the latest movie button is kept. movieEndFunction updates this one, so it has
 			// to be set before an ad can finish.
-			movieButton = _character.transform.Find ("movieButton").GetComponent<Button> ();
+			movieButton = _fukidashiGameObject.transform.Find ("movieButton").GetComponent<Button> ();
 
-			_character.transform.Find ("movieButton").Find ("numText").GetComponent<Text> ().text = timeString;
+			_fukidashiGameObject.transform.Find ("movieButton").Find ("numText").GetComponent<Text> ().text = timeString;
 			createPosYFloat = createPosYFloat + 118f;
 		} else if (message.IndexOf ("sticker=") > -1) {
-			_character.transform.Find ("stickerImage").gameObject.SetActive (true);
+			_fukidashiGameObject.transform.Find ("stickerImage").gameObject.SetActive (true);
 			// The sticker asset name is the part after "=", for example "sticker=cat_ok_0" loads
 			// "SVG/sticker/cat_ok_0".
-			_character.transform.Find ("stickerImage").GetComponent<SVGImporter.SVGImage> ().vectorGraphics = (SVGImporter.SVGAsset)Resources.Load ("SVG/sticker/" + message.Split ("="[0]) [1]);
-			_character.GetComponent<RectTransform> ().sizeDelta = new Vector2 (180f, 154f);
-			_character.transform.Find ("stickerImage").Find ("numText").GetComponent<Text> ().text = timeString;
+			_fukidashiGameObject.transform.Find ("stickerImage").GetComponent<SVGImporter.SVGImage> ().vectorGraphics = (SVGImporter.SVGAsset)Resources.Load ("SVG/sticker/" + message.Split ("="[0]) [1]);
+			_fukidashiGameObject.GetComponent<RectTransform> ().sizeDelta = new Vector2 (180f, 154f);
+			_fukidashiGameObject.transform.Find ("stickerImage").Find ("numText").GetComponent<Text> ().text = timeString;
 			createPosYFloat = createPosYFloat + 162f;
 		} else {
-			_character.transform.Find ("fukidashiImage").gameObject.SetActive (true);
-			_character.transform.Find ("fukidashiImage").Find ("numText").GetComponent<Text> ().text = timeString;
+			_fukidashiGameObject.transform.Find ("fukidashiImage").gameObject.SetActive (true);
+			_fukidashiGameObject.transform.Find ("fukidashiImage").Find ("numText").GetComponent<Text> ().text = timeString;
 
-			Text _messageText = _character.transform.Find ("fukidashiImage").Find ("messageText").GetComponent<Text> ();
+			Text _messageText = _fukidashiGameObject.transform.Find ("fukidashiImage").Find ("messageText").GetComponent<Text> ();
 			_messageText.text = message;
 			// Text wider than 284 is held to 284 so it wraps onto more lines, and the height
 			// follows the wrapped text.
