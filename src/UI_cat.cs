@@ -199,13 +199,13 @@ public class UI_cat : MonoBehaviour
 		foreach (Transform thumbnailButton in contentsGameObject.transform) {
 			Destroy (thumbnailButton.gameObject);	
 		}
-		string[] _p = I2.Loc.ScriptLocalization.Get ("info/cat_list").Split (","[0]);
+		string[] _catListArray = I2.Loc.ScriptLocalization.Get ("info/cat_list").Split (","[0]);
 		// This is the share of befriended cats out of the localized cat list, rounded down. For
 		// example, 7 of 40 gives 17%.
-		headerPercentInt =(int)Mathf.Floor ((float)Singleton.characterHeartDictionary.Count / (float)_p.Length * 100f);
+		headerPercentInt =(int)Mathf.Floor ((float)Singleton.characterHeartDictionary.Count / (float)_catListArray.Length * 100f);
 		if (mode == "friend") {
-			foreach (KeyValuePair<string, ObscuredInt> _h in Singleton.characterHeartDictionary) {
-				addThumbnailFunction (_h.Key);
+			foreach (KeyValuePair<string, ObscuredInt> _characterHeart in Singleton.characterHeartDictionary) {
+				addThumbnailFunction (_characterHeart.Key);
 			}
 			// Each thumbnail row is 41 high, so the list is sized from the entry count.
 			contentsGameObject.GetComponent<RectTransform> ().sizeDelta = new Vector2 (contentsGameObject.GetComponent<RectTransform> ().sizeDelta.x, 41 * Singleton.characterHeartDictionary.Count);
@@ -531,18 +531,18 @@ public class UI_cat : MonoBehaviour
 		// This maps raw hearts to a friendship level from 0 to 5. Values 0–3 stay as they are, 4
 		// becomes 3, 5–9 become 4, and 10 or more become 5. It is also the suffix of the
 		// "ui/cat/friend_" label key.
-		int _intInt =(int)Singleton.characterHeartDictionary[key];
+		int _friendLevelInt =(int)Singleton.characterHeartDictionary[key];
 		//ここで仲良しレベルを一時的に変更
-		if (_intInt >= 10) {
-			_intInt = 5;
-		} else if (_intInt == 4) {
-			_intInt = 3;
-		} else if (_intInt > 4) {
-			_intInt = 4;
+		if (_friendLevelInt >= 10) {
+			_friendLevelInt = 5;
+		} else if (_friendLevelInt == 4) {
+			_friendLevelInt = 3;
+		} else if (_friendLevelInt > 4) {
+			_friendLevelInt = 4;
 		}
-		_prefab.transform.Find ("friendImage").Find ("Text").GetComponent<Text> ().text = I2.Loc.ScriptLocalization.Get ("ui/cat/friend_" + _intInt);
+		_prefab.transform.Find ("friendImage").Find ("Text").GetComponent<Text> ().text = I2.Loc.ScriptLocalization.Get ("ui/cat/friend_" + _friendLevelInt);
 		// Only levels 1–5 get a colour. Level 0 keeps the prefab's own colour.
-		switch (_intInt) {
+		switch (_friendLevelInt) {
 		case 1:
 			_prefab.transform.Find ("friendImage").GetComponent<SVGImporter.SVGImage> ().color = new Color (0.015686275f, 0.52156866f, 0.69803923f);
 			break;
