@@ -169,17 +169,17 @@ public class UI_bottle : MonoBehaviour {
 	//ボトルを流す
 	IEnumerator setBottleRequest(){
 		
-		Singleton.BottleClass data_ = new Singleton.BottleClass();
-		data_.language = LocalizationManager.CurrentLanguageCode;
-		data_.name = Singleton.playerNameString;
-		data_.fish = selectPresentThumbnailGameObject.name;
-		data_.text = returnMessageString();
+		Singleton.BottleClass bottle = new Singleton.BottleClass();
+		bottle.language = LocalizationManager.CurrentLanguageCode;
+		bottle.name = Singleton.playerNameString;
+		bottle.fish = selectPresentThumbnailGameObject.name;
+		bottle.text = returnMessageString();
 
 		string url = "https://www.bottle-service.example/api/soc/index.php";
         WWWForm form = new WWWForm();
         form.AddField("mode","save");
         form.AddField("key" ,"bottle");
-        form.AddField("json",JsonUtility.ToJson(data_));
+        form.AddField("json",JsonUtility.ToJson(bottle));
 
 		using (WWW www = new WWW(url, form)) {
 			yield return www;
