@@ -383,18 +383,18 @@ public partial class MakeScene : MonoBehaviour
 
 		// Everything is moved to the anchor of the chosen place under "place". Its name must match
 		// the key, or Find returns null and this throws.
-		Transform placeTraField = groundPanelGameObject.transform.Find("place").Find(placeDropdownKeyList[dd.value]).transform;
+		Transform placeTransform = groundPanelGameObject.transform.Find("place").Find(placeDropdownKeyList[dd.value]).transform;
 		Transform weatherObj = groundPanelGameObject.transform.Find("weather");
 
 		cameraPanelGameObject.transform.position =
 		characterPanelGameObject.transform.position =
 		weatherObj.position =
-		placeTraField.position;
+		placeTransform.position;
 
-		cameraPanelGameObject.transform.Find("Rotate").localEulerAngles = placeTraField.localEulerAngles;
+		cameraPanelGameObject.transform.Find("Rotate").localEulerAngles = placeTransform.localEulerAngles;
 		// The characters get only the anchor's yaw, turned by 180 degrees so they face back toward
 		// the camera rig.
-		characterPanelGameObject.transform.localEulerAngles = new Vector3(0, placeTraField.localEulerAngles.y - 180, 0);
+		characterPanelGameObject.transform.localEulerAngles = new Vector3(0, placeTransform.localEulerAngles.y - 180, 0);
 
 	}
 
