@@ -91,11 +91,11 @@ public partial class MakeScene : MonoBehaviour {
 					}
 				}
 				for (int i = 0; i < idStrings.Length; i++) {
-					string[] string_ = idStrings[i].Split(new char[] {",".ToCharArray()[0]});
+					string[] idStringSplit = idStrings[i].Split(new char[] {",".ToCharArray()[0]});
 
 					// A second field without "cat" marks a fish entry. The disabled button marks
 					// the kind currently chosen.
-					if (string_[1].IndexOf("cat") == -1) {
+					if (idStringSplit[1].IndexOf("cat") == -1) {
 						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("catButton").GetComponent<Button>().interactable = true;
 						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("fishButton").GetComponent<Button>().interactable = false;
 					} else {
@@ -110,17 +110,17 @@ public partial class MakeScene : MonoBehaviour {
 				this.initMissionCatDropdownFunction(string.Empty);
 
 				for (int i = 0; i < idStrings.Length; i++) {
-					string[] string_ = idStrings[i].Split(new char[] {",".ToCharArray()[0]});
+					string[] idStringSplit = idStrings[i].Split(new char[] {",".ToCharArray()[0]});
 
-					if (string_[1].IndexOf("cat") == -1) {
-						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("numberDropdown").GetComponent<Dropdown>().value = int.Parse(string_[1]);
+					if (idStringSplit[1].IndexOf("cat") == -1) {
+						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("numberDropdown").GetComponent<Dropdown>().value = int.Parse(idStringSplit[1]);
 						// The +1 skips the first dropdown option. A key not in the list gives
 						// IndexOf -1, which becomes 0, the first option.
-						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("fishDropdown").GetComponent<Dropdown>().value = this.fishDropdownKeyList.IndexOf(string_[0]) + 1;
+						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("fishDropdown").GetComponent<Dropdown>().value = this.fishDropdownKeyList.IndexOf(idStringSplit[0]) + 1;
 					} else {
 						// For cat entries the count comes after "=", so "cat=3" gives 3.
-						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("numberDropdown").GetComponent<Dropdown>().value = int.Parse(string_[1].Split(new char[] {"=".ToCharArray()[0]})[1]);
-						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("fishDropdown").GetComponent<Dropdown>().value = this.missionCatDropdownKeyList.IndexOf(string_[0]) + 1;
+						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("numberDropdown").GetComponent<Dropdown>().value = int.Parse(idStringSplit[1].Split(new char[] {"=".ToCharArray()[0]})[1]);
+						this.missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("fishDropdown").GetComponent<Dropdown>().value = this.missionCatDropdownKeyList.IndexOf(idStringSplit[0]) + 1;
 					}
 				}
 			} else {
