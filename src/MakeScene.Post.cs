@@ -76,20 +76,20 @@ public partial class MakeScene : MonoBehaviour {
 
             if (storyClass.title == string.Empty)
             {
-                GameObject _haveFishObj = postPanelGameObject.transform.Find("titleInputField").gameObject;
-                iTween.ScaleTo(_haveFishObj, iTween.Hash("x", 1.1f, "easeType", "easeOutQuad", "delay", 0.0f, "time", 0.1f, "isLocal", true));
-                iTween.ScaleTo(_haveFishObj, iTween.Hash("x", 1, "easeType", "easeOutQuad", "delay", 0.1f, "time", 0.1f, "isLocal", true));
-                iTween.ScaleTo(_haveFishObj, iTween.Hash("x", 1.1f, "easeType", "easeOutQuad", "delay", 0.2f, "time", 0.1f, "isLocal", true));
-                iTween.ScaleTo(_haveFishObj, iTween.Hash("x", 1, "easeType", "easeOutQuad", "delay", 0.3f, "time", 0.1f, "isLocal", true));
+                GameObject _titleObj = postPanelGameObject.transform.Find("titleInputField").gameObject;
+                iTween.ScaleTo(_titleObj, iTween.Hash("x", 1.1f, "easeType", "easeOutQuad", "delay", 0.0f, "time", 0.1f, "isLocal", true));
+                iTween.ScaleTo(_titleObj, iTween.Hash("x", 1, "easeType", "easeOutQuad", "delay", 0.1f, "time", 0.1f, "isLocal", true));
+                iTween.ScaleTo(_titleObj, iTween.Hash("x", 1.1f, "easeType", "easeOutQuad", "delay", 0.2f, "time", 0.1f, "isLocal", true));
+                iTween.ScaleTo(_titleObj, iTween.Hash("x", 1, "easeType", "easeOutQuad", "delay", 0.3f, "time", 0.1f, "isLocal", true));
             }
 
             if (storyClass.name == string.Empty)
             {
-                GameObject _haveFishObj = postPanelGameObject.transform.Find("nameInputField").gameObject;
-                iTween.ScaleTo(_haveFishObj, iTween.Hash("x", 1.1f, "easeType", "easeOutQuad", "delay", 0.0f, "time", 0.1f, "isLocal", true));
-                iTween.ScaleTo(_haveFishObj, iTween.Hash("x", 1, "easeType", "easeOutQuad", "delay", 0.1f, "time", 0.1f, "isLocal", true));
-                iTween.ScaleTo(_haveFishObj, iTween.Hash("x", 1.1f, "easeType", "easeOutQuad", "delay", 0.2f, "time", 0.1f, "isLocal", true));
-                iTween.ScaleTo(_haveFishObj, iTween.Hash("x", 1, "easeType", "easeOutQuad", "delay", 0.3f, "time", 0.1f, "isLocal", true));
+                GameObject _nameObj = postPanelGameObject.transform.Find("nameInputField").gameObject;
+                iTween.ScaleTo(_nameObj, iTween.Hash("x", 1.1f, "easeType", "easeOutQuad", "delay", 0.0f, "time", 0.1f, "isLocal", true));
+                iTween.ScaleTo(_nameObj, iTween.Hash("x", 1, "easeType", "easeOutQuad", "delay", 0.1f, "time", 0.1f, "isLocal", true));
+                iTween.ScaleTo(_nameObj, iTween.Hash("x", 1.1f, "easeType", "easeOutQuad", "delay", 0.2f, "time", 0.1f, "isLocal", true));
+                iTween.ScaleTo(_nameObj, iTween.Hash("x", 1, "easeType", "easeOutQuad", "delay", 0.3f, "time", 0.1f, "isLocal", true));
             }
         }
     }
