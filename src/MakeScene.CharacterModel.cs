@@ -393,8 +393,8 @@ public partial class MakeScene : MonoBehaviour{
     missionCatDropdownKeyList.AddRange(ScriptLocalization.Get("info/cat_list").Split(","[0]));
     Debug.Log(missionCatDropdownKeyList.Count);
     for(var i = 0; i < 3; i++){
-      Button fishButton = missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("catButton").GetComponent<Button>();
-      if(!fishButton.interactable){ // ボタンが選択されてない（＝→猫のミッション設定パネル）
+      Button catButton = missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("catButton").GetComponent<Button>();
+      if(!catButton.interactable){ // ボタンが選択されてない（＝→猫のミッション設定パネル）
         if(i == panelNumber || panelName == string.Empty){ // 空のパネル 目指すパネルだけ
           Dropdown fishDropdown = missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("fishDropdown").GetComponent<Dropdown>();
           Dropdown numberDropdown = missionPresentPanelGameObject.transform.Find("window").Find("fish_" + i).Find("numberDropdown").GetComponent<Dropdown>();
