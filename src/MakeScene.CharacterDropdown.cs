@@ -508,8 +508,7 @@ public partial class MakeScene: MonoBehaviour {
 			return getNowPageClassFunction().character_c_setting;
 		// This object is not stored on the page.
 		default:
-			Singleton.CharacterClass tempCharacterClass = new Singleton.CharacterClass();
-			return tempCharacterClass;
+			return new Singleton.CharacterClass();
 		}
 	}
     

@@ -435,8 +435,7 @@ public partial class MakeScene : MonoBehaviour{
       }
     }else if(type == "goods"){
       Dropdown goodsDropdown = characterInfoPanelGameObject.transform.Find("goodsDropdown").GetComponent<Dropdown>();
-      List<string> goodsList = new List<string>();
-      goodsList = LocalizationManager.GetTermsList("shop_goods/name");
+      List<string> goodsList = LocalizationManager.GetTermsList("shop_goods/name");
       goodsDropdown.options.Add(new Dropdown.OptionData(){text = ScriptLocalization.Get("story/label/" + type)}); // ドロップダウンオプションセットアップ
       goodsDropdown.options.Add(new Dropdown.OptionData(){text = ScriptLocalization.Get("story/goods/empty")});
       for(var j = 0; j < goodsList.Count; j++){
@@ -488,7 +487,7 @@ public partial class MakeScene : MonoBehaviour{
           characterDropdown.options.Add(new Dropdown.OptionData(){text = ScriptLocalization.Get(termsList[i])});
           // Key is the third segment of "story/type/key"; the dictionary must already hold a list
           // for this type.
-          dropdownKeyListDictionary[type].Add(termsList[i].Split("/"[0])[2].ToString());
+          dropdownKeyListDictionary[type].Add(termsList[i].Split("/"[0])[2]);
         }
       }
       characterDropdown.RefreshShownValue();

@@ -191,7 +191,7 @@ public partial class MakeScene : MonoBehaviour {
                 }
 
                 string _json = JsonUtility.ToJson(storyClass);
-                var streamWriter = (StreamWriter)null;
+                StreamWriter streamWriter;
                 var fileInfo = new FileInfo(filePath);
 
                 // The writer is closed even when a write fails.
