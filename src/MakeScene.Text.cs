@@ -96,10 +96,9 @@ public partial class MakeScene : MonoBehaviour
         if ((textClass.italic && !italicBool) || (!textClass.italic && italicBool)) italicButtonCallback();
 
         int sizeValue = 0;
-        // Size 13 and 0 both map to dropdown entry 0, so 13 is treated as the default size here
-        // even if defaultFontSizeInt differs. IndexOf returns -1 for a size not in
+        // The default size and 0 both map to dropdown entry 0. IndexOf returns -1 for a size not in
         // sizeDropdownKeyList, and that -1 goes straight into the dropdown value.
-        if (textClass.size != 13 && textClass.size != 0) sizeValue = sizeDropdownKeyList.IndexOf(textClass.size.ToString());
+        if (textClass.size != defaultFontSizeInt && textClass.size != 0) sizeValue = sizeDropdownKeyList.IndexOf(textClass.size.ToString());
         textInfoPanelGameObject.transform.Find("sizeDropdown").GetComponent<Dropdown>().value = sizeValue;
         int colorValue = 0;
         if (textClass.color != defaultFontColorString && textClass.color != string.Empty) colorValue = colorDropdownKeyList.IndexOf(textClass.color);
