@@ -94,12 +94,12 @@ public class UI_story : MonoBehaviour {
 			contentsGameObject.GetComponent<VerticalLayoutGroup>().enabled = false;
 
 			// サムネイルを一斉に変更
-			changeBottleThumbnailFunction();
+			changeStoryThumbnailFunction();
 		}
 	}
 
 	// 瓶を実際無限ループに見せる処理
-	private void changeBottleThumbnailFunction(){
+	private void changeStoryThumbnailFunction(){
 		Debug.Log(nowLineInt);
 		for(int i=0;i<thumbnailStoryGameObjectList.Count;i++){
 			// Slot i shows story i + nowLineInt and is centred at -20.5 - 41 * (i + nowLineInt).
@@ -134,7 +134,7 @@ public class UI_story : MonoBehaviour {
 			// the content height below makes room for the full list.
 			addThumbnailFunction("empty");
 		}
-		changeBottleThumbnailFunction();
+		changeStoryThumbnailFunction();
 
 		// カスタムビューのサイズを上書き
 		contentsGameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(contentsGameObject.GetComponent<RectTransform>().sizeDelta.x,(float)(41 * Singleton.userStoryList.Count));
@@ -228,7 +228,7 @@ public class UI_story : MonoBehaviour {
 		if (Singleton.userStoryList.Count <= 10) {
 			nowLineInt = 0;
 		}
-		changeBottleThumbnailFunction();
+		changeStoryThumbnailFunction();
 		contentsGameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(contentsGameObject.GetComponent<RectTransform>().sizeDelta.x,(float)(41 * Singleton.userStoryList.Count));
 		windowPanelGameObject.SetActive(false);
 		if (Singleton.userStoryList.Count > 0) {
