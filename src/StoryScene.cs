@@ -2638,17 +2638,17 @@ public class StoryScene : MonoBehaviour
 
             for (int i = 0; i < loopInt; i++) {
 
-                GameObject adjustGoodsGameObject = Instantiate(Resources.Load("Prefabs/IndexScene/fukidashiLoop")) as GameObject;
+                GameObject adjustFukidashiLoopGameObject = Instantiate(Resources.Load("Prefabs/IndexScene/fukidashiLoop")) as GameObject;
 
-                adjustGoodsGameObject.transform.parent = fukidashi.transform.Find("loopPanel");
+                adjustFukidashiLoopGameObject.transform.parent = fukidashi.transform.Find("loopPanel");
 
-                adjustGoodsGameObject.GetComponent<SVGImage> ().vectorGraphics =(SVGAsset)Resources.Load("SVG/fukidashi/" + adjustFukidashiString);
+                adjustFukidashiLoopGameObject.GetComponent<SVGImage> ().vectorGraphics =(SVGAsset)Resources.Load("SVG/fukidashi/" + adjustFukidashiString);
 
-                adjustGoodsGameObject.transform.localScale = new Vector3(1, 1, 1);
+                adjustFukidashiLoopGameObject.transform.localScale = new Vector3(1, 1, 1);
 
-                adjustGoodsGameObject.transform.localPosition = new Vector3(adjustGraphicSpaceSize, 0, 0);
+                adjustFukidashiLoopGameObject.transform.localPosition = new Vector3(adjustGraphicSpaceSize, 0, 0);
 
-                adjustGoodsGameObject.GetComponent<RectTransform>().sizeDelta = adjustWidthHeight;
+                adjustFukidashiLoopGameObject.GetComponent<RectTransform>().sizeDelta = adjustWidthHeight;
 
                 adjustGraphicSpaceSize += adjustWidthHeight.x;
             }
