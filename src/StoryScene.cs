@@ -647,27 +647,27 @@ public class StoryScene : MonoBehaviour
             zoomString = "default";
         }
 
-        float adjustZoomInt = 0f;
+        float adjustZoomFloat = 0f;
         switch (zoomString)
         {
         case "in_0":
-            adjustZoomInt = 3;
+            adjustZoomFloat = 3;
             break;
         case "in_1":
-            adjustZoomInt = 4;
+            adjustZoomFloat = 4;
             break;
         case "in_2":
-            adjustZoomInt = 5;
+            adjustZoomFloat = 5;
             break;
 
         case "out_0":
-            adjustZoomInt = -6;
+            adjustZoomFloat = -6;
             break;
         case "out_1":
-            adjustZoomInt = -12;
+            adjustZoomFloat = -12;
             break;
         case "out_2":
-            adjustZoomInt = -24;
+            adjustZoomFloat = -24;
             break;
         }
 
@@ -681,7 +681,7 @@ public class StoryScene : MonoBehaviour
 
             // Zoom moves the camera along z from -8.5; for example, in_0 gives -5.5 and out_2
             // gives -32.5, while default sits at -6.7.
-            mainCameraGameObject.transform.localPosition = new Vector3(0, 2.5f, -8.5f + adjustZoomInt);
+            mainCameraGameObject.transform.localPosition = new Vector3(0, 2.5f, -8.5f + adjustZoomFloat);
         }
 
         //静止画像
