@@ -247,14 +247,14 @@ public class ARScene : MonoBehaviour {
             prevButtonGameObject.SetActive(false);
             titleImageGameObject.SetActive(true);
 
-            // The capture runs as a coroutine; captureEndFunction runs when it finishes.
-            StartCoroutine(ScreenshotCaptor.Capture("ss.png", captureEndFunction));
+            // The capture runs as a coroutine; endCaptureFunction runs when it finishes.
+            StartCoroutine(ScreenshotCaptor.Capture("ss.png", endCaptureFunction));
         }
 
         return;
     }
 
-    private void captureEndFunction() {
+    private void endCaptureFunction() {
         loadingPanelGameObject.SetActive(true);
         // The share sheet opens two seconds later while the loading panel is shown.
         Invoke("sharePhotoFunction", 2f);
