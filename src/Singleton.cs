@@ -37,7 +37,7 @@ public class Singleton : MonoBehaviour{
 	public static ulong totalHeartUlong = 0;
 
 	//広告
-	public static bool runInt = false;		//アドモブで再生した事を記録
+	public static bool runBool = false;		//アドモブで再生した事を記録
 	public static int interAdInt = 0;		//アドモブで動画の広告数をカウント
 
 	public static string startPointString = string.Empty;
