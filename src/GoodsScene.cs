@@ -149,7 +149,7 @@ public class GoodsScene : MonoBehaviour
 				addListGoodsFunction(int.Parse(splitArray[1]),splitArray[0]);
 				Singleton.GoodsClass goodsClass = JsonUtility.FromJson<Singleton.GoodsClass>(ScriptLocalization.Get("shop_goods/param/"+splitArray[0]));
 				// A capacity of 0 counts toward the object cap, and any other value counts toward
-				// the goods cap. The same rule appears at 222 and 761.
+				// the goods cap. The same rule appears in initAddGoodsFunction and popHaveNumberFunction.
 				if(goodsClass.capacity == 0)
 				{
 					nowObjectNumber += 1;
@@ -837,7 +837,7 @@ public class GoodsScene : MonoBehaviour
 	public void buyLandButtonCallback()
 	{
 		// Plot price grows with the number of plots already owned: with 3 plots and a default
-		// price of 100, the next one costs 300. The label at 884 uses the same formula and must
+		// price of 100, the next one costs 300. The label in Update uses the same formula and must
 		// stay in step with it.
 		int price = Singleton.haveLandList.Count*Singleton.defaultGroundPrice;
 		if(Singleton.haveFishDictionary["fish"] >= price)

@@ -79,7 +79,7 @@ public partial class MakeScene : MonoBehaviour
         }
         // A page that has never been saved for this slot has no text setting, so defaults stand
         // in. The null check must come after the switch, because an id outside the five cases
-        // leaves the fresh TextClass from line 56 in place.
+        // leaves the fresh TextClass made at the top in place.
         if (textClass == null)
         {
             textClass = new Singleton.TextClass();
